@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class CommunicatorSingleton<T> : MonoBehaviour where T: MonoBehaviour {
+	
+	/*
+	 * Singleton
+	 */
+	
+	private static T instance;
+	
+	public static T Instance
+	{
+    	get { return CommunicatorSingleton<T>.instance; }
+	}
+
+	public static bool HasInstance()
+	{
+		if( instance == null)
+			return false;
+		return true;
+	}
+
+	
+	public virtual void Awake()
+	{
+		// The first instance registers itself and survives scene loads; any later copy destroys
+		// its whole GameObject.
+		if (!CommunicatorSingleton<T>.instance) {
+			
+			// FindObjectOfType returns some active T in the scene, which need not be this
+			// component.
+			instance = (T)GameObject.FindObjectOfType(typeof(T));
+			DontDestroyOnLoad(gameObject);
+			SingletonAwake();
+		} else {
+			Destroy(transform.gameObject);
+			return;
+		}
+	}
+	
+	public virtual void SingletonAwake()
+	{
+		
+	}
+
+}

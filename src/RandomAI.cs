@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+	public class RandomAI:StrategoAI {
+
+		private int color;
+
+		public RandomAI(int color, StrategoBoard board):base(color, board) {
+			this.color = color;
+		}
+
+		/// <summary>
+		/// Defaults to colour 2.
+		/// </summary>
+		public RandomAI(StrategoBoard board):this(2, board) {
+		}
+
+
+		public virtual string PublicName {
+			get {
+				return "RandomBot";
+			}
+		}
+
+		public virtual bool acceptDraw() {
+			if (UnityEngine.Random.Range(0f, 1f) > 0.5) {
+				return true;
+			} else {
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Randomly permutes the characters. Each one goes into the randomNr-th free slot among
+		/// those left. A NUL character in the input would leave its slot looking free.
+		/// </summary>
+		public virtual string shuffle(string s) {
+			char[] newString = new char[s.Length];
+			for (int i = 0; i < s.Length; i ++) {
+				// Range's float end is inclusive, so randomNr can equal the number of free slots,
+				// and that character is then dropped.
+				int randomNr = (int) ((s.Length - i)*UnityEngine.Random.Range(0f, 1f));
+				for (int j = 0; j < s.Length; j ++) {
+					if (newString[j] == 0) {
+						if ((randomNr --) == 0) {
+							newString[j] = s[i];
+						}
+					}
+				}
+			}
+			String plaatjes = "";
+				for(int i = 0; i < newString.Length; i ++){
+					plaatjes += newString[i];
+				}
+			return plaatjes;
+		}
+
+		public virtual string Setup {
+			get {
+
+				if (color == StrategoColor.BLUE) {
+					// Each colour has its own fixed piece set, and only the order is shuffled.
+					return this.shuffle("QQNYNQPNQPRTSNSVURNRPVUUPWONRSPTXQPTSPTP");
+				} else
+					return this.shuffle("BBBBBBCDDDDDDDDEEEEEFFFFGGGGHHHHIIIJJKLM");
+			}
+		}
+
+		public virtual Move Move {
+			get {
+				List<Move> moves = base.mainBoard.getPossibleMoves(color);
+				// Throws when there are no possible moves. A random value of exactly 1 indexes one
+				// past the end.
+				int nr = (int) (moves.Count*UnityEngine.Random.Range(0f, 1f));
+				Move move = moves[nr];
+				return move;
+			}
+		}
+
+
+		public virtual void piecesMoved(Move m) {
+		}
+
+
+		public virtual void newSetup(StrategoBoard newSetup) {
+		}
+	}
