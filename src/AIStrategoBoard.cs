@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using updates;
 
 /// <summary>
 /// Abstracts a <c>StrategoBoard</c> in such a way that the AI can make some

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using NordeLin.Multiplayer;
 
 // Sets Avatar in an image
 public class AvatarScript : MonoBehaviour

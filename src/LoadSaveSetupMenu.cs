@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Common.Module.data;
-using util.LocalizationReplacements.Components;
-using util.LocalizationReplacements.Util;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NativeFeature;
 using UnityEngine.UI;
 
 /// <summary>

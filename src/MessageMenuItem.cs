@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Common.Module.data;
-using util.LocalizationReplacements.Components;
-using util.LocalizationReplacements.Util;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
 
-using Rank.Level.Profile;
 
 /// <summary>
 /// Options screen for sound, music, rank numbering and unit/board style; settings are saved

@@ -1,5 +1,3 @@
-using Rank.Level.Profile;
-using Rank.Network.Events;
 
 using UnityEngine;
 using UnityEngine.UI;

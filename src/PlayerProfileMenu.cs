@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Rank.Level.Profile;
-using Rank.Network.Events;
 
 /// <summary>
 /// Profile view for another player, adding buttons to friend or unfriend them.

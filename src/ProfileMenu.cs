@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Rank.Level.Profile;
-using Rank.Network.Events;
 
 /// <summary>
 /// Base profile view that fills the stat fields from a ProfileData and keeps it for subclasses.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SmartFoxClientApi;
 
 /// <summary>
 /// Holds the signed-in player's profile, the buddy list and the recently met list, and forwards

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-using Rank.Network.Events;
 
 /// <summary>
 /// Lists recently met players and lets one be selected and added as a friend.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using CustomTimer;
 
 /// <summary>
 /// Shop for ad-removal offers; its entries are built once on the first Show.

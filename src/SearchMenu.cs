@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 
-using Rank.Network.Events;
 
 /// <summary>
 /// Player search by name; results fill a pooled list and one can be chosen to add as a friend.

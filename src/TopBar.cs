@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using NordeLin.Multiplayer;
 using UnityEngine.UI;
-using NordeLin.Logger;
 
 /// <summary>
 /// Top bar that slides in from above and shows both players with their turn timers; hidden at start

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using NordeLin.Multiplayer;
-using NordeLin.Logger;
 using UnityEngine.UI;
 
 [RequireComponent(typeof(Text))]

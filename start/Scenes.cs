@@ -1,0 +1,23 @@
+// The scene builders: each creates what its scene holds for the game's code to find (shared/DESIGN.md).
+// It is the engine's part and no more: no game logic lives here.
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void Register()
+	{
+		Engine.RegisterScene("MPMainMenu", MainMenuScene);
+	}
+
+	/// <summary>The persistent managers are made only where they are not alive yet.</summary>
+	static T Manager<T>(string name) where T : Component
+	{
+		T alive = Object.FindObjectOfType<T>();
+		return alive != null ? alive : new GameObject(name).AddComponent<T>();
+	}
+
+	static void MainMenuScene()
+	{
+		new GameObject("Main Camera").tag = "MainCamera";
+	}
+}
