@@ -52,6 +52,7 @@ public class LanguageManager : MonoBehaviour
 		{			
 			m_Singleton = this;
 			created = true;
+			SetLanguage(m_LanguageType);
 		}
 		else
 		{
@@ -62,7 +63,6 @@ public class LanguageManager : MonoBehaviour
 	/// Get the text of a key -----------------------
 	public string GetText(string _ids)
 	{
-		// Throws until SetLanguage has been called, since currentLanguage starts null.
 		return currentLanguage.getText(_ids);
 	}
 	
