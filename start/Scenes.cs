@@ -16,8 +16,15 @@ public static class Scenes
 		return alive != null ? alive : new GameObject(name).AddComponent<T>();
 	}
 
+	/// <summary>What every scene holds for the engine: the main camera and the UI's event system.</summary>
+	static void CameraAndEventSystem()
+	{
+		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+		new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+	}
+
 	static void MainMenuScene()
 	{
-		new GameObject("Main Camera").tag = "MainCamera";
+		CameraAndEventSystem();
 	}
 }

@@ -279,6 +279,7 @@ namespace UnityEngine
 		public static void Step(float delta)
 		{
 			Time.Advance(delta);
+			Input.NextFrame();
 			Action action;
 			while (_mainThread.TryDequeue(out action))
 			{
@@ -336,7 +337,7 @@ namespace UnityEngine
 			for (float t = 0; t < seconds - 1e-4f && !QuitRequested; t += delta) Step(delta);
 		}
 
-		/// <summary>Destroys every object and forgets all pending work; scene builders stay registered.</summary>
+		/// <summary>Destroys every object and forgets all pending work, input and loaded PlayerPrefs; scene builders stay registered.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in _objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
@@ -351,6 +352,8 @@ namespace UnityEngine
 			QuitRequested = false;
 			Errors.Clear();
 			Time.Reset();
+			Input.Reset();
+			PlayerPrefs.Forget();
 		}
 
 		#endregion
@@ -498,6 +501,9 @@ namespace UnityEngine
 			deltaTime = delta * timeScale;
 			time += deltaTime;
 		}
+
+		/// <summary>Real time that passed with no frames (the app in the background).</summary>
+		internal static void Pass(float seconds) { realtimeSinceStartup += seconds; }
 
 		internal static void Reset()
 		{

@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine): what the engine's serializer does for a script that a scene
-// or prefab holds. Serialized fields get their values (references the scene would have filled, empty
-// strings, arrays and lists), and Instantiate copies a hierarchy with references inside it remapped.
+// or prefab holds. Serialized fields get their values (references the scene would have filled: a child
+// named after the field, else the scene's object of that type, else a new child; empty strings, arrays
+// and lists), and Instantiate copies a hierarchy with references inside it remapped.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -50,6 +51,13 @@ namespace UnityEngine
 			{
 				bool plain = type.IsClass && !type.IsAbstract && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null;
 				return plain && _depth < MaxDepth ? Activator.CreateInstance(type) : null;
+			}
+			Transform named = owner.transform.Find(f.Name);
+			if (named != null && (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type)))
+			{
+				if (type == typeof(GameObject)) return named.gameObject;
+				if (typeof(Transform).IsAssignableFrom(type) || type.IsAbstract) return named.GetComponent(type);
+				return named.GetComponent(type) ?? named.gameObject.AddComponent(type);
 			}
 			if (type == typeof(GameObject)) return _depth < MaxDepth ? NewChild(owner, f.Name).gameObject : null;
 			if (!typeof(Component).IsAssignableFrom(type))
