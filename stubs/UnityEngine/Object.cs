@@ -61,8 +61,7 @@ namespace UnityEngine
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original is GameObject ? (GameObject)original : (original is Component ? ((Component)original).gameObject : null);
 			if (source == null) return original;
-			GameObject copy = Serialization.CloneHierarchy(source, parent, out Dictionary<Object, Object> map);
-			copy.name = source.name + "(Clone)";
+			Serialization.CloneHierarchy(source, parent, out Dictionary<Object, Object> map);
 			return map[original];
 		}
 

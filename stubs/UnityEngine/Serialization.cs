@@ -76,8 +76,8 @@ namespace UnityEngine
 				}
 				if (!owner.gameObject.isAsset && type.Assembly != typeof(Object).Assembly)
 				{
-					GameObject holder = Engine.SceneObjects().FirstOrDefault(g => g.GetComponent(type) != null);
-					if (holder != null) return holder.GetComponent(type);
+					Component held = Engine.SceneObjects().Select(g => g.GetComponent(type)).FirstOrDefault(k => k != null && k != owner);
+					if (held != null) return held;
 				}
 			}
 			if (type.IsAbstract || _depth >= MaxDepth) return null;
@@ -113,6 +113,7 @@ namespace UnityEngine
 			try
 			{
 				copy = CopyObjects(source, map);
+				copy.name = source.name + "(Clone)";
 				foreach (KeyValuePair<Object, Object> pair in map.ToList())
 				{
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields((Component)pair.Key, (Component)pair.Value, map);
