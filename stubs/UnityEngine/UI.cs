@@ -109,7 +109,7 @@ namespace UnityEngine.UI
 			{
 				if (_isOn == value) return;
 				_isOn = value;
-				if (IsActive()) onValueChanged.Invoke(value);
+				onValueChanged.Invoke(value);
 			}
 		}
 
