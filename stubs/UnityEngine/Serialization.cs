@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine): what the engine's serializer does for a script that a scene
-// or prefab holds. Serialized fields get their values (references the scene would have filled, empty
-// strings, arrays and lists), and Instantiate copies a hierarchy with references inside it remapped.
+// or prefab holds. Serialized fields get their values (references the scene would have filled: a child
+// named after the field, else the scene's object of that type, else a new child; empty strings, arrays
+// and lists), and Instantiate copies a hierarchy with references inside it remapped.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,6 +52,13 @@ namespace UnityEngine
 				bool plain = type.IsClass && !type.IsAbstract && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null;
 				return plain && _depth < MaxDepth ? Activator.CreateInstance(type) : null;
 			}
+			Transform named = owner.transform.Find(f.Name);
+			if (named != null && (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type)))
+			{
+				if (type == typeof(GameObject)) return named.gameObject;
+				if (typeof(Transform).IsAssignableFrom(type) || type.IsAbstract) return named.GetComponent(type);
+				return named.GetComponent(type) ?? named.gameObject.AddComponent(type);
+			}
 			if (type == typeof(GameObject)) return _depth < MaxDepth ? NewChild(owner, f.Name).gameObject : null;
 			if (!typeof(Component).IsAssignableFrom(type))
 			{
@@ -68,8 +76,8 @@ namespace UnityEngine
 				}
 				if (!owner.gameObject.isAsset && type.Assembly != typeof(Object).Assembly)
 				{
-					GameObject holder = Engine.SceneObjects().FirstOrDefault(g => g.GetComponent(type) != null);
-					if (holder != null) return holder.GetComponent(type);
+					Component held = Engine.SceneObjects().Select(g => g.GetComponent(type)).FirstOrDefault(k => k != null && k != owner);
+					if (held != null) return held;
 				}
 			}
 			if (type.IsAbstract || _depth >= MaxDepth) return null;
@@ -105,6 +113,7 @@ namespace UnityEngine
 			try
 			{
 				copy = CopyObjects(source, map);
+				copy.name = source.name + "(Clone)";
 				foreach (KeyValuePair<Object, Object> pair in map.ToList())
 				{
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields((Component)pair.Key, (Component)pair.Value, map);
