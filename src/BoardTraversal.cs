@@ -1,159 +1,132 @@
-using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
-/// Breadth-first walker over a 10x10 board; visited marks are shared between queued and returned
-/// cells, so call reset between walks.
-/// </summary>
+/// Helper class for traversing through a StrategoBoard, using Breadth-First search </summary>
+/// <seealso cref= StrategoBoard </seealso>
 public class BoardTraversal
 {
     /// <summary>
-    /// Unit steps along x and y; index order matters because getNeighbours picks them through
-    /// lookupTable row 1 unless reversedorder is set.
+    /// Boards are 10 by 10; coordinates outside that range throw here.
     /// </summary>
-    private static readonly int[][] directions = new int[][] {
-        new int[]{ 1, 0 }, new int[] {-1, 0 }, new int[] { 0, 1}, new int[] {0, -1 }
-    };
-    //0: down, 1: left, 2: up, 3: right
-    private static readonly int[][] lookupTable = new int[][]{
-        new int[]{2, 3, 0, 1}, new int[]{3, 2, 1, 0}, new int[]{1, 0, 2, 3}, new int[]{0, 1, 3, 2}
-    };
-
-    private List<int[]> positionqueue;
-    private List<int[]> positionqueue2;
-    private int[][] visited;
+    protected internal bool[][] marked;
+    protected internal LinkedList<int[]> queue;
+    protected internal int[][] directions;
 
     public BoardTraversal()
     {
-        visited = new int[10][];
-        for (int i = 0; i < 10; i++)
-        {
-            visited[i] = new int[10];
-        }
-        positionqueue = new List<int[]>(100);
-        positionqueue2 = new List<int[]>(100);
-
-
+        marked = RectangularArrays.ReturnRectangularBoolArray(10, 10);
+        queue = new LinkedList<int[]>();
+        directions = StrategoBoard.MoveDirections;
     }
+
     /// <summary>
-    /// Dequeues from the front, so cells come out in the order they were added (FIFO). Returns null
-    /// once the queue is empty.
-    /// </summary>
-    public int[] NextPosition
+    /// Reinitializes all markers in the BoardTraversal, to perform a new traversal again. </summary>
+    public virtual void reset()
+    {
+        // Call before reusing an instance, or the old marks block the new search.
+        for(int i = 0; i < marked.Length; i++)
+        {
+            for(int j = 0; j < marked[i].Length; j++)
+            {
+                marked[i][j] = false;
+            }
+        }
+        queue.Clear();
+    }
+
+    /// <summary>
+    /// Checks if a specific field is marked. </summary>
+    public virtual bool isMarked(int x, int y)
+    {
+        return marked[x][y];
+    }
+
+    /// <summary>
+    /// Marks a specific field </summary>
+    /// <param name="x"> x-coord </param>
+    /// <param name="y"> y-coord </param>
+    /// <param name="marked"> value </param>
+    public virtual void setMarked(int x, int y, bool marked)
+    {
+        this.marked[x][y] = marked;
+    }
+
+    /// <summary>
+    /// Returns the neighbours for a specific field in the board, if they are accessible field. </summary>
+    /// <param name="x"> x-coord, where to search for neighbours </param>
+    /// <param name="y"> y-coord, where to search for neighbours </param>
+    /// <param name="onlyNonMarked"> false if all neighbours are desired, true if only non-marked neighbours are desired. </param>
+    /// <returns> List containing int-arrays for the accessible neighbour fields. </returns>
+    public virtual List<int[]> getNeighbours(int x, int y, bool onlyNonMarked)
+    {
+        return getNeighbours(x, y, onlyNonMarked, false);
+    }
+
+    /// <summary>
+    /// Returns the neighbours for a specific field in the board, if they are accessible field. </summary>
+    /// <param name="x"> x-coord, where to search for neighbours </param>
+    /// <param name="y"> y-coord, where to search for neighbours </param>
+    /// <param name="onlyNonMarked"> false if all neighbours are desired, true if only non-marked neighbours are desired. </param>
+    /// <param name="isScout"> if the detected neighbour is part of a scout move, then not only direct neighbours are taken into actount. </param>
+    /// <returns> List containing int-arrays for the accessible neighbour fields. </returns>
+    public virtual List<int[]> getNeighbours(int x, int y, bool onlyNonMarked, bool isScout)
+    {
+        List<int[]> ret = new List<int[]>();
+        for(int i = 0; i < 4; i++)
+        {
+            int otherX = x + directions[i][0];
+            int otherY = y + directions[i][1];
+            // Marked squares stop a scout ray, and squares behind them are not returned either.
+            while(StrategoBoard.isAccessibleField(otherX, otherY) && (!onlyNonMarked || !isMarked(otherX, otherY)))
+            {
+                ret.Add(new int[] {otherX, otherY});
+                if(!isScout)
+                {
+                    break;
+                }
+                otherX = otherX + directions[i][0];
+                otherY = otherY + directions[i][1];
+            }
+        }
+        return ret;
+    }
+
+    /// <summary>
+    /// adds a new position to be visited and marks it. </summary>
+    /// <param name="x"> x-coord of next visited field </param>
+    /// <param name="y"> y-coord of next visited field </param>
+    public virtual void addToPositionQueue(int x, int y)
+    {
+        queue.AddLast(new int[] {x, y});
+        // Squares are marked when queued, not when visited, so each square is queued only once.
+        marked[x][y] = true;
+    }
+
+    /// <summary>
+    /// adds a new list of positions to be visited and marks each of them. </summary>
+    /// <param name="positions"> list of new positions to be visited </param>
+    public virtual void addToPositionQueue(IEnumerable<int[]> positions)
+    {
+        foreach(int[] i in positions)
+        {
+            queue.AddLast(i);
+            marked[i[0]][i[1]] = true;
+        }
+    }
+
+    /// <summary>
+    /// returns the next position to be visited, or null if the queue is empty </summary>
+    public virtual int[] NextPosition
     {
         get
         {
-            int[] toReturn = null;
-            if (positionqueue.Count != 0)
+            if(queue.Count == 0)
             {
-                toReturn = positionqueue[0];
-                positionqueue.RemoveAt(0);
-                visited[toReturn[0]][toReturn[1]] = 1;
+                return null;
             }
-            return toReturn;
+            int[] ret = queue.First.Value;
+            queue.RemoveFirst();
+            return ret;
         }
     }
-
-    /// <summary>
-    /// Cells off the 0..9 board or already visited are ignored, so a cell is queued at most once
-    /// per walk.
-    /// </summary>
-    public void addToPositionQueue(int x, int y)
-    {
-        int[] pos = { x, y };
-        if (!(x < 0 || y < 0 || x > 9 || y > 9))
-        {
-            if (visited[x][y] == 0)
-            {
-                positionqueue.Add(pos);
-                visited[x][y] = 1;
-            }
-        }
-    }
-    public List<int[]> getNeighbours(int x2, int y2, bool safe) {
-        return getNeighbours(x2, y2, safe, false);
-    }
-    /// <summary>
-    /// With safe true, visited cells are still returned and nothing is marked; with safe false,
-    /// each returned cell is marked visited.
-    /// </summary>
-    public List<int[]> getNeighbours(int x2, int y2, bool safe, bool reversedorder)
-    {
-        if (positionqueue2.Count != 0)
-        {
-            Debug.Log("fout: nog niet leeg");
-        }
-        List<int[]> list = new List<int[]>();
-        for (int i = 0; i < 4; i++)
-        {
-            int x, y;
-            int j = reversedorder ? i : lookupTable[1][i];
-            x = x2 + directions[j][0];
-            y = y2 + directions[j][1];
-            int[] pos = { x, y };
-            if (x >= 0 && y >= 0 && x <= 9 && y <= 9 && (safe || visited[x][y] != 1))
-            {
-                // Only applies when x2 is between 1 and 9; for x2 = 0 these row checks are skipped
-                // entirely.
-                if (Math.Abs(5 - x2) < 5)
-                {
-                    if (y < 3)
-                    {
-                        if (visited[x][y] != 0)
-                        {
-                            continue;
-                        }
-                        else if (StrategoBoard.isSafeField(x, y))
-                        {
-                            continue;
-                        }
-                    }
-                    else if (y > 6)
-                    {
-                        if (visited[x][y] != 0)
-                        {
-                            continue;
-                        }
-                        else if (StrategoBoard.isSafeField(x, y))
-                        {
-                            continue;
-                        }
-                    }
-                    else if (y >= 4 && y <= 5)
-                    {
-                        if (visited[x][y] != 0)
-                        {
-                            continue;
-                        }
-                        else if (StrategoBoard.isWaterField(x, y))
-                        {
-                            continue;
-                        }
-                    }
-                }
-                list.Add(pos);
-                if (!safe)
-                {
-                    visited[x][y] = 1;
-                }
-            }
-        }
-        return list;
-    }
-
-
-    /// <summary>
-    /// Clears marks only for cells still queued; cells already dequeued keep visited = 1, so a walk
-    /// must be drained before reset to reuse this instance.
-    /// </summary>
-    public void reset()
-    {
-        foreach (int[] pos in positionqueue)
-        {
-            visited[pos[0]][pos[1]] = 0;
-        }
-        positionqueue.Clear();
-    }
-
 }

@@ -23,6 +23,7 @@ public class Move
     public const int WIN = 1;
     public const int LOSS = 2;
     public const int TIE = 0;
+    public const int WINNER_FROM = WIN;
 
     public Move(int fromX, int fromY, int toX, int toY, int color, int pieceId, bool moveAllowed = true)
 	{

@@ -89,7 +89,7 @@ public class MovePenaltyPlan : Plan
 				}
 			}
 		}
-		scout_reveal_penalty = Factors.getFactorsForType(board.MainBoard.GameType).SCOUT_REVEAL_PENALTY_MULTIPLIER * piecevalues.RevealPenalty * piecevalues.getValue(2, color: true);
+		scout_reveal_penalty = Factors.getFactorsForType(board.MainBoard.GameType).SCOUT_REVEAL_PENALTY_MULTIPLIER * piecevalues.RevealPenalty * piecevalues.getValue(2, friend: true);
 	}
 
 	/// <summary>

@@ -112,7 +112,7 @@ public class ReachableAreaPlan : Plan
 		{
 			if (!array4[nextPosition[0]][nextPosition[1]])
 			{
-				List<int[]> neighbours = boardTraversal.getNeighbours(nextPosition[0], nextPosition[1], flagAsUnreachable: true);
+				List<int[]> neighbours = boardTraversal.getNeighbours(nextPosition[0], nextPosition[1], onlyNonMarked: true);
 				foreach (int[] item in neighbours)
 				{
 					array2[item[0]][item[1]] = array2[nextPosition[0]][nextPosition[1]] + 1;
@@ -127,7 +127,7 @@ public class ReachableAreaPlan : Plan
 			int num3 = nextPosition2[1];
 			if (!array3[num2][num3] && array[num2][num3] < array2[num2][num3])
 			{
-				List<int[]> neighbours2 = boardTraversal2.getNeighbours(num2, num3, flagAsUnreachable: true);
+				List<int[]> neighbours2 = boardTraversal2.getNeighbours(num2, num3, onlyNonMarked: true);
 				foreach (int[] item2 in neighbours2)
 				{
 					int num4 = item2[0];

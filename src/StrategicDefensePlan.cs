@@ -80,7 +80,7 @@ public class StrategicDefensePlan : Plan
 					double num5 = 0.0;
 					if (aIPiece2.hasMoved() || aIPiece2.Known)
 					{
-						num5 = 0.0 - piecevalues.profit(n, aIPiece2.Rank, aIPiece.getProb(n), 1.0, piecevalues.getValue(n, color: false), piecevalues.getValue(aIPiece2.Rank, color: true));
+						num5 = 0.0 - piecevalues.profit(n, aIPiece2.Rank, aIPiece.getProb(n), 1.0, piecevalues.getValue(n, friend: false), piecevalues.getValue(aIPiece2.Rank, friend: true));
 					}
 					// Keeps the second smallest negative profit, so two defenders must lose before
 					// the square is penalised.

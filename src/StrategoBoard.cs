@@ -2,6 +2,10 @@ using System.Collections.Generic;
 
 public class StrategoBoard
 {
+    public const int BOARDSIZE = 10;
+    public const int FLAG = StrategoPiece.FLAG;
+    public const int BOMB = StrategoPiece.BOMB;
+
     /// <summary>
     /// Static, so every board instance shares the same lake layout; SetLake and ResetLakes on one
     /// board affect them all.
