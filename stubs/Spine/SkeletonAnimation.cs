@@ -48,6 +48,8 @@ namespace Spine
 			return entry;
 		}
 
+		public void ClearTracks() { _tracks.Clear(); _times.Clear(); }
+
 		/// <summary>The entry the track plays now, or null.</summary>
 		public TrackEntry GetCurrent(int trackIndex)
 		{
