@@ -172,6 +172,7 @@ public class LeaderBoard : ScrollAbleMenuBase
             item = InactiveContainer.GetChild(0).gameObject.GetComponent<LeaderBoardItem>();
         }
 		item.UpdateItems(p.displayName, p.rating,p.countryId,rank,p.avatarImageId);
+		item.Update_Id(p.playerId);
         item.transform.SetParent(ActiveContainer, false);
 		item.transform.SetAsLastSibling ();
         item.gameObject.SetActive(true);

@@ -22,7 +22,7 @@ public class LoginHandler : Singleton<LoginHandler> {
 	public delegate void UsernameNeededDelegate(LoginData loginData, string username);
 	public UsernameNeededDelegate OnUsernameNeeded;
 
-	public delegate void LoaderDelegate(string textIds, bool showIcon, TimerComponent timer, string extraText = "");
+	public delegate void LoaderDelegate(string textIds, bool showIcon, TimerComponent timer, string extraText = "", bool enableTopbar = true);
 	public LoaderDelegate OnShowLoader;
 	
 	public delegate void HideLoaderDelegate();

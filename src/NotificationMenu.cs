@@ -32,7 +32,7 @@ public class NotificationMenu : MenuBase
 
 	public void Show(string title, string message, string buttonText, Action buttonAction = null)
 	{
-
+		ShowWithSettings(new DefaultMenuSettings { titleText = title, messageText = message, buttonRedText = buttonText, buttonRedAction = buttonAction });
 	}
 
 	public void ShowWithSettings(DefaultMenuSettings settings)
