@@ -1,7 +1,8 @@
 // Stand-in for the game engine (UnityEngine): what the engine's serializer does for a script that a scene
 // or prefab holds. Serialized fields get their values (references the scene would have filled: a child
-// named after the field, else the scene's object of that type, else a new child; empty strings, arrays
-// and lists), and Instantiate copies a hierarchy with references inside it remapped.
+// named after the field, else the scene's object of that type, else a new child; empty strings and lists;
+// arrays held by a child named after the field, else empty), and Instantiate copies a hierarchy with
+// references inside it remapped.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,7 +46,7 @@ namespace UnityEngine
 		{
 			Type type = f.FieldType;
 			if (type == typeof(string)) return "";
-			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsArray) return ArrayFor(owner, f.Name, type.GetElementType());
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
 			if (!typeof(Object).IsAssignableFrom(type))
 			{
@@ -88,6 +89,28 @@ namespace UnityEngine
 				return typeof(Transform).IsAssignableFrom(type) ? child : child.gameObject.AddComponent(type);
 			}
 			finally { _depth--; }
+		}
+
+		/// <summary>An array of engine objects is held by a child named after the field: one element a child of it
+		/// (the child, its component, or art named after it). Without that child the array stays empty.</summary>
+		static Array ArrayFor(Component owner, string name, Type element)
+		{
+			Transform holder = owner.transform.Find(name);
+			if (holder == null || !typeof(Object).IsAssignableFrom(element)) return Array.CreateInstance(element, 0);
+			Array items = Array.CreateInstance(element, holder.childCount);
+			for (int i = 0; i < holder.childCount; i++)
+			{
+				Transform child = holder.GetChild(i);
+				if (element == typeof(GameObject)) items.SetValue(child.gameObject, i);
+				else if (typeof(Component).IsAssignableFrom(element)) items.SetValue(child.GetComponent(element) ?? (element.IsAbstract ? null : child.gameObject.AddComponent(element)), i);
+				else if (!element.IsAbstract && element.GetConstructor(Type.EmptyTypes) != null)
+				{
+					Object art = (Object)Activator.CreateInstance(element);
+					art.name = child.name;
+					items.SetValue(art, i);
+				}
+			}
+			return items;
 		}
 
 		static Transform NewChild(Component owner, string name)
