@@ -41,7 +41,7 @@ public class AvatarScript : MonoBehaviour
 		}
 		else {
 			// Reusing image from the ItemLibrary for the user avatar
-			GetComponent<Image>().sprite = Singleton<ItemLibrary>.Instance.GetSprite(_avatarId, (int)ItemLibrary.Type.Avatar);
+			GetComponent<Image>().sprite = Singleton<ItemLibrary>.Instance.GetSprite(_avatarId, ItemConstants.AVATAR_TYPEID);
 		}
 		// Remembers the id even before the Facebook download finishes. The cached sprite is never
 		// assigned in this class, so the Facebook branch always starts a download.

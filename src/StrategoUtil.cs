@@ -26,4 +26,43 @@ public class StrategoUtil
     {
         return player == StrategoPiece.BLUE ? UnitColor.BLUE : UnitColor.RED;
     }
+
+    /// <summary>
+    /// The label of a rank (0 flag, 1 spy, 2 scout .. 10 marshal, 11 bomb) in the numbering the
+    /// player chose: with ten the highest the rank itself, else one is the highest (the marshal 1,
+    /// the scout 9) and the spy is "S". The flag and the bomb have no number.
+    /// </summary>
+    public static string GetRankLabel(int rank)
+    {
+        if (rank == 0 || rank == 11)
+        {
+            return string.Empty;
+        }
+        if (GameModel.Instance.TenIsHighestRank)
+        {
+            return rank.ToString();
+        }
+        return rank == 1 ? "S" : (11 - rank).ToString();
+    }
+
+    /// <summary>
+    /// Whole seconds as "mm:ss", e.g. 125 gives "02:05".
+    /// </summary>
+    public static string GetTimeString(int seconds)
+    {
+        return GetTimeString(seconds, true);
+    }
+
+    /// <summary>
+    /// Whole seconds as "mm:ss" (minutes not capped), or with minutesOnly false as "h:mm:ss" for
+    /// totals that run into hours, e.g. 3725 gives "1:02:05".
+    /// </summary>
+    public static string GetTimeString(int seconds, bool minutesOnly)
+    {
+        if (minutesOnly)
+        {
+            return util.StringUtils.timeString(seconds);
+        }
+        return (seconds / 3600) + ":" + util.StringUtils.timeString(seconds % 3600);
+    }
 }

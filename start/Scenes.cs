@@ -26,5 +26,12 @@ public static class Scenes
 	static void MainMenuScene()
 	{
 		CameraAndEventSystem();
+		Manager<SoundEngine>("SoundEngine");
+		Manager<GameModel>("GameModel");
+		Manager<ApplicationManager>("ApplicationManager");
+		Manager<ResizeManager>("ResizeManager");
+		Manager<LanguageManager>("LanguageManager");
+		Manager<EventManager>("EventManager");
+		Manager<ItemLibrary>("ItemLibrary");
 	}
 }
