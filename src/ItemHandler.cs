@@ -208,7 +208,7 @@ public class ItemHandler : Singleton<ItemHandler>
                 int itemId = (int)item["UserItemId"].n;
 
                 
-                if (!removedBackgrounds.Contains(itemId))
+                if (removedBackgrounds.Contains(itemId))
                 {
                     break;
                 }
@@ -502,7 +502,7 @@ public class ItemHandler : Singleton<ItemHandler>
                 SortList(item.itemType);
             }
 
-            if (this.OnItemBought != null)
+            if (item != null && this.OnItemBought != null)
             {
                 this.OnItemBought(item);
             }
