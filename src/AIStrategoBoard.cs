@@ -39,8 +39,8 @@ public class AIStrategoBoard : BoardUpdatesListener {
     }
 
 	public virtual PieceValues getPieceValuesForColor(int color) {
-		// Red always gets MyPieceValues, whichever color this board plays.
-		if(color == StrategoPiece.RED) {
+		// The board's own colour gets MyPieceValues.
+		if(color == this.color) {
 			return MyPieceValues;
 		}
 		return OpponentPieceValues;

@@ -190,8 +190,8 @@ public class Graveyard
     }
 
     /// <summary>
-    /// Puts a full army of this color into the graveyard with pieceId -1, but resets the counts to
-    /// the full army, so counts and slots disagree until pieces are placed.
+    /// Puts a full army of this color into the graveyard with pieceId -1, so none of it counts as in
+    /// play until takePiece places it.
     /// </summary>
     virtual public void fill(int color)
     {
@@ -204,7 +204,7 @@ public class Graveyard
         {
             dead[colorIndex][index] = new StrategoPiece(rankPositions[index], color, -1);
         }
-        System.Buffer.BlockCopy(rankCounts, 0, leftRankCounts[colorIndex], 0, rankCounts.Length * sizeof(int));
+        System.Array.Clear(leftRankCounts[colorIndex], 0, rankCounts.Length);
     }
 
     /// <summary>

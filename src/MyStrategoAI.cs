@@ -66,7 +66,7 @@ public class MyStrategoAI : StrategoAI {
 
         get {
 			// Plans are checked before the best move is chosen so stale plans are not used.
-			possibleMoves = aiBoard.MainBoard.getPossibleMoves (myColor);
+			possibleMoves = aiBoard.MainBoard.getPossibleMoves (myColor).FindAll(m => !mainBoard.checkRepetitionRules(m));
 			planner.checkPlans();
 			Move bm = planner.getBestMove (myColor, possibleMoves);
 			return bm;
@@ -75,7 +75,7 @@ public class MyStrategoAI : StrategoAI {
 
 	public Move GetAiMove(int color){
 
-		possibleMoves = aiBoard.MainBoard.getPossibleMoves (color);
+		possibleMoves = aiBoard.MainBoard.getPossibleMoves (color).FindAll(m => !mainBoard.checkRepetitionRules(m));
 		planner.checkPlans();
 		Move bm = planner.getBestMove (color, possibleMoves);
 		return bm;
@@ -261,6 +261,7 @@ public class MyStrategoAI : StrategoAI {
 	public override void newSetup(StrategoBoard newSetup){
         aiBoard.newSetup(newSetup);
         guesser = new Guesser(aiBoard, aiBoard.MainBoard.Graveyard);
+        guesser.initProbsAndNeighbours();
         planner = new Planner(aiBoard);
     }
 }

@@ -24,7 +24,7 @@ using UnityEngine;
 			}
 		}
 
-		public virtual bool acceptDraw() {
+		public override bool acceptDraw() {
 			if (UnityEngine.Random.Range(0f, 1f) > 0.5) {
 				return true;
 			} else {
@@ -57,7 +57,7 @@ using UnityEngine;
 			return plaatjes;
 		}
 
-		public virtual string Setup {
+		public override string Setup {
 			get {
 
 				if (color == StrategoColor.BLUE) {
@@ -68,7 +68,7 @@ using UnityEngine;
 			}
 		}
 
-		public virtual Move Move {
+		public override Move Move {
 			get {
 				List<Move> moves = base.mainBoard.getPossibleMoves(color);
 				// Throws when there are no possible moves. A random value of exactly 1 indexes one
@@ -80,10 +80,10 @@ using UnityEngine;
 		}
 
 
-		public virtual void piecesMoved(Move m) {
+		public override void piecesMoved(Move m) {
 		}
 
 
-		public virtual void newSetup(StrategoBoard newSetup) {
+		public override void newSetup(StrategoBoard newSetup) {
 		}
 	}

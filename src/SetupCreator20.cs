@@ -82,7 +82,7 @@ public class SetupCreator20 : SetupCreator
     /// Adds heuristic points over all occupied squares; a higher total means a better placement,
     /// and the total can be negative.
     /// </summary>
-    virtual internal int setupScore(int[] setup)
+    override internal int setupScore(int[] setup)
     {
         int points = 0;
         int[] distances = distancesToFreedom(setup);
@@ -322,7 +322,7 @@ public class SetupCreator20 : SetupCreator
     /// Places ranks one at a time at a free square. Each free square is picked in proportion to its
     /// weight for that rank, so neighbour statistics shape later picks.
     /// </summary>
-    virtual internal int[] semiRandomSetup()
+    override internal int[] semiRandomSetup()
     {
         double[][] setup = RectangularArrays.ReturnRectangularDoubleArray(40, 13);
         double[] sum_placed = new double[13];

@@ -154,15 +154,16 @@ public class StrategoBoard
     }
 
     /// <summary>
-    /// Red sets up in rows 6-9 and Blue in rows 0-3; rows 4 and 5 belong to no one.
+    /// Red sets up in rows 0-3 and Blue in rows 6-9, as setSetup puts them; rows 4 and 5 belong to
+    /// no one.
     /// </summary>
     public static bool isSetupArea(int x, int y, int color)
     {
-        if (isAccessibleField(x, y) && color == StrategoPiece.RED && y > 5)
+        if (isAccessibleField(x, y) && color == StrategoPiece.BLUE && y > 5)
         {
             return true;
         }
-        if (isAccessibleField(x, y) && color == StrategoPiece.BLUE && y < 4)
+        if (isAccessibleField(x, y) && color == StrategoPiece.RED && y < 4)
         {
 
             return true;
@@ -278,9 +279,8 @@ public class StrategoBoard
     }
 
     /// <summary>
-    /// Red's setup string goes into rows from 0 and Blue's into rows from 6, the reverse of
-    /// isSetupArea and clearSetup. Characters that load as null leave empty squares. Afterwards the
-    /// graveyard for this color is emptied.
+    /// Red's setup string goes into rows from 0 and Blue's into rows from 6. Characters that load as
+    /// null leave empty squares. Afterwards the graveyard for this color is emptied.
     /// </summary>
     virtual public void setSetup(string setup, int color)
     {
@@ -306,7 +306,7 @@ public class StrategoBoard
 
     virtual public void clearSetup(int color)
     {
-        if (color == StrategoPiece.RED)
+        if (color == StrategoPiece.BLUE)
         {
             for (int x = 0; x < 10; x++)
             {
@@ -316,7 +316,7 @@ public class StrategoBoard
                 }
             }
         }
-        else if (color == StrategoPiece.BLUE)
+        else if (color == StrategoPiece.RED)
         {
             for (int x = 0; x < 10; x++)
             {

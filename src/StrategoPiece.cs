@@ -140,7 +140,7 @@ public class StrategoPiece
         return 1;
     }
 
-    public string toString()
+    public override string ToString()
     {
         return string.Empty + this.toChar();
     }
