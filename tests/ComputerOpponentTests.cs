@@ -1,0 +1,259 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+[Collection("Rules engine")]
+public class ComputerOpponentTests
+{
+    const int RED = StrategoPiece.RED;
+    const int BLUE = StrategoPiece.BLUE;
+
+    /// <summary>
+    /// Two computer players with their setups, told of the new setup as the game does.
+    /// </summary>
+    static MyStrategoAI[] NewGame(StrategoBoard board, string redSetup = null, string blueSetup = null)
+    {
+        MyStrategoAI red = new MyStrategoAI(RED, board);
+        MyStrategoAI blue = new MyStrategoAI(BLUE, board);
+        if (redSetup == null)
+        {
+            red.RandomSetup(RED);
+            blue.RandomSetup(BLUE);
+        }
+        else
+        {
+            board.setSetup(redSetup, RED);
+            board.setSetup(blueSetup, BLUE);
+        }
+        red.newSetup(board);
+        blue.newSetup(board);
+        return new[] { red, blue };
+    }
+
+    // 10-piece armies: red's scouts on (0,3) and (9,3), general and marshal on (4,3) and (5,3); blue's
+    // bomb on (0,6), general and marshal on (4,6) and (5,6).
+    const string RED_10 = "MBEEAAAAAABCAAAAAAAAAAAAAAAAAADAAAKLAAAD";
+    const string BLUE_10 = "NAAAWXAAAAQQPPAAAAAAOAAAAAAAAAAAAAAAAANY";
+
+    [Theory]
+    [InlineData("10", 600)]
+    [InlineData("20", 10)]
+    [InlineData("40", 10)]
+    public void TwoComputerPlayersPlayLegalMovesToTheGamesEnd(string army, int moveCap)
+    {
+        UnityEngine.Random.InitState(5);
+        StrategoBoard board = Boards.New(army);
+        MyStrategoAI[] players = NewGame(board);
+        int color = RED, moves = 0;
+        bool flagTaken = false;
+        List<Move> legal;
+        while ((legal = board.getPossibleMoves(color).FindAll(m => !board.checkRepetitionRules(m))).Count > 0 && !flagTaken && moves < moveCap)
+        {
+            Move move = players[color - 1].Move;
+            Assert.Contains(move, legal);
+            StrategoPiece defender = board.getPiece(move.toX(), move.toY());
+            board.doMove(move);
+            flagTaken = defender != null && defender.Rank == StrategoPiece.FLAG;
+            color = color == RED ? BLUE : RED;
+            moves++;
+        }
+        Assert.Equal(moves, board.History.Count);
+        if (army == "10")
+        {
+            Assert.True(flagTaken || legal.Count == 0, "the game stopped at the cap of " + moveCap + " moves");
+        }
+    }
+
+    [Theory]
+    [InlineData("10")]
+    [InlineData("20")]
+    [InlineData("40")]
+    public void ARandomSetupHoldsTheWholeArmyInTheColoursRows(string army)
+    {
+        StrategoBoard board = Boards.New(army);
+        NewGame(board);
+        foreach (int color in new[] { RED, BLUE })
+        {
+            List<UnitInfoObject> pieces = board.GetPlayerSetup(color);
+            Assert.All(pieces, p => Assert.True(StrategoBoard.isSetupArea(p.x, p.y, color)));
+            for (int rank = 0; rank < 12; rank++)
+            {
+                Assert.Equal(board.GameType.getRankCount(rank), pieces.Count(p => p.rank == rank));
+            }
+        }
+    }
+
+    [Fact]
+    public void NewSetupSeedsTheGuesserWithTheArmysCounts()
+    {
+        StrategoBoard board = Boards.New("10");
+        MyStrategoAI red = NewGame(board, RED_10, BLUE_10)[0];
+        double[] total = new double[12];
+        foreach (UnitInfoObject p in board.GetPlayerSetup(BLUE))
+        {
+            double[] seen = red.Guesser.getProbabilities(p.x, p.y);
+            for (int rank = 0; rank < 12; rank++)
+            {
+                total[rank] += seen[rank];
+            }
+        }
+        for (int rank = 0; rank < 12; rank++)
+        {
+            Assert.Equal(board.GameType.getRankCount(rank), total[rank], 1);
+        }
+    }
+
+    [Fact]
+    public void EachPlayerValuesPiecesFromItsOwnSide()
+    {
+        StrategoBoard board = Boards.New("10");
+        MyStrategoAI blue = NewGame(board, RED_10, BLUE_10)[1];
+        Assert.Equal(BLUE, blue.Board.getPieceValuesForColor(BLUE).color);
+        Assert.Equal(RED, blue.Board.getPieceValuesForColor(RED).color);
+    }
+
+    [Fact]
+    public void TheGuesserLearnsFromALongMoveAndFromABattle()
+    {
+        StrategoBoard board = Boards.New("10");
+        MyStrategoAI[] players = NewGame(board, RED_10, BLUE_10);
+
+        // Only a scout runs two squares.
+        Boards.Step(board, 0, 3, 0, 5);
+        AIPiece runner = players[1].Board.getPiece(0, 5);
+        Assert.True(runner.isKnown());
+        Assert.Equal(StrategoPiece.SCOUT, runner.Rank);
+
+        Boards.Step(board, 5, 6, 5, 5);
+        Boards.Step(board, 0, 5, 0, 6);
+        foreach (MyStrategoAI player in players)
+        {
+            Assert.Null(player.Board.getPiece(0, 5));
+            Assert.True(player.Board.getPiece(0, 6).isKnown());
+            Assert.Equal(StrategoPiece.BOMB, player.Board.getPiece(0, 6).Rank);
+        }
+    }
+
+    [Fact]
+    public void APlayerAcceptsADrawAfterTwentyFiveOwnMovesWithoutABattle()
+    {
+        StrategoBoard board = Boards.New("10");
+        MyStrategoAI red = NewGame(board, RED_10, BLUE_10)[0];
+        for (int i = 0; i < 25; i++)
+        {
+            Assert.False(red.acceptDraw());
+            Boards.Step(board, 5, 3 + i % 2, 5, 4 - i % 2);
+            Boards.Step(board, 4, 6 + i % 2, 4, 7 - i % 2);
+        }
+        Assert.True(red.acceptDraw());
+
+        Boards.Step(board, 5, 4, 5, 3);
+        Boards.Step(board, 5, 6, 5, 5);
+        Boards.Step(board, 5, 3, 5, 4);
+        Boards.Step(board, 4, 7, 4, 6);
+        Boards.Step(board, 5, 4, 5, 5);
+        Assert.False(red.acceptDraw());
+    }
+
+    [Fact]
+    public void APlayerKeepsToTheTwoSquareRuleEvenForACapture()
+    {
+        UnityEngine.Random.InitState(5);
+        StrategoBoard board = Boards.New("10");
+        MyStrategoAI red = NewGame(board, RED_10, BLUE_10)[0];
+        // Red's marshal shuttles between (5,4) and (5,5); blue's general steps onto (5,4) behind it.
+        int[][] moves =
+        {
+            new[] { 9, 3, 9, 4 }, new[] { 0, 8, 1, 8 }, new[] { 5, 3, 5, 4 }, new[] { 4, 6, 4, 5 }, new[] { 5, 4, 5, 5 },
+            new[] { 4, 5, 4, 4 }, new[] { 5, 5, 5, 4 }, new[] { 1, 8, 0, 8 }, new[] { 5, 4, 5, 5 }, new[] { 4, 4, 5, 4 }
+        };
+        foreach (int[] m in moves)
+        {
+            Boards.Step(board, m[0], m[1], m[2], m[3]);
+        }
+        red.Board.getPiece(5, 4).setKnown(StrategoPiece.GENERAL);
+        Move capture = Boards.MoveOf(board, 5, 5, 5, 4);
+        Assert.True(board.checkRepetitionRules(capture));
+
+        Move move = red.Move;
+        Assert.NotEqual(capture, move);
+        Assert.False(board.checkRepetitionRules(move));
+    }
+
+    [Fact]
+    public void ARandomPlayerGivesItsSetupAndMovesThroughTheBaseClass()
+    {
+        StrategoBoard board = Boards.New("40");
+        StrategoAI red = new RandomAI(RED, board);
+        StrategoAI blue = new RandomAI(BLUE, board);
+        Assert.True(board.checkSetup(red.Setup));
+        Assert.True(board.checkSetup(blue.Setup));
+        board.setSetup(red.Setup, RED);
+        board.setSetup(blue.Setup, BLUE);
+        Assert.Contains(blue.Move, board.getPossibleMoves(BLUE));
+    }
+
+    static HashSet<(int, int)> Squares(List<int[]> squares)
+    {
+        return new HashSet<(int, int)>(squares.Select(s => (s[0], s[1])));
+    }
+
+    [Fact]
+    public void BoardTraversalRaysStopAtLakesAndMarksUntilReset()
+    {
+        Boards.New("40");
+        BoardTraversal traversal = new BoardTraversal();
+        traversal.addToPositionQueue(5, 3);
+        Assert.Equal(new HashSet<(int, int)> { (1, 3), (0, 3), (3, 3), (4, 3), (2, 2), (2, 1), (2, 0) }, Squares(traversal.getNeighbours(2, 3, true, true)));
+        Assert.Equal(new HashSet<(int, int)> { (4, 2), (6, 2), (5, 1) }, Squares(traversal.getNeighbours(5, 2, true)));
+        Assert.Contains((5, 3), Squares(traversal.getNeighbours(5, 2, false)));
+
+        traversal.reset();
+        Assert.Null(traversal.NextPosition);
+        Assert.Contains((5, 3), Squares(traversal.getNeighbours(5, 2, true)));
+    }
+
+    /// <summary>
+    /// A plan's value for a move, taken as the Planner takes it.
+    /// </summary>
+    static double Value(Plan plan, AIStrategoBoard board, Move move)
+    {
+        plan.recalc();
+        plan.beforeMove(move);
+        board.doMove(move);
+        double value = plan.moveValue(move);
+        board.undoMove(move);
+        return value;
+    }
+
+    [Fact]
+    public void AScoutGoesForTheLikelyFlagByTheFreeLine()
+    {
+        StrategoBoard board = Boards.New("10");
+        AIStrategoBoard seen = NewGame(board, RED_10, BLUE_10)[0].Board;
+        seen.getPiece(0, 6).setKnown(StrategoPiece.FLAG);
+        FlagAttackByScoutPlan plan = new FlagAttackByScoutPlan(seen);
+
+        double attack = Value(plan, seen, Boards.MoveOf(board, 0, 3, 0, 6));
+        double line = Value(plan, seen, Boards.MoveOf(board, 0, 3, 0, 4));
+        Assert.True(attack > line && line > 0);
+        Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 0, 3, 1, 3)));
+        Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 5, 3, 5, 4)));
+    }
+
+    [Fact]
+    public void AThreatenedPieceFallsBackOutOfReach()
+    {
+        StrategoBoard board = Boards.New("10");
+        AIStrategoBoard seen = NewGame(board, RED_10, BLUE_10)[0].Board;
+        Boards.Step(board, 9, 3, 9, 4);
+        Boards.Step(board, 5, 6, 5, 5);
+        Boards.Step(board, 9, 4, 9, 3);
+        Boards.Step(board, 5, 5, 5, 4);
+        FallBackPlan plan = new FallBackPlan(seen);
+
+        Assert.True(Value(plan, seen, Boards.MoveOf(board, 5, 3, 6, 3)) > 0);
+        Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 5, 3, 5, 4)));
+        Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 9, 3, 8, 3)));
+    }
+}
