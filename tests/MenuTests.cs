@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
@@ -55,5 +56,39 @@ public class MenuTests
 			MenuBase.OnMenuOpen -= onOpen;
 			MenuBase.OnMenuClose -= onClose;
 		}
+	}
+
+	/// <summary>
+	/// LoginMenu as the main menu scene holds it: its e-mail field an InputFieldActiveFix.
+	/// </summary>
+	[Fact]
+	public void TheLoginMenuFollowsThePlayersOwnEditsAndRisesAboveTheKeyboardWhileTheyType()
+	{
+		Engine.Reset();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		new GameObject("GameModel").AddComponent<GameModel>();
+		GameObject scene = new GameObject("LoginMenu");
+		InputFieldActiveFix email = new GameObject("LoginEmail").AddComponent<InputFieldActiveFix>();
+		email.transform.SetParent(scene.transform, false);
+		LoginMenu login = scene.AddComponent<LoginMenu>();
+		GameObject clearButton = login.transform.Find("ClearButton").gameObject;
+		Engine.Run(0.1f);
+		Assert.False(clearButton.activeSelf);
+
+		email.text = "set@by.code";
+		Assert.False(clearButton.activeSelf);
+
+		ConsoleScreen.Execute("press LoginMenu/LoginEmail");
+		Engine.Run(0.5f);
+		Assert.Equal(new Vector3(0, 165, 0), login.menu.transform.localPosition);
+
+		ConsoleScreen.Execute("type LoginMenu/LoginEmail player@example.org");
+		Engine.Run(0.5f);
+		Assert.True(clearButton.activeSelf);
+		Assert.Equal(Vector3.zero, login.menu.transform.localPosition);
+
+		email.ClearField();
+		Assert.False(clearButton.activeSelf);
+		Assert.Equal(string.Empty, email.text);
 	}
 }
