@@ -122,6 +122,7 @@ public class LoginMenu : MenuBase
 
     public void closeWindow()
     {
+        Close();
     }
 
     public void Show()
