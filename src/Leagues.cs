@@ -43,12 +43,12 @@ public class Leagues : Singleton<Leagues>
 	}
 
 	/// <summary>
-	/// Returns the 1-based index of the first bound at or above the rating. It also returns 1 when
-	/// no bounds are loaded or the rating exceeds every bound.
+	/// Returns the 1-based index of the first bound at or above the rating, the last league when the
+	/// rating exceeds every bound, and 1 when no bounds are loaded.
 	/// </summary>
 	public int GetLeagueId (int eloRating)
 	{
-		int leagueId = 1;
+		int leagueId = _leagueListByEloRating == null ? 1 : _leagueListByEloRating.Count;
 		if (_leagueListByEloRating == null || _leagueListByEloRating.Count == 0)
 		{
 			return 1;

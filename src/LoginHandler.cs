@@ -177,8 +177,8 @@ public class LoginHandler : Singleton<LoginHandler> {
 
 		if (versionStringArray.Length == 2)
 		{
-			versionNumber = versionNumber + (int.Parse(versionStringArray[0]) * 1000);
-			versionNumber = versionNumber + (int.Parse(versionStringArray[1]) * 1);
+			versionNumber = versionNumber + (int.Parse(versionStringArray[0]) * 1000000);
+			versionNumber = versionNumber + (int.Parse(versionStringArray[1]) * 1000);
 		}else
 		{
 			versionNumber = versionNumber + (int.Parse(versionStringArray[0]) * 1000000);

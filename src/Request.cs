@@ -30,6 +30,8 @@ public class Request : MonoBehaviour
 					return "https://accept.gameapi.example/Game.svc/";
 				case PublishProfiles.LIVE:
 					return "https://gameapi.example/Game.svc/";
+				case PublishProfiles.LOCAL:
+					return Environment.GetEnvironmentVariable("GAMESERVER_URL") ?? "http://127.0.0.1:8090/";
 			}
 		}
 	}

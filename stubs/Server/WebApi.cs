@@ -53,8 +53,12 @@ public class WebApi
 
 	static readonly string[] Countries = { "NL", "GB", "US", "DE", "FR", "BE", "ES", "IT" };
 
-	/// <summary>The leagues' rating ranges: league id, start, end.</summary>
-	static readonly int[][] Leagues = { new[] { 1, 100, 1199 }, new[] { 2, 1200, 1499 }, new[] { 3, 1500, 1799 }, new[] { 4, 1800, 2399 } };
+	/// <summary>The ranks of each league with their rating ranges: league id, start, end.</summary>
+	static readonly int[][] Ranks =
+	{
+		new[] { 1, 100, 649 }, new[] { 1, 650, 1199 }, new[] { 2, 1200, 1349 }, new[] { 2, 1350, 1499 },
+		new[] { 3, 1500, 1649 }, new[] { 3, 1650, 1799 }, new[] { 4, 1800, 2099 }, new[] { 4, 2100, 2399 }
+	};
 
 	class Refused : Exception { public Refused(string message) : base(message) { } }
 
@@ -274,7 +278,7 @@ public class WebApi
 		{
 			{ "User", UserJson(p, true) },
 			{ "UserList", new JsonArray(Enumerable.Reverse(p.Met).Select(m => (JsonNode)UserJson(m, false)).ToArray()) },
-			{ "RankList", new JsonArray(Leagues.Select(l => (JsonNode)new JsonObject { { "LeagueID", l[0] }, { "StartRange", l[1] }, { "EndRange", l[2] } }).ToArray()) },
+			{ "RankList", new JsonArray(Ranks.Select(l => (JsonNode)new JsonObject { { "LeagueID", l[0] }, { "StartRange", l[1] }, { "EndRange", l[2] } }).ToArray()) },
 			{ "BoardSetupsList", new JsonArray(p.Setups.Select(s => (JsonNode)SetupJson(s, false)).ToArray()) },
 			{ "PlayerUserItemObjectList", OwnedJson(p, p.Items.Keys) },
 			{ "PurchaseOptionsList", OptionsJson(o => true) },
@@ -367,9 +371,10 @@ public class WebApi
 	/// <summary>A league's players by rating, best first; the lowest and highest leagues also hold the ratings beyond them.</summary>
 	JsonNode GetPlayersRankingOrder(Dictionary<string, string> values)
 	{
-		int[] league = Leagues.FirstOrDefault(l => l[0] == Number(values, "leagueId"));
-		if (league == null) throw new Refused("Unknown league");
-		int first = league == Leagues[0] ? int.MinValue : league[1], last = league == Leagues[Leagues.Length - 1] ? int.MaxValue : league[2];
+		int leagueId = Number(values, "leagueId");
+		int[][] ranks = Ranks.Where(r => r[0] == leagueId).ToArray();
+		if (ranks.Length == 0) throw new Refused("Unknown league");
+		int first = leagueId == Ranks[0][0] ? int.MinValue : ranks[0][1], last = leagueId == Ranks[Ranks.Length - 1][0] ? int.MaxValue : ranks[ranks.Length - 1][2];
 		int page = Math.Max(0, Number(values, "page")), pageSize = Math.Max(1, Number(values, "pageSize"));
 		return new JsonArray(_server.Players.Where(p => p.Rating >= first && p.Rating <= last).OrderByDescending(p => p.Rating).ThenBy(p => p.DisplayName)
 			.Skip(page * pageSize).Take(pageSize).Select(p => (JsonNode)UserJson(p, false)).ToArray());
