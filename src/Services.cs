@@ -21,6 +21,12 @@ public class Services : Singleton<Services>
 	public SmartfoxConfigDelegate OnSmartfoxConfigLoaded;
 	public ResultDelegate OnLoginCompleted;
 	public ResultDelegate OnRegisterCompleted;
+	/// <summary>
+	/// LoginHandler listens for a sign-in identity with no player that the server answers with the
+	/// identity's profile (FirstName, LastName). The server stand-in cannot ask the sign-in service for
+	/// that profile, so it refuses such a login with "No player found in database. Client should do
+	/// RegisterPlayer", which LoginHandler answers with the sign-in plug-in's own name; nothing raises this.
+	/// </summary>
 	public ResultDelegate OnRegisterOrConnect;
 	public AvailableDelegate OnEmailAvailable;
 	public AvailableDelegate OnDisplayNameAvailable;

@@ -37,8 +37,8 @@ public class WebApi
 		new CatalogueItem(230, AVATAR, 0, 1), new CatalogueItem(231, AVATAR, 0, 1), new CatalogueItem(232, AVATAR, 100, 1),
 		new CatalogueItem(233, AVATAR, 250, 1), new CatalogueItem(238, AVATAR, 0, 1),
 		new CatalogueItem(229, UNIT, 0, 1), new CatalogueItem(228, UNIT, 300, 1),
-		new CatalogueItem(62, BACKGROUND, 0, 1), new CatalogueItem(72, BACKGROUND, 150, 1),
-		new CatalogueItem(75, BACKGROUND, 200, 1), new CatalogueItem(63, BACKGROUND, 300, 1),
+		new CatalogueItem(62, BACKGROUND, 0, 1), new CatalogueItem(72, BACKGROUND, 150, 1), new CatalogueItem(75, BACKGROUND, 200, 1),
+		new CatalogueItem(63, BACKGROUND, 300, 1), new CatalogueItem(64, BACKGROUND, 150, 1), new CatalogueItem(65, BACKGROUND, 250, 1),
 		new CatalogueItem(240, SETUP_SLOTS, 150, 1), new CatalogueItem(241, SETUP_SLOTS, 400, 3),
 		new CatalogueItem(250, REMOVE_ADS, 400, 30)
 	};
