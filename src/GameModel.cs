@@ -16,7 +16,7 @@ public class GameModel : Singleton<GameModel>
 
 	#region build
 	public PlatformTypes PlatformType = PlatformTypes.GOOGLE_PLAY;
-	public PublishProfiles PublishProfile = PublishProfiles.DEV;
+	public PublishProfiles PublishProfile = PublishProfiles.LOCAL;
 	public BusinessModelType BusinessModel = BusinessModelType.FreeWithAds;
 	public string UpdateGameUrl = "market://details?id=com.boardbattle.game";
 	public string SingleplayerStoreUrl = "market://details?id=com.boardbattle.singleplayer";

@@ -1,6 +1,6 @@
 /// <summary>
 /// The server environment the build talks to; Request.ApiUrl switches on it, DEV being its default.
-/// LOCAL is this machine: the server stand-in at the address the environment's GAMESERVER_URL names.
+/// LOCAL, GameModel's profile, is this machine: the server stand-in at the address GAMESERVER_URL names.
 /// </summary>
 public enum PublishProfiles
 {
