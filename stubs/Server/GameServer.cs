@@ -1,11 +1,12 @@
 // Stand-in for the game's server: one process on 127.0.0.1 that keeps its players in memory. Its web API
-// (WebApi.cs) and its realtime side share this state; every reader and writer holds Lock. Nothing is
+// (WebApi.cs) and its realtime side share this state; every reader and writer holds Lock. The realtime
+// side, in its own files, adds to the partial classes GameServer and Player. Nothing is
 // stored on disk: a restart begins with no players.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public class Player
+public partial class Player
 {
 	public int PlayerId;
 	public string Email = string.Empty;
