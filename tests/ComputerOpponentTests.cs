@@ -35,6 +35,7 @@ public class ComputerOpponentTests
     const string RED_10 = "MBEEAAAAAABCAAAAAAAAAAAAAAAAAADAAAKLAAAD";
     const string BLUE_10 = "NAAAWXAAAAQQPPAAAAAAOAAAAAAAAAAAAAAAAANY";
 
+    // 10-piece games play to their end; the larger armies play to a cap.
     [Theory]
     [InlineData("10", 600)]
     [InlineData("20", 10)]
@@ -201,7 +202,7 @@ public class ComputerOpponentTests
     [Fact]
     public void BoardTraversalRaysStopAtLakesAndMarksUntilReset()
     {
-        Boards.New("40");
+        Boards.New("40"); // the lakes
         BoardTraversal traversal = new BoardTraversal();
         traversal.addToPositionQueue(5, 3);
         Assert.Equal(new HashSet<(int, int)> { (1, 3), (0, 3), (3, 3), (4, 3), (2, 2), (2, 1), (2, 0) }, Squares(traversal.getNeighbours(2, 3, true, true)));
