@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -19,6 +21,25 @@ public class MenuTests
 		menu.transform.SetParent(menuHolder, false);
 		menu.gameObject.SetActive(false);
 		return menu;
+	}
+
+	/// <summary>
+	/// The object at a path of names under parent, made where missing, with the given components.
+	/// </summary>
+	static GameObject Child(Transform parent, string path, params System.Type[] components)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = parent.Find(name);
+			if (next == null)
+			{
+				next = new GameObject(name).transform;
+				next.SetParent(parent, false);
+			}
+			parent = next;
+		}
+		foreach (System.Type component in components) parent.gameObject.AddComponent(component);
+		return parent.gameObject;
 	}
 
 	[Fact]
@@ -90,5 +111,30 @@ public class MenuTests
 		email.ClearField();
 		Assert.False(clearButton.activeSelf);
 		Assert.Equal(string.Empty, email.text);
+	}
+
+	/// <summary>
+	/// A story panel as the tutorial scene holds it: its title, its text and its character.
+	/// </summary>
+	[Fact]
+	public void OpenCompletedComesOnceTheOpeningTweenHasEnded()
+	{
+		Engine.Reset();
+		new GameObject("LanguageManager").AddComponent<LanguageManager>();
+		new GameObject("SoundEngine").AddComponent<SoundEngine>();
+		GameObject panel = new GameObject("StoryMenu_0");
+		Child(panel.transform, "Menu/Content/Title", typeof(Text), typeof(MultiLanguageComponent));
+		Child(panel.transform, "Menu/Content/Text", typeof(Text), typeof(MultiLanguageComponent));
+		SkeletonAnimation character = Child(panel.transform, "Character", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+		StoryMenu story = panel.AddComponent<StoryMenu>();
+		panel.SetActive(false);
+
+		story.Show(0);
+		Engine.Run(0.1f);
+		Assert.False(character.gameObject.activeSelf);
+
+		Engine.Run(0.5f);
+		Assert.True(character.gameObject.activeSelf);
+		Assert.NotNull(character.state.GetCurrent(0));
 	}
 }
