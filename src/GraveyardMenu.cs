@@ -58,12 +58,18 @@ public class GraveyardMenu : MenuBase
 		UpdateSlots();
 	}
 
+	/// <summary>
+	/// A unit of unknown rank (an opponent's hidden one) is not counted.
+	/// </summary>
 	private int[] CountRanks(List<UnitInfoObject> units)
 	{
 		int[] counts = new int[RankCount];
 		foreach (UnitInfoObject unit in units)
 		{
-			counts[unit.rank]++;
+			if (unit.rank >= 0 && unit.rank < RankCount)
+			{
+				counts[unit.rank]++;
+			}
 		}
 		return counts;
 	}
