@@ -1,4 +1,4 @@
-// Example for the computer opponent: two MyStrategoAI players play on one StrategoBoard with 10-,
+// Example for the computer opponent: two MyStrategoAI players play, through StrategoAPI, with 10-,
 // 20- and 40-piece armies. Each move is checked against the board's rules and printed; the larger
 // armies stop at a move cap. The game's own log goes to standard error.
 using System;
@@ -31,13 +31,18 @@ public static class Examples
             board.SetLake(x, 4);
             board.SetLake(x, 5);
         }
-        MyStrategoAI red = new MyStrategoAI(StrategoColor.RED, board);
-        MyStrategoAI blue = new MyStrategoAI(StrategoColor.BLUE, board);
-        red.RandomSetup(StrategoColor.RED);
-        blue.RandomSetup(StrategoColor.BLUE);
-        // The game tells its listeners of the new setup once both armies stand.
-        red.newSetup(board);
-        blue.newSetup(board);
+        SetupCreator setupCreator = SetupCreator.getSetupCreatorForGame(board.GameType);
+        board.setSetup(setupCreator.createSetup(StrategoColor.RED), StrategoColor.RED);
+        board.setSetup(setupCreator.createSetup(StrategoColor.BLUE), StrategoColor.BLUE);
+        // As in the game, StrategoAPI holds both armies (the lakes set above hold for every board) and
+        // plays each computer move through AiMoveRequest, reporting it through OnMove; this board
+        // follows the moves to check them.
+        new UnityEngine.GameObject("StrategoAPI").AddComponent<StrategoAPI>();
+        StrategoAPI.Instance.Init(board.GetPlayerSetup(StrategoColor.RED), board.GetPlayerSetup(StrategoColor.BLUE), null,
+            StrategoColor.RED, StrategoColor.BLUE);
+        Move move = null;
+        StrategoAPI.Instance.OnMove = (success, player, unitId, unitRank, fromX, fromY, toX, toY, result, targetUnitId, targetUnitRank) =>
+            move = new Move(fromX, fromY, toX, toY, player, unitId);
         Console.WriteLine("== " + army + "-piece armies (@ lake, _ empty; red M flag, C spy, D scout, E miner,"
             + " F-K sergeant to general, L marshal, B bomb; blue Y, O, P, Q, R-W, X, N)");
         Console.Write(board.toReadableString());
@@ -52,7 +57,7 @@ public static class Examples
                 Console.WriteLine(Name(color) + " cannot move: " + Name(other) + " wins");
                 return other;
             }
-            Move move = (color == StrategoColor.RED ? red : blue).Move;
+            StrategoAPI.Instance.RequestAiMove(color);
             if (!legal.Contains(move))
             {
                 throw new InvalidOperationException("Illegal move: " + move);

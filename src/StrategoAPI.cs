@@ -21,8 +21,7 @@ public class StrategoAPI : Singleton<StrategoAPI>
     private StrategoBoard _board;
 
     /// <summary>
-    /// The computer player of each color (index color - 1), made at its first move request so that
-    /// it only follows games it plays in.
+    /// The computer player of each color it plays (index color - 1).
     /// </summary>
     private MyStrategoAI[] _ais = new MyStrategoAI[2];
     #endregion
@@ -31,9 +30,10 @@ public class StrategoAPI : Singleton<StrategoAPI>
     /// <summary>
     /// Builds a new board from both armies; a rank of -1 (an opponent piece the server hides)
     /// stays unknown until UpdatePiceInfo. The game type counts each rank as often as the larger
-    /// army holds it. The blocked tiles become the lakes; null keeps the lakes as they are.
+    /// army holds it. The blocked tiles become the lakes; null keeps the lakes as they are. The
+    /// computer's players are made here, as they must see the armies before any move.
     /// </summary>
-    public void Init(List<UnitInfoObject> unitInfoListPlayer1, List<UnitInfoObject> unitInfoListPlayer2, List<GridObject> blockedTiles)
+    public void Init(List<UnitInfoObject> unitInfoListPlayer1, List<UnitInfoObject> unitInfoListPlayer2, List<GridObject> blockedTiles, params int[] aiPlayers)
     {
         List<UnitInfoObject>[] armies = { unitInfoListPlayer1, unitInfoListPlayer2 };
 
@@ -82,6 +82,11 @@ public class StrategoAPI : Singleton<StrategoAPI>
             {
                 _board.putPiece(new StrategoPiece(unit.rank, unit.playerId, unit.unitId), unit.x, unit.y);
             }
+        }
+        foreach (int player in aiPlayers)
+        {
+            _ais[player - 1] = new MyStrategoAI(player, _board);
+            _ais[player - 1].newSetup(_board);
         }
         Debug.Log("StrategoAPI; Init; pieces per army = " + pieceCount);
     }
@@ -170,16 +175,11 @@ public class StrategoAPI : Singleton<StrategoAPI>
     }
 
     /// <summary>
-    /// The computer chooses and plays the player's move through AiMoveRequest, which reports it
-    /// through OnMove.
+    /// The computer chooses and plays the move of a player Init gave it, through AiMoveRequest,
+    /// which reports it through OnMove.
     /// </summary>
     public void RequestAiMove(int player)
     {
-        if (_ais[player - 1] == null)
-        {
-            _ais[player - 1] = new MyStrategoAI(player, _board);
-            _ais[player - 1].newSetup(_board);
-        }
         new AiMoveRequest(_ais[player - 1]).Execute(player);
     }
     #endregion

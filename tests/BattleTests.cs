@@ -6,13 +6,6 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The board model lakes are shared by every StrategoBoard, and these tests set them, so the engine's
-/// tests run apart from all others.
-/// </summary>
-[CollectionDefinition("Engine", DisableParallelization = true)]
-public class EngineCollection { }
-
 [Collection("Engine")]
 public class BattleTests
 {
@@ -21,11 +14,11 @@ public class BattleTests
 	/// <summary>OnMove's calls, each as {success 1/0, player, unitId, unitRank, fromX, fromY, targetX, targetY, result, targetUnitId, targetUnitRank}.</summary>
 	readonly List<int[]> moves = new List<int[]>();
 
-	StrategoAPI NewBoard(List<UnitInfoObject> player1, List<UnitInfoObject> player2, List<GridObject> lakes)
+	StrategoAPI NewBoard(List<UnitInfoObject> player1, List<UnitInfoObject> player2, List<GridObject> lakes, params int[] aiPlayers)
 	{
 		new GameObject("StrategoAPI").AddComponent<StrategoAPI>();
 		StrategoAPI api = StrategoAPI.Instance;
-		api.Init(player1, player2, lakes);
+		api.Init(player1, player2, lakes, aiPlayers);
 		api.OnMove = (success, player, unitId, unitRank, fromX, fromY, toX, toY, result, targetId, targetRank) =>
 			moves.Add(new[] { success ? 1 : 0, player, unitId, unitRank, fromX, fromY, toX, toY, result, targetId, targetRank });
 		return api;
@@ -255,7 +248,7 @@ public class BattleTests
 		List<UnitInfoObject> red = null, blue = null;
 		generator.OnSetupGeneratedBothPlayers = (amount, list1, list2, saved) => { red = list1; blue = list2; };
 		generator.GenerateDefinedSetupForBothPlayers("10_1", "10_2");
-		StrategoAPI api = NewBoard(red, blue, ClassicLakes);
+		StrategoAPI api = NewBoard(red, blue, ClassicLakes, 1, 2);
 
 		for (int turn = 0; turn < 60; turn++)
 		{
