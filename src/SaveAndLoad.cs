@@ -47,6 +47,7 @@ public class SaveAndLoad : MonoBehaviour
     public void SaveAll()
     {
         Save ("SaveKeySettings");
+        Save ("SaveKeyBattleFormation");
     }
 
     /// <summary>
@@ -119,8 +120,7 @@ public class SaveAndLoad : MonoBehaviour
     }
 
     /// <summary>
-    /// Only settings are saved on destroy; the formation is saved only when Save is called
-    /// explicitly.
+    /// The settings and the formation are saved on destroy.
     /// </summary>
     void OnDestroy()
     {

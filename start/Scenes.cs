@@ -28,6 +28,8 @@ public static class Scenes
 		CameraAndEventSystem();
 		Manager<SoundEngine>("SoundEngine");
 		Manager<GameModel>("GameModel");
+		Manager<UnitSetupGenerator>("UnitSetupGenerator");
+		Manager<SaveAndLoad>("SaveAndLoad");
 		Manager<ApplicationManager>("ApplicationManager");
 		Manager<ResizeManager>("ResizeManager");
 		Manager<LanguageManager>("LanguageManager");

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +17,62 @@ public class ManagerTests
 	{
 		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
 		Engine.Reset();
+	}
+
+	/// <summary>
+	/// The app starts (again, after quitting: every object is destroyed, as on quitting) with the
+	/// managers that keep the settings, in the order the main menu's builder makes them. A new
+	/// process has fresh statics; SaveAndLoad keeps its first instance by a static flag that
+	/// Engine.Reset does not clear, so the flag is cleared here as the new process would have it.
+	/// </summary>
+	static void StartApp()
+	{
+		Engine.Reset();
+		typeof(SaveAndLoad).GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		new GameObject("SoundEngine").AddComponent<SoundEngine>();
+		new GameObject("GameModel").AddComponent<GameModel>();
+		new GameObject("UnitSetupGenerator").AddComponent<UnitSetupGenerator>();
+		new GameObject("SaveAndLoad").AddComponent<SaveAndLoad>();
+	}
+
+	static string HumanSetup(out bool original)
+	{
+		List<UnitInfoObject> units = null;
+		bool generated = false;
+		UnitSetupGenerator.Instance.OnSetupGeneratedPlayer1 = (id, originalSetup, list) => { units = list; generated = originalSetup; };
+		UnitSetupGenerator.Instance.GenerateRandomSetupForHuman(40, false);
+		original = generated;
+		return string.Join(" ", units.Select(u => u.rank + "@" + u.x + "," + u.y).OrderBy(s => s));
+	}
+
+	[Fact]
+	public void SettingsAndTheBattleFormationComeBackAfterARestart()
+	{
+		FreshStart();
+		StartApp();
+		GameModel.Instance.MuteMusic = true;
+		GameModel.Instance.MuteSFX = true;
+		GameModel.Instance.TenIsHighestRank = false;
+		GameModel.Instance.UnitStyle = (UnitStyles)2;
+		bool original;
+		string formation = HumanSetup(out original);
+		Assert.True(original);
+
+		StartApp();
+		Assert.True(GameModel.Instance.MuteMusic && GameModel.Instance.MuteSFX);
+		Assert.True(SoundEngine.Instance.MuteMusic && SoundEngine.Instance.MuteAudio);
+		Assert.False(GameModel.Instance.TenIsHighestRank);
+		Assert.Equal((UnitStyles)2, GameModel.Instance.UnitStyle);
+		Assert.Equal(formation, HumanSetup(out original));
+		Assert.False(original);
+
+		// Reset progress puts the defaults back, and they hold after the next restart.
+		SaveAndLoad.Instance.ResetAll();
+		StartApp();
+		Assert.False(GameModel.Instance.MuteMusic || GameModel.Instance.MuteSFX);
+		Assert.True(GameModel.Instance.TenIsHighestRank);
+		HumanSetup(out original);
+		Assert.True(original);
 	}
 
 	[Fact]
