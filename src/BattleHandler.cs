@@ -60,13 +60,13 @@ public class BattleHandler : Singleton<BattleHandler> {
     }
 
     /// <summary>
-    /// Both timers come from the same TimerComponent on this object, so starting the draw timer and
-    /// stopping the setup timer act on one timer.
+    /// The setup timer is a TimerComponent of its own, so stopping it leaves a running draw timer
+    /// going.
     /// </summary>
     public override void SingletonAwake() {
         _services = GetComponent<Services>();
         _drawTimer = GetComponent<TimerComponent>();
-        setupTimer = GetComponent<TimerComponent>();
+        setupTimer = gameObject.AddComponent<TimerComponent>();
 
         MultiplayerManager.Smartfox.OnMoveResult += MoveResult;
         MultiplayerManager.Smartfox.OnBattleResult += BattleResult;

@@ -71,10 +71,10 @@ public class ChallengeHandler : Singleton<ChallengeHandler> {
 	 * Init
 	 */
 	public override void SingletonAwake () {
-		// Both timers come from the same GetComponent call, so they are one component and stopping
-		// either stops the other.
+		// The invitation timer is a TimerComponent of its own, so answering an invitation leaves the
+		// wait for our own challenge running.
 		_timer = GetComponent<TimerComponent>();
-		_invitationTimer = GetComponent<TimerComponent>();
+		_invitationTimer = gameObject.AddComponent<TimerComponent>();
 		
 		MultiplayerManager.Smartfox.OnChallengeReceived += AddChallenge;
 		MultiplayerManager.Smartfox.OnChallengePlayerResult += ChallengePlayerResult;

@@ -172,9 +172,7 @@ public class ChatMenu : MenuBase
     public void OnChatInputChange()
     {
 
-        // An empty input text is not copied, so inputText keeps the last typed text when the field
-        // is cleared.
-        if (chatInput.text != inputText && chatInput.text != String.Empty)
+        if (chatInput.text != inputText)
         {
             inputText = chatInput.text;
         }

@@ -82,6 +82,7 @@ public class ConnectionHandler : Singleton<ConnectionHandler>
     {
 		MultiplayerManager.Smartfox.OnGameStarted += GameStartedOrResumed;
 		MultiplayerManager.Smartfox.OnGameResumed += GameStartedOrResumed;
+		MultiplayerManager.Smartfox.OnGameResumed += GameResumed;
 		MultiplayerManager.Smartfox.OnConnectionLost += ConnectionLost;
         
         MultiplayerManager.Smartfox.OnConnected += Connected;

@@ -33,12 +33,14 @@ public class Notification : MonoBehaviour
 
 	public virtual void AcceptPressed()
 	{
-
+		MultiplayerManager.Messages.AcceptMessage(_messageObj.messageId);
+		ClosePressed();
 	}
 
 	public virtual void DeclinePressed()
 	{
-
+		MultiplayerManager.Messages.DeclineMessage(_messageObj.messageId);
+		ClosePressed();
 	}
 
 	public virtual void ClosePressed()

@@ -275,7 +275,7 @@ public class PauseHandler : Singleton<PauseHandler> {
 			tempOnlineTimePerMove = humanTimePerMove;
 		}
 
-		OnUpdateBuffertime.Invoke(tempHumanTimePerMove, humanPlayerTime, tempOnlineTimePerMove, onlinePlayerTime);
+		if (OnUpdateBuffertime != null) OnUpdateBuffertime.Invoke(tempHumanTimePerMove, humanPlayerTime, tempOnlineTimePerMove, onlinePlayerTime);
 
 		// A positive pause time means the pause was accepted; zero counts as a decline only while
 		// this player's request is pending and not expired.
