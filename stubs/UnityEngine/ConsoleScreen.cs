@@ -66,6 +66,8 @@ namespace UnityEngine
 				int sleep = (int)(FrameTime * 1000 - (DateTime.UtcNow - now).TotalMilliseconds);
 				if (sleep > 0) Thread.Sleep(sleep);
 			}
+			if (!Engine.QuitRequested) Application.Quit();
+			Engine.Shutdown();
 		}
 
 		/// <summary>Carries out one command; answers the seconds to wait before the next one.</summary>

@@ -337,6 +337,12 @@ namespace UnityEngine
 			for (float t = 0; t < seconds - 1e-4f && !QuitRequested; t += delta) Step(delta);
 		}
 
+		/// <summary>The app ends: every object is destroyed, as the engine does on quit (OnDisable, OnDestroy).</summary>
+		public static void Shutdown()
+		{
+			foreach (GameObject go in _objects.Where(g => g.transform.parent == null && !g.isAsset).ToList()) DestroyNow(go);
+		}
+
 		/// <summary>Destroys every object and forgets all pending work, input and loaded PlayerPrefs; scene builders stay registered.</summary>
 		public static void Reset()
 		{
