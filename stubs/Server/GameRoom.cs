@@ -7,6 +7,7 @@
 // The board: seat 1 holds rows 0-3, seat 2 rows 6-9, the lakes rows 4-5. Seat 2 sees this board as it is;
 // seat 1 sees it mirrored left to right (BattleHandler flips the columns of the seat whose bomb, 12 in its
 // view, stands in rows 0-5), so the moves go both ways in this board's squares (10 * y + x).
+extern alias game;
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -195,16 +196,16 @@ public class GameRoom
 		else
 		{
 			int attacker = _ranks[from], defender = _ranks[to];
-			int result = Move.winner(attacker, defender);
+			int result = game::Move.winner(attacker, defender);
 			ToBoth("battleResult", Clock(new JsonObject
 			{
 				{ "from", from }, { "to", to }, { "attacker", attacker + 1 }, { "defender", defender + 1 },
-				{ "result", result == Move.WIN ? "WIN" : result == Move.LOSS ? "LOSS" : "TIE" }
+				{ "result", result == game::Move.WIN ? "WIN" : result == game::Move.LOSS ? "LOSS" : "TIE" }
 			}));
-			if (result == Move.WIN) Place(from, to);
-			if (result != Move.WIN) Clear(from);
-			if (result == Move.TIE) Clear(to);
-			if (result == Move.WIN && defender == StrategoPiece.FLAG)
+			if (result == game::Move.WIN) Place(from, to);
+			if (result != game::Move.WIN) Clear(from);
+			if (result == game::Move.TIE) Clear(to);
+			if (result == game::Move.WIN && defender == game::StrategoPiece.FLAG)
 			{
 				End("FLAG_CAPTURED", seat);
 				return;
@@ -220,12 +221,12 @@ public class GameRoom
 		if (_turn != seat) return "not your turn";
 		if (from < 0 || from > 99 || to < 0 || to > 99 || _owners[from] != seat) return "no piece of yours there";
 		int rank = _ranks[from];
-		if (rank == StrategoPiece.FLAG || rank == StrategoPiece.BOMB) return "this piece can't move";
+		if (rank == game::StrategoPiece.FLAG || rank == game::StrategoPiece.BOMB) return "this piece can't move";
 		if (Lakes.Contains(to) || _owners[to] == seat) return "the square is taken";
 		int dx = to % 10 - from % 10, dy = to / 10 - from / 10;
 		if ((dx != 0 && dy != 0) || dx + dy == 0) return "not a straight line";
 		int steps = Math.Abs(dx + dy);
-		if (steps > 1 && rank != StrategoPiece.SCOUT) return "too far";
+		if (steps > 1 && rank != game::StrategoPiece.SCOUT) return "too far";
 		int step = Math.Sign(dx) + 10 * Math.Sign(dy);
 		for (int square = from + step; square != to; square += step)
 		{
@@ -251,7 +252,7 @@ public class GameRoom
 	{
 		for (int square = 0; square < 100; square++)
 		{
-			if (_owners[square] != seat || _ranks[square] == StrategoPiece.FLAG || _ranks[square] == StrategoPiece.BOMB) continue;
+			if (_owners[square] != seat || _ranks[square] == game::StrategoPiece.FLAG || _ranks[square] == game::StrategoPiece.BOMB) continue;
 			int x = square % 10;
 			foreach (int next in new[] { x > 0 ? square - 1 : -1, x < 9 ? square + 1 : -1, square - 10, square + 10 })
 			{
