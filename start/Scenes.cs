@@ -2,7 +2,7 @@
 // It is the engine's part and no more: no game logic lives here.
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
@@ -35,5 +35,9 @@ public static class Scenes
 		Manager<LanguageManager>("LanguageManager");
 		Manager<EventManager>("EventManager");
 		Manager<ItemLibrary>("ItemLibrary");
+		Multiplayer();
 	}
+
+	/// <summary>MultiplayerManager, Services, SmartfoxComponent and the handlers (MultiplayerScene.cs, in the build once they compile).</summary>
+	static partial void Multiplayer();
 }
