@@ -59,6 +59,7 @@ public partial class GameServer
 	public const int AnswerSeconds = 30;
 
 	class FriendRequest { public int Id; public Player From; public Player To; }
+	/// <summary>Open until its answer time ends; the challenger's own timer tells it the invitation expired.</summary>
 	class Challenge { public int Id; public Player From; public Player To; public int VariationId; public double Expires; }
 
 	TcpListener _listener;
@@ -158,11 +159,7 @@ public partial class GameServer
 				}
 				foreach (GameRoom room in _rooms.ToList()) room.Tick(now - last);
 				_rooms.RemoveAll(r => r.Over);
-				foreach (Challenge c in _challenges.Where(c => now > c.Expires).ToList())
-				{
-					_challenges.Remove(c);
-					ChallengeResult(c.From, "INVITATION_EXPIRED", c.To.DisplayName);
-				}
+				_challenges.RemoveAll(c => now > c.Expires);
 				last = now;
 			}
 		}
@@ -388,7 +385,11 @@ public partial class GameServer
 	void Reply(Player player, int id, bool accept)
 	{
 		Challenge c = _challenges.FirstOrDefault(x => x.Id == id && x.To == player);
-		if (c == null) return;
+		if (c == null)
+		{
+			if (accept) Error(player, "The challenge is no longer open");
+			return;
+		}
 		_challenges.Remove(c);
 		if (!accept)
 		{
