@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Helpers shared by the board and the server code. Squares number the 10x10 board row by row:
 /// square = 10 * y + x.
@@ -25,6 +27,18 @@ public class StrategoUtil
     public static string GetColorString(int player)
     {
         return player == StrategoPiece.BLUE ? UnitColor.BLUE : UnitColor.RED;
+    }
+
+    /// <summary>
+    /// A unit of the player's unit style (the tutorial's, 229, without a profile) from ResourcePool:
+    /// "Units/&lt;style&gt;/&lt;color&gt;_&lt;rank&gt;", or for the board (field) the field unit
+    /// "Units/&lt;style&gt;/Field/&lt;color&gt;_&lt;rank&gt;". It goes back to the pool through Despawn.
+    /// </summary>
+    public static GameObject GetUnit(int rank, string color, bool field = false)
+    {
+        ProfileData profile = MultiplayerManager.Profiles.UserProfileData;
+        int style = profile == null ? 229 : profile.unitStyleId;
+        return ResourcePool.Instance.Spawn("Units/" + style + "/" + (field ? "Field/" : "") + color + "_" + rank);
     }
 
     /// <summary>

@@ -3,8 +3,8 @@ using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
-/// Plays a unit's animations through its SkeletonAnimation: idle, highlighted while selected, a glow
-/// pulse, its appearance, and in the attack animation its part of the battle.
+/// Plays a unit's animations through its SkeletonAnimation (on it or a child): idle, highlighted while
+/// selected, a glow pulse, its appearance, and in the attack animation its part of the battle.
 /// </summary>
 public class UnitAnimationScript : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class UnitAnimationScript : MonoBehaviour
 	{
 		get
 		{
-			return GetComponent<SkeletonAnimation>().state;
+			return GetComponentInChildren<SkeletonAnimation>().state;
 		}
 	}
 
