@@ -23,9 +23,14 @@ public class GraveyardMenu : MenuBase
 	private int[][] _total;
 	private int[][] _defeated;
 
+	protected override void Awake()
+	{
+		base.Awake();
+		unitTemplate.SetActive(false);
+	}
+
 	public void Init(List<UnitInfoObject> oriUnitInfoListPlayer1, List<UnitInfoObject> oriUnitInfoListPlayer2, List<UnitInfoObject> currentUnitInfoListPlayer1, List<UnitInfoObject> currentUnitInfoListPlayer2)
 	{
-		unitTemplate.SetActive(false);
 		_total = new int[][] { CountRanks(oriUnitInfoListPlayer1), CountRanks(oriUnitInfoListPlayer2) };
 		int[][] left = { CountRanks(currentUnitInfoListPlayer1), CountRanks(currentUnitInfoListPlayer2) };
 		_defeated = new int[2][];
