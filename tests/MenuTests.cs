@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,7 +22,7 @@ public class MenuTests
 	/// </summary>
 	static T CreateMenu<T>(string path, Transform menuHolder) where T : MenuBase
 	{
-		T menu = ((GameObject)Object.Instantiate(Resources.Load(path))).GetComponent<T>();
+		T menu = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(path))).GetComponent<T>();
 		menu.transform.SetParent(menuHolder, false);
 		menu.gameObject.SetActive(false);
 		return menu;
@@ -40,6 +45,26 @@ public class MenuTests
 		}
 		foreach (System.Type component in components) parent.gameObject.AddComponent(component);
 		return parent.gameObject;
+	}
+
+	/// <summary>
+	/// The start's "MPMainMenu" scene (its managers and MultiplayerManager with the handlers) against
+	/// the server stand-in on a free loopback port, with the flag library the menus' items read.
+	/// </summary>
+	static GameServer StartMainMenuScene()
+	{
+		Engine.Reset();
+		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		GameServer server = GameServer.Start(port);
+		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
+		Scenes.Register();
+		Engine.LoadSceneNow("MPMainMenu");
+		new GameObject("FlagLibrary").AddComponent<FlagLibrary>();
+		return server;
 	}
 
 	[Fact]
@@ -136,5 +161,66 @@ public class MenuTests
 		Engine.Run(0.5f);
 		Assert.True(character.gameObject.activeSelf);
 		Assert.NotNull(character.state.GetCurrent(0));
+	}
+
+	/// <summary>
+	/// NotificationMenu has its own Awake and never lets MenuBase's run.
+	/// </summary>
+	[Fact]
+	public void APopupWhoseAwakeSkipsTheBaseOneShowsItsTextsAndItsButtonClosesIt()
+	{
+		GameServer server = StartMainMenuScene();
+		try
+		{
+			NotificationMenu popup = new GameObject("notificationMenu").AddComponent<NotificationMenu>();
+			popup.gameObject.SetActive(false);
+			bool done = false;
+
+			popup.Show("Title", "Message", "OK", () => done = true);
+			Engine.Run(0.5f);
+
+			Assert.True(popup.gameObject.activeInHierarchy);
+			Assert.Equal(new[] { "Title", "Message", "OK" }, new[] { popup.popupTitle.text, popup.popupText.text, popup.buttonRedText.text });
+			Assert.True(popup.leftButton.activeSelf);
+			Assert.False(popup.rightButton.activeSelf);
+
+			popup.RedButtonClicked();
+
+			Assert.False(popup.gameObject.activeInHierarchy);
+			Assert.True(done);
+		}
+		finally { server.Stop(); }
+	}
+
+	/// <summary>
+	/// Shown items stand in the list's ActiveContainer; the ones a later list needs no more are
+	/// parked, out of sight, in its InactiveContainer and reused instead of new ones.
+	/// </summary>
+	[Fact]
+	public void AListMenuShowsOnlyItsCurrentItemsAndReusesTheParkedOnes()
+	{
+		GameServer server = StartMainMenuScene();
+		try
+		{
+			RecentlyMetMenu menu = CreateMenu<RecentlyMetMenu>("Menus/RecentlyMetMenu", new GameObject("menuHolder").transform);
+			Transform shown = menu.transform.Find("ActiveContainer"), parked = menu.transform.Find("InactiveContainer");
+			List<ProfileData> met = MultiplayerManager.Profiles.RecentlyMetList;
+			foreach (string name in new[] { "Ann", "Bob", "Cid" }) met.Add(new ProfileData { displayName = name, avatarImageId = "1" });
+
+			menu.Show();
+			Engine.Run(0.5f);
+			Assert.Equal(new[] { "Ann", "Bob", "Cid" }, shown.Cast<Transform>().Select(t => t.name));
+
+			met.RemoveRange(0, 2);
+			menu.Close();
+			menu.Show();
+			Engine.Run(0.5f);
+
+			Assert.Equal(new[] { "Cid" }, shown.Cast<Transform>().Select(t => t.name));
+			Assert.Equal(2, parked.childCount);
+			Assert.False(parked.gameObject.activeInHierarchy);
+			Assert.False(menu.transform.Find("ItemParent").gameObject.activeSelf);
+		}
+		finally { server.Stop(); }
 	}
 }
