@@ -387,6 +387,7 @@ public class InterfaceManager : MonoBehaviour
 				ingameMenu.OnGuideClicked += OnGuideClicked;
 
 				buddyListMenu.OnObjectPressed += OpenBuddyProfileMenu;
+				leaderBoard.OnObjectPressed += OpenBuddyProfileMenu;
 
 				buddyProfileMenu.OnChallengePressed += ShowChallengeMenu;
 
@@ -542,6 +543,7 @@ public class InterfaceManager : MonoBehaviour
 				ingameMenu.OnGuideClicked -= OnGuideClicked;
 				
 				buddyListMenu.OnObjectPressed -= OpenBuddyProfileMenu;
+				leaderBoard.OnObjectPressed -= OpenBuddyProfileMenu;
 				
 				buddyProfileMenu.OnChallengePressed -= ShowChallengeMenu;
 				
