@@ -6,6 +6,7 @@ public static partial class Scenes
 {
 	public static void Register()
 	{
+		Engine.RegisterScene(AdManager.AD_LEVEL, AdScene);
 		Engine.RegisterScene("MPMainMenu", MainMenuScene);
 	}
 
