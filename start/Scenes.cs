@@ -24,19 +24,38 @@ public static partial class Scenes
 		new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
 	}
 
+	/// <summary>
+	/// A manager that does not keep itself across scene loads (LanguageManager, SaveAndLoad) lives on a
+	/// child of a kept manager's object, so it lives as long.
+	/// </summary>
+	static T Kept<T>(string name, Component keeper) where T : Component
+	{
+		T alive = Object.FindObjectOfType<T>();
+		if (alive != null) return alive;
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(keeper.transform, false);
+		return go.AddComponent<T>();
+	}
+
 	static void MainMenuScene()
 	{
 		CameraAndEventSystem();
 		Manager<SoundEngine>("SoundEngine");
-		Manager<GameModel>("GameModel");
+		GameModel gameModel = Manager<GameModel>("GameModel");
 		Manager<UnitSetupGenerator>("UnitSetupGenerator");
-		Manager<SaveAndLoad>("SaveAndLoad");
+		Kept<SaveAndLoad>("SaveAndLoad", gameModel);
 		Manager<ApplicationManager>("ApplicationManager");
 		Manager<ResizeManager>("ResizeManager");
-		Manager<LanguageManager>("LanguageManager");
+		Kept<LanguageManager>("LanguageManager", gameModel);
 		Manager<EventManager>("EventManager");
 		Manager<ItemLibrary>("ItemLibrary");
+		Manager<AdManager>("AdManager");
+		Manager<StrategoAPI>("StrategoAPI");
 		Multiplayer();
+		// After MultiplayerManager: the flag library listens to Services as it wakes.
+		Manager<ResourcePool>("ResourcePool");
+		Manager<FlagLibrary>("FlagLibrary");
+		MainMenuObjects();
 	}
 
 	/// <summary>MultiplayerManager, Services, SmartfoxComponent and the handlers (MultiplayerScene.cs, in the build once they compile).</summary>

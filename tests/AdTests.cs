@@ -41,20 +41,11 @@ public class AdTests : IDisposable
 		_server.Stop();
 	}
 
-	/// <summary>The start's main menu; MainMenu, its InterfaceManager, AdManager and ResourcePool made here where the builder does not hold them yet.</summary>
+	/// <summary>The start's main menu.</summary>
 	static void MainMenuScene()
 	{
 		Engine.LoadSceneNow("MPMainMenu");
-		Alive<AdManager>("AdManager");
-		Alive<ResourcePool>("ResourcePool");
-		Alive<InterfaceManager>("InterfaceManager");
-		Alive<MainMenu>("MainMenu");
 		Engine.Step(1f / 30f);
-	}
-
-	static void Alive<T>(string name) where T : Component
-	{
-		if (UnityEngine.Object.FindObjectOfType<T>() == null) new GameObject(name).AddComponent<T>();
 	}
 
 	static void Until(Func<bool> done, string what)

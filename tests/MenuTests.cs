@@ -49,7 +49,7 @@ public class MenuTests
 
 	/// <summary>
 	/// The start's "MPMainMenu" scene (its managers and MultiplayerManager with the handlers) against
-	/// the server stand-in on a free loopback port, with the flag library the menus' items read.
+	/// the server stand-in on a free loopback port.
 	/// </summary>
 	static GameServer StartMainMenuScene()
 	{
@@ -63,7 +63,6 @@ public class MenuTests
 		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
 		Scenes.Register();
 		Engine.LoadSceneNow("MPMainMenu");
-		new GameObject("FlagLibrary").AddComponent<FlagLibrary>();
 		return server;
 	}
 

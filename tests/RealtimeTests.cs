@@ -166,12 +166,15 @@ public class RealtimeTests : IDisposable
 
 	/// <summary>
 	/// Ann (seat 1) and the peer (seat 2) are paired for a quick battle, send their setups and ready
-	/// flags, and the battle starts; the test takes Ann's seat from the board as the level manager does.
+	/// flags, and the battle starts; Ann leaves the main menu for the quick battle's level, whose
+	/// manager the test stands in for (an empty scene), taking her seat from the board as it does.
 	/// </summary>
 	Peer StartBattle(int[] peerSetup = null, List<UnitInfoObject> army = null)
 	{
 		Peer bob = _peers.Count > 0 ? _peers[0] : NewPeer("Bob");
 		if (MultiplayerManager.Profiles.UserProfileData == null) LogIn();
+		Engine.RegisterScene(GameModel.QUICK_BATTLE_LEVEL, () => { });
+		Engine.LoadSceneNow(GameModel.QUICK_BATTLE_LEVEL);
 		BattleInitObj init = null;
 		bool started = false;
 		MultiplayerManager.Battle.OnInitGame = o => init = o;

@@ -54,7 +54,8 @@ public class Session
 public partial class GameServer
 {
 	public const string Zone = "BoardBattle";
-	/// <summary>The server speaks at least this often (seconds), so the client's 10 s silence watch stays quiet.</summary>
+	/// <summary>The server speaks at least this often (seconds), so the client's 10 s silence watch stays quiet; it
+	/// tells the online count with it, which a start menu shown after the login's own count hears so.</summary>
 	public double KeepAliveSeconds = 2;
 	public const int AnswerSeconds = 30;
 
@@ -156,6 +157,7 @@ public partial class GameServer
 				{
 					lastKeepAlive = now;
 					foreach (Session s in _sessions.Where(s => s.Player != null)) s.Send(Ext("keepAlive", new JsonObject()));
+					UserCount();
 				}
 				foreach (GameRoom room in _rooms.ToList()) room.Tick(now - last);
 				_rooms.RemoveAll(r => r.Over);
@@ -304,10 +306,15 @@ public partial class GameServer
 
 	void OnlineChanged(Player player)
 	{
-		int count = _sessions.Count(s => s.Player != null);
-		foreach (Session s in _sessions.Where(s => s.Player != null)) s.Send(new JsonObject { { "t", "userCount" }, { "count", count } });
+		UserCount();
 		SendBuddies(player);
 		foreach (Player buddy in player.Buddies) Send(buddy, new JsonObject { { "t", "buddyOnline" }, { "buddy", BuddyJson(player) } });
+	}
+
+	void UserCount()
+	{
+		int count = _sessions.Count(s => s.Player != null);
+		foreach (Session s in _sessions.Where(s => s.Player != null)) s.Send(new JsonObject { { "t", "userCount" }, { "count", count } });
 	}
 
 	void SendBuddies(Player player)

@@ -212,17 +212,22 @@ namespace UnityEngine
 			throw new ArgumentException("no input field at " + rest);
 		}
 
-		/// <summary>Calls a public method of the first active, enabled component of a type, as a button wired in the scene does.</summary>
+		/// <summary>Calls a public method of the first active, enabled component of a type, as a button wired in the scene does;
+		/// PATH/TYPE.METHOD calls the one on the object at that path (a row of a list, where each row's button calls its own).</summary>
 		static void Call(string rest)
 		{
 			string[] words = Words(rest);
 			int dot = words.Length == 0 ? -1 : words[0].LastIndexOf('.');
-			if (dot < 0) throw new ArgumentException("usage: call TYPE.METHOD [args]");
+			if (dot < 0) throw new ArgumentException("usage: call [PATH/]TYPE.METHOD [args]");
 			string typeName = words[0].Substring(0, dot), methodName = words[0].Substring(dot + 1);
+			int slash = typeName.LastIndexOf('/');
+			GameObject at = slash < 0 ? null : Find(typeName.Substring(0, slash));
+			typeName = typeName.Substring(slash + 1);
 			string[] args = words.Skip(1).ToArray();
 			System.Type type = Resources.ComponentType(typeName);
 			if (type == null) throw new ArgumentException("unknown type: " + typeName);
-			Component target = Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)c).enabled);
+			Component target = (at == null ? Object.FindObjectsOfType(type).Cast<Component>() : at.GetComponents(type))
+				.FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)c).enabled);
 			if (target == null) throw new ArgumentException("no active " + typeName);
 			MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == methodName
 				&& m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));

@@ -1,0 +1,132 @@
+// The "MPMainMenu" scene's own objects (the engine's part, as Scenes.cs): what the scene holds for
+// MainMenu, its menus and InterfaceManager to find, and the buttons it wires to their methods. A field
+// the engine fills by itself (a child named after it) is made here only where the code needs more of it:
+// a component beside the field's own (the start menu's avatar image and online count text, LoginEmail's
+// InputFieldActiveFix, the register fields' RegisterInputField), one of two fields of a kind that must not
+// share an object (the two popups, the two loaders), or a button wired to a method.
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	/// <summary>
+	/// Under the canvas, drawn in this order: the moving background, MainMenu with its menus, and
+	/// InterfaceManager with its own. They wake together once all are there, as a scene's objects do.
+	/// </summary>
+	static void MainMenuObjects()
+	{
+		GameObject canvas = new GameObject("Canvas");
+		canvas.SetActive(false);
+		((RectTransform)canvas.transform).sizeDelta = new Vector2(1080f, 1920f);
+
+		GameObject background = Part(canvas, "MainMenuAnimation");
+		((RectTransform)background.transform).sizeDelta = new Vector2(1080f, 1920f);
+		foreach (string landscape in new[] { "GrassBg", "CityBg", "DesertBg" })
+		{
+			// The three landscapes' art, of one 16:9 size.
+			((RectTransform)Part(background, landscape, typeof(Image)).transform).sizeDelta = new Vector2(3413f, 1920f);
+		}
+		background.AddComponent<MainMenuAnimation>();
+
+		MainMenuMenus(Part(canvas, "MainMenu"));
+		InterfaceObjects(Part(canvas, "InterfaceManager"));
+		canvas.SetActive(true);
+	}
+
+	/// <summary>MainMenu with its menus (hidden until it shows one) and its top-right buttons.</summary>
+	static void MainMenuMenus(GameObject root)
+	{
+		GameObject start = Part(root, "startMenu");
+		Part(start, "avatar", typeof(Image), typeof(AvatarScript));
+		Part(start, "playersOnlineText", typeof(Text), typeof(MultiLanguageComponent));
+		StartMenu startMenu = start.AddComponent<StartMenu>();
+		Wire(startMenu.battleButton.gameObject, startMenu.BattleClicked);
+		Wire(startMenu.quickBattleButton.gameObject, startMenu.QuickBattleClicked);
+		Wire(startMenu.friendsButton.gameObject, startMenu.BuddiesPressed);
+		Wire(startMenu.leaderboardButton.gameObject, startMenu.LeaderboardPressed);
+
+		LoginStartMenu loginStartMenu = Part(root, "loginStartMenu", typeof(LoginStartMenu)).GetComponent<LoginStartMenu>();
+		Wire(Find(loginStartMenu, "loginStratego"), loginStartMenu.onLoginStratego);
+		Wire(Find(loginStartMenu, "Loginfacebook"), loginStartMenu.LoginWithFacebook);
+		Wire(Find(loginStartMenu, "LoginMobileService"), loginStartMenu.OnLoginMobileService);
+		Wire(Part(loginStartMenu.gameObject, "RegisterButton"), loginStartMenu.onRegisterStratego);
+
+		GameObject login = Part(root, "loginMenu");
+		InputFieldActiveFix loginEmail = Part(login, "LoginEmail", typeof(InputFieldActiveFix)).GetComponent<InputFieldActiveFix>();
+		LoginMenu loginMenu = login.AddComponent<LoginMenu>();
+		loginEmail.onEndEdit.AddListener(text => loginMenu.onSubmitInput());
+		Wire(Find(loginMenu, "SignInButton"), loginMenu.Login);
+		Wire(Find(loginMenu, "ClearButton"), loginEmail.ClearField);
+		Wire(Part(login, "RegisterButton"), loginMenu.Register);
+		Wire(Part(login, "ForgotPasswordButton"), loginMenu.OnForgotPasswordPressed);
+		Wire(Part(login, "CloseButton"), loginMenu.ClosePressed);
+
+		GameObject register = Part(root, "registerMenu");
+		InputField email = Part(register, "RegisterEmail", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
+		InputField user = Part(register, "RegisterUser", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
+		InputField password = Part(register, "RegisterPass", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
+		RegisterMenu registerMenu = register.AddComponent<RegisterMenu>();
+		email.onValueChanged.AddListener(text => registerMenu.OnValueChangedEmail());
+		email.onEndEdit.AddListener(text => registerMenu.CheckEmail());
+		user.onValueChanged.AddListener(text => registerMenu.OnValueChangedUsername());
+		user.onEndEdit.AddListener(text => registerMenu.CheckUsername());
+		password.onValueChanged.AddListener(text => registerMenu.OnValueChangedPassword1());
+		password.onEndEdit.AddListener(text => registerMenu.CheckPassword1());
+		Wire(Find(registerMenu, "RegisterButton"), registerMenu.RegisterPressed);
+		Wire(Part(register, "CloseButton"), registerMenu.ClosePressed);
+
+		MainMenuTopRightButtonScript topRightButtons = Part(root, "topRightButtons", typeof(MainMenuTopRightButtonScript)).GetComponent<MainMenuTopRightButtonScript>();
+		MainMenu mainMenu = root.AddComponent<MainMenu>();
+		Wire(topRightButtons.tutorialButton, mainMenu.LoadTutorial);
+		Wire(startMenu.profileButton.gameObject, mainMenu.ProfileClicked);
+		Wire(startMenu.messagesButton.gameObject, mainMenu.MessagesClicked);
+		Wire(startMenu.settingsButton.gameObject, mainMenu.SettingsClicked);
+		Wire(Part(startMenu.gameObject, "ShopButton"), mainMenu.ShopClicked);
+		foreach (MenuBase menu in new MenuBase[] { loginStartMenu, loginMenu, registerMenu })
+		{
+			menu.gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// InterfaceManager: a popup and a loader each for the two fields of either kind, the bottom bar
+	/// (hidden until a shop slides it in) with its coins button; its menus it makes itself.
+	/// </summary>
+	static void InterfaceObjects(GameObject root)
+	{
+		foreach (string name in new[] { "notificationMenu", "closeGameMenu" })
+		{
+			NotificationMenu popup = Part(root, name, typeof(NotificationMenu)).GetComponent<NotificationMenu>();
+			Wire(popup.leftButton, popup.RedButtonClicked);
+			Wire(popup.rightButton, popup.BlueButtonClicked);
+			popup.gameObject.SetActive(false);
+		}
+		Part(root, "loader", typeof(Loader)).SetActive(false);
+		Part(root, "shopLoader", typeof(Loader)).SetActive(false);
+		BottomBar bottomBar = Part(root, "bottomBar", typeof(BottomBar)).GetComponent<BottomBar>();
+		Wire(Part(bottomBar.gameObject, "CoinsButton"), bottomBar.CoinsPressed);
+		bottomBar.gameObject.SetActive(false);
+		root.AddComponent<InterfaceManager>();
+	}
+
+	/// <summary>A child named after the field it stands for (the engine fills that field with it), with the components given.</summary>
+	static GameObject Part(GameObject parent, string name, params System.Type[] components)
+	{
+		GameObject part = new GameObject(name);
+		part.transform.SetParent(parent.transform, false);
+		foreach (System.Type component in components) part.AddComponent(component);
+		return part;
+	}
+
+	static GameObject Find(Component owner, string name)
+	{
+		return owner.transform.Find(name).gameObject;
+	}
+
+	/// <summary>A button on the object that calls the method, as the scene wires it.</summary>
+	static void Wire(GameObject button, UnityAction method)
+	{
+		(button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick.AddListener(method);
+	}
+}
