@@ -208,7 +208,7 @@ public class ItemHandler : Singleton<ItemHandler>
                 int itemId = (int)item["UserItemId"].n;
 
                 
-                if (removedBackgrounds.Contains(itemId))
+                if (!removedBackgrounds.Contains(itemId))
                 {
                     break;
                 }

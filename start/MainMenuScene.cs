@@ -11,8 +11,9 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	/// <summary>
-	/// Under the canvas, drawn in this order: the moving background, MainMenu with its menus, and
-	/// InterfaceManager with its own. They wake together once all are there, as a scene's objects do.
+	/// Under the canvas, drawn in this order: the moving background, MainMenu with its menus,
+	/// InterfaceManager with its own, and the friends' toasts. They wake together once all are there,
+	/// as a scene's objects do.
 	/// </summary>
 	static void MainMenuObjects()
 	{
@@ -31,10 +32,24 @@ public static partial class Scenes
 
 		MainMenuMenus(Part(canvas, "MainMenu"));
 		InterfaceObjects(Part(canvas, "InterfaceManager"));
+		Toasts(Part(canvas, "MessageNotifications"));
 		canvas.SetActive(true);
 	}
 
-	/// <summary>MainMenu with its menus (hidden until it shows one) and its top-right buttons.</summary>
+	/// <summary>The toasts of a friend coming online and of a friend request, each a panel with an avatar.</summary>
+	static void Toasts(GameObject root)
+	{
+		foreach (string name in new[] { "_friendOnlineNotification", "_friendRequestNotification" })
+		{
+			GameObject toast = Part(root, name);
+			((RectTransform)toast.transform).sizeDelta = new Vector2(400f, 100f);
+			Part(toast, "_avatar", typeof(Image), typeof(AvatarScript));
+			toast.AddComponent<Notification>();
+		}
+		root.AddComponent<MessageNotifications>();
+	}
+
+	/// <summary>MainMenu with its menus (hidden until it shows one), the reset progress menu and the top-right buttons.</summary>
 	static void MainMenuMenus(GameObject root)
 	{
 		GameObject start = Part(root, "startMenu");
@@ -76,14 +91,21 @@ public static partial class Scenes
 		Wire(Find(registerMenu, "RegisterButton"), registerMenu.RegisterPressed);
 		Wire(Part(register, "CloseButton"), registerMenu.ClosePressed);
 
+		// Nothing in the code opens the reset progress menu: a button of the scene does.
+		ResetProgressMenu resetProgressMenu = Part(root, "resetProgressMenu", typeof(ResetProgressMenu)).GetComponent<ResetProgressMenu>();
+		Wire(Part(resetProgressMenu.gameObject, "ResetButton"), resetProgressMenu.OnResetPressed);
+		Wire(Part(resetProgressMenu.gameObject, "ExitButton"), resetProgressMenu.OnExitPressed);
+
 		MainMenuTopRightButtonScript topRightButtons = Part(root, "topRightButtons", typeof(MainMenuTopRightButtonScript)).GetComponent<MainMenuTopRightButtonScript>();
+		Wire(Part(topRightButtons.gameObject, "ResetProgressButton"), resetProgressMenu.Show);
 		MainMenu mainMenu = root.AddComponent<MainMenu>();
 		Wire(topRightButtons.tutorialButton, mainMenu.LoadTutorial);
 		Wire(startMenu.profileButton.gameObject, mainMenu.ProfileClicked);
 		Wire(startMenu.messagesButton.gameObject, mainMenu.MessagesClicked);
+		startMenu.messagesButton.gameObject.AddComponent<MessageButtonIndicator>();
 		Wire(startMenu.settingsButton.gameObject, mainMenu.SettingsClicked);
 		Wire(Part(startMenu.gameObject, "ShopButton"), mainMenu.ShopClicked);
-		foreach (MenuBase menu in new MenuBase[] { loginStartMenu, loginMenu, registerMenu })
+		foreach (MenuBase menu in new MenuBase[] { loginStartMenu, loginMenu, registerMenu, resetProgressMenu })
 		{
 			menu.gameObject.SetActive(false);
 		}
