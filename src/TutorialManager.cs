@@ -201,6 +201,12 @@ public class TutorialManager : SPLevelManager
     private void AdvanceTutorial()
     {
         _currTutorialStep++;
+        // After the last step's story the tutorial is over.
+        if (_currTutorialStep >= TutorialConfigObject.GetLength(0))
+        {
+            QuitTutorial();
+            return;
+        }
         StartTutorialStep(_currTutorialStep);
     }
 

@@ -2,12 +2,16 @@
 // It is the engine's part and no more: no game logic lives here.
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
 		Engine.RegisterScene("MPMainMenu", MainMenuScene);
+		Levels();
 	}
+
+	/// <summary>The battle levels and the tutorial (LevelScenes.cs, in the build once the levels compile).</summary>
+	static partial void Levels();
 
 	/// <summary>The persistent managers are made only where they are not alive yet.</summary>
 	static T Manager<T>(string name) where T : Component
