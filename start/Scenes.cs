@@ -39,5 +39,9 @@ public static partial class Scenes
 		Manager<LanguageManager>("LanguageManager");
 		Manager<EventManager>("EventManager");
 		Manager<ItemLibrary>("ItemLibrary");
+		Multiplayer();
 	}
+
+	/// <summary>MultiplayerManager, Services, SmartfoxComponent and the handlers (MultiplayerScene.cs, in the build once they compile).</summary>
+	static partial void Multiplayer();
 }
