@@ -31,14 +31,20 @@ public class StrategoUtil
 
     /// <summary>
     /// A unit of the player's unit style (the tutorial's, 229, without a profile) from ResourcePool:
-    /// "Units/&lt;style&gt;/&lt;color&gt;_&lt;rank&gt;", or for the board (field) the field unit
-    /// "Units/&lt;style&gt;/Field/&lt;color&gt;_&lt;rank&gt;". It goes back to the pool through Despawn.
+    /// "Units/&lt;style&gt;/Unit_&lt;color&gt;", or for the board (field) the field unit
+    /// "Units/&lt;style&gt;/FieldUnit_&lt;color&gt;", whose label shows the rank. It goes back to the
+    /// pool through Despawn.
     /// </summary>
     public static GameObject GetUnit(int rank, string color, bool field = false)
     {
         ProfileData profile = MultiplayerManager.Profiles.UserProfileData;
         int style = profile == null ? 229 : profile.unitStyleId;
-        return ResourcePool.Instance.Spawn("Units/" + style + "/" + (field ? "Field/" : "") + color + "_" + rank);
+        GameObject unit = ResourcePool.Instance.Spawn("Units/" + style + "/" + (field ? "FieldUnit_" : "Unit_") + color);
+        if (unit.GetComponent<UnitScript>() != null)
+        {
+            unit.GetComponent<UnitScript>().SetRank(rank);
+        }
+        return unit;
     }
 
     /// <summary>
