@@ -1,6 +1,6 @@
 // The battle levels' scenes and the tutorial's (the engine's part, as Scenes.cs): what each holds for
 // the game's code to find. The board: BoardManager, at half scale so that a square is 96 pixels, with its
-// 10x10 squares (the lakes blocked) under the object tagged "board", and its unit holder.
+// 10x10 squares (a battle's lakes blocked) under the object tagged "board", and its unit holder.
 using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;
@@ -147,8 +147,10 @@ public static partial class Scenes
 			}
 			tile.AddComponent<GridScript>();
 			tile.AddComponent<BoxCollider2D>();
-			tile.AddComponent<Tile>().blocked = System.Array.IndexOf(Lakes, square) >= 0;
-			tile.AddComponent<TileScript>().Blocked = System.Array.IndexOf(Lakes, square) >= 0;
+			// The tutorial's board has no lakes: its armies stand where a battle's lakes are.
+			bool lake = !tutorial && System.Array.IndexOf(Lakes, square) >= 0;
+			tile.AddComponent<Tile>().blocked = lake;
+			tile.AddComponent<TileScript>().Blocked = lake;
 		}
 		BoardManager boardManager = board.AddComponent<BoardManager>();
 		boardManager.tileWidth = 1;
