@@ -26,8 +26,7 @@ public class TutorialTests
 	static void Tap(Component c)
 	{
 		Vector3 point = Camera.main.WorldToScreenPoint(c.transform.position);
-		ConsoleScreen.Execute("tap " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
-		Engine.Run(0.2f);
+		Engine.Run(ConsoleScreen.Execute("tap " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y)));
 	}
 
 	[Fact]
@@ -186,13 +185,17 @@ public class BattleLevelTests : IDisposable
 		return _bobEvents.Count(x => x.Type == SFSEvent.EXTENSION_RESPONSE && (string)x.Params["cmd"] == cmd);
 	}
 
+	/// <summary>A console command, then the frames of a person's pace that it asks for.</summary>
+	void Command(string command)
+	{
+		for (float end = Time.time + ConsoleScreen.Execute(command); Time.time < end; ) Frame();
+	}
+
 	/// <summary>A finger's tap on the object's square, as the console's tap command does it.</summary>
 	void Tap(Component c)
 	{
 		Vector3 point = Camera.main.WorldToScreenPoint(c.transform.position);
-		ConsoleScreen.Execute("tap " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
-		Frame();
-		Frame();
+		Command("tap " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
 	}
 
 	static List<UnitScript> Units(int playerId)
@@ -332,22 +335,27 @@ public class BattleLevelTests : IDisposable
 		return string.Join(" ", units.OrderBy(u => u.y * 10 + u.x).Select(u => u.rank + "@" + u.x + "," + u.y));
 	}
 
+	/// <summary>Ann swaps two of her pieces of different rank by tapping them; their squares are swapped.</summary>
+	void AnnSwaps(UnitScript first, UnitScript second)
+	{
+		Vector2 firstAt = first.GetGridPos(), secondAt = second.GetGridPos();
+		Tap(first);
+		Tap(second);
+		Assert.Equal(secondAt, first.GetGridPos());
+		Assert.Equal(firstAt, second.GetGridPos());
+	}
+
 	/// <summary>
 	/// Ann searches in the battle level and, paired with Bob, arranges her army in setup mode while the
-	/// setup timer runs: she swaps two pieces by tapping them, then loads her saved setup from the load
-	/// menu, and presses ready. Bob's setup and ready start the battle with her loaded army on the
-	/// board; she moves, Bob surrenders, and the victory screen shows her rating before and after.
+	/// setup timer runs: she swaps two pieces by tapping them and saves the setup from the save menu,
+	/// swaps again, then loads the saved setup from the load menu, and presses ready. Bob's setup and
+	/// ready start the battle with her saved army on the board; she moves, Bob surrenders, and the
+	/// victory screen shows her rating before and after.
 	/// </summary>
 	[Fact]
 	public void ARegularBattleIsArrangedInSetupModeThenPlayed()
 	{
 		LogIn();
-		List<UnitInfoObject> saved = UnitSetupGenerator.Instance.GetRandomSetup();
-		bool listed = false;
-		MultiplayerManager.BoardSetupHanlder.OnBoardSetupListChanged += list => listed = list.Count > 1;
-		MultiplayerManager.BoardSetupHanlder.SaveBoardSetup(new BoardSetupItem { name = "Wall" }, saved);
-		Until(() => listed, "the saved setup");
-
 		Application.LoadLevel(GameModel.BATTLE_LEVEL);
 		Until(() => Kept(k => k.ByName("Ann").Searching) == GameVariationId.BATTLE, "Ann's search");
 		BobSends("findOpponent", "gameId", 1, "gameVariationId", GameVariationId.BATTLE);
@@ -356,20 +364,24 @@ public class BattleLevelTests : IDisposable
 		Assert.Equal(40, Units(1).Count);
 		Assert.Matches("06:\\d\\d", Shown<BattleFormationMenu>().setupTimer.GetComponent<Text>().text);
 
-		UnitScript first = Units(1).First(u => u.infoObject.y == 3);
-		UnitScript second = Units(1).First(u => u.infoObject.rank != first.infoObject.rank);
-		Vector2 firstAt = first.GetGridPos(), secondAt = second.GetGridPos();
-		Tap(first);
-		Tap(second);
-		Assert.Equal(secondAt, first.GetGridPos());
-		Assert.Equal(firstAt, second.GetGridPos());
+		UnitScript front = Units(1).First(u => u.infoObject.y == 3);
+		AnnSwaps(front, Units(1).First(u => u.infoObject.rank != front.infoObject.rank));
+		string saved = Formation(Units(1).Select(u => u.infoObject));
+		Shown<BattleFormationMenu>().SavePressed();
+		Until(() => Shown<LoadSaveSetupMenu>() != null, "the save menu");
+		Shown<LoadSaveSetupMenu>().GetComponentsInChildren<LoadSaveSetupMenuItem>()[0].onButtonPressed();
+		Command("type InterfaceManager/menuHolder/Load-Save-SetupMenu(Clone)/ActiveContainer/#1/input Wall");
+		Shown<LoadSaveSetupMenu>().OnSubmit();
+		Until(() => Kept(k => k.ByName("Ann").Setups.Count) == 1, "the setup saved");
+		AnnSwaps(front, Units(1).First(u => u.infoObject.rank != front.infoObject.rank));
+		Assert.NotEqual(saved, Formation(Units(1).Select(u => u.infoObject)));
 
 		Shown<BattleFormationMenu>().LoadPressed();
-		Until(() => Shown<LoadSaveSetupMenu>() != null, "the load menu");
+		Until(() => Shown<LoadSaveSetupMenu>() != null && Shown<LoadSaveSetupMenu>().transform.Find("ActiveContainer/Wall") != null, "the load menu");
 		LoadSaveSetupMenu loadMenu = Shown<LoadSaveSetupMenu>();
 		loadMenu.transform.Find("ActiveContainer/Wall").GetComponent<LoadSaveSetupMenuItem>().onButtonPressed();
 		loadMenu.OnSubmit();
-		Until(() => Formation(Units(1).Select(u => u.infoObject)) == Formation(saved), "the saved setup on the board");
+		Until(() => Formation(Units(1).Select(u => u.infoObject)) == saved, "the saved setup on the board");
 
 		Shown<BattleFormationMenu>().BattleClicked();
 		int[] bobsSetup = new int[40];
@@ -380,7 +392,7 @@ public class BattleLevelTests : IDisposable
 		BobSends("readyToPlay");
 		Until(() => GameState.State == GameState.BATTLE_BUSY, "the battle's start");
 		Assert.Null(Shown<BattleFormationMenu>());
-		Assert.Equal(Formation(saved), Formation(Units(1).Select(u => u.infoObject)));
+		Assert.Equal(saved, Formation(Units(1).Select(u => u.infoObject)));
 		Assert.Equal(10, Units(2).Count);
 
 		AnnMoves(u => true);
