@@ -433,9 +433,9 @@ public class BattleLevelTests : IDisposable
 
 	/// <summary>
 	/// On seat 2 Ann's army stands in the board's rows 6-9 and is drawn at the bottom: each square
-	/// she taps is the one the server gets. Bob's reply, sent while her move still slides, is played
-	/// once her move has ended; her piece walks down a lane and takes Bob's flag, which ends the
-	/// battle for both with the flag's victory.
+	/// she taps is the one the server gets, also after she picks another board style. Bob's reply,
+	/// sent while her move still slides, is played once her move has ended; her piece walks down a
+	/// lane and takes Bob's flag, which ends the battle for both with the flag's victory.
 	/// </summary>
 	[Fact]
 	public void OnSeatTwoTheTappedSquaresReachTheServerAndTakingTheFlagWins()
@@ -470,6 +470,16 @@ public class BattleLevelTests : IDisposable
 		int bobMoves = 0;
 		for (int y = piece.infoObject.y - 1; y >= 3; y--)
 		{
+			if (bobMoves == 1)
+			{
+				// Ann picks another board style in the battle (as the board select menu applies it):
+				// the board takes the style, and its squares keep their rows.
+				MultiplayerManager.Profiles.UserProfileData.UpdateBoardStyleId(72);
+				UnityEngine.Object.FindObjectOfType<InterfaceManager>().OnSettingsApplied();
+				Frame();
+				Frame();
+				Assert.NotNull(GameObject.Find("BoardManager/BoardStyle_72"));
+			}
 			// Bob's scout goes back and forth on his back row.
 			int from = bobMoves % 2 == 0 ? 4 : 14, to = bobMoves % 2 == 0 ? 14 : 4;
 			BobSends("makeMove", "from", from, "to", to);
