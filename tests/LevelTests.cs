@@ -151,7 +151,7 @@ public class BattleLevelTests : IDisposable
 			token = (string)user["UserToken"];
 			_bobId = (int)user["PlayerId"];
 		}
-		foreach (string type in new[] { SFSEvent.LOGIN, SFSEvent.EXTENSION_RESPONSE })
+		foreach (string type in new[] { SFSEvent.LOGIN, SFSEvent.EXTENSION_RESPONSE, SFSEvent.INVITATION })
 		{
 			_bob.AddEventListener(type, e => _bobEvents.Add(e));
 		}
@@ -495,6 +495,30 @@ public class BattleLevelTests : IDisposable
 		Assert.Equal("FLAG_CAPTURED", BobGot("gameOver").GetUtfString("reason"));
 		Assert.Equal(LanguageManager.Instance.GetText("FLAG_CAPTURED_WON").ToUpper(), Shown<VictoryDefeatMenu>().textTitle.GetComponent<Text>().text);
 		Assert.True(Shown<VictoryDefeatMenu>().bannerBlue.gameObject.activeSelf);
+	}
+
+	/// <summary>
+	/// A challenge Bob accepted loads the battle level (as the main menu does), which starts from the
+	/// battle the challenge made, without a search: the setup menu opens with Bob as the opponent.
+	/// </summary>
+	[Fact]
+	public void AnAcceptedChallengesBattleStartsWithoutASearch()
+	{
+		LogIn();
+		int variation = 0;
+		MultiplayerManager.Challenge.OnChallengeSend += (name, timer) => { };
+		MultiplayerManager.Challenge.OnChallengeAccepted += (gameVariationId, resume) => variation = gameVariationId;
+		MultiplayerManager.Challenge.SendChallenge("Bob", GameVariationId.BATTLE);
+		Until(() => _bobEvents.Any(e => e.Type == SFSEvent.INVITATION), "the invitation");
+		_bob.Send(new InvitationReplyRequest((Sfs2X.Entities.Invitation.Invitation)_bobEvents.Last(e => e.Type == SFSEvent.INVITATION).Params["invitation"], true));
+		Until(() => variation != 0 && BobGot("initGame") != null, "the challenge's battle");
+
+		Application.LoadLevel(GameModel.Instance.GetLevelName(variation));
+		Until(() => Shown<BattleFormationMenu>() != null, "the setup menu");
+		Assert.Equal(0, Kept(k => k.ByName("Ann").Searching));
+		Assert.Null(Shown<StartBattleLoader>());
+		Assert.Equal("Bob", GameObject.Find("InterfaceManager/topbar/playerRight/nameText").GetComponent<Text>().text);
+		Assert.Equal(40, Units(1).Count);
 	}
 
 	/// <summary>Ann leaves her setup as it is: when the setup timer runs out, her setup goes as if she pressed ready.</summary>
