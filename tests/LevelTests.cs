@@ -109,6 +109,8 @@ public class BattleLevelTests : IDisposable
 		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
 		Scenes.Register();
 		Engine.LoadSceneNow(GameModel.MAIN_MENU_LEVEL);
+		// As the main menu sets it when it wakes (the game state is static).
+		GameState.SetState(GameState.MAIN_MENU);
 	}
 
 	public void Dispose()
