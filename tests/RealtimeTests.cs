@@ -366,7 +366,7 @@ public class RealtimeTests : IDisposable
 		Assert.Equal("Bob", received.Inviter.Name);
 		MultiplayerManager.Challenge.Accept(received);
 
-		Until(() => bob.Got("initGame") != null, "the battle");
+		Until(() => bob.Got("initGame") != null && MultiplayerManager.Smartfox.GetRoomPlayedId() != 0, "the battle");
 		Assert.Equal("INVITATION_ACCEPTED", bob.Got("challengeResult").GetUtfString("result"));
 		Assert.Equal("Ann", bob.Got("challengeResult").GetUtfString("username"));
 		Assert.Equal(GameVariationId.QUICK_BATTLE, acceptedVariation);
