@@ -8,7 +8,11 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene(AdManager.AD_LEVEL, AdScene);
 		Engine.RegisterScene("MPMainMenu", MainMenuScene);
+		Levels();
 	}
+
+	/// <summary>The battle levels and the tutorial (LevelScenes.cs, in the build once the levels compile).</summary>
+	static partial void Levels();
 
 	/// <summary>The persistent managers are made only where they are not alive yet.</summary>
 	static T Manager<T>(string name) where T : Component
