@@ -90,12 +90,18 @@ public static partial class Scenes
 
 	/// <summary>
 	/// InterfaceManager with what its fields hold, each on a child of the field's name, as are the top
-	/// bar's two players and their parts (two of a kind must not share one); its menus it makes itself.
+	/// bar's two players and their parts (two of a kind must not share one), and the bottom bar, hidden
+	/// until a shop slides it in; its menus it makes itself.
 	/// </summary>
 	static InterfaceManager Interface()
 	{
 		GameObject root = new GameObject("InterfaceManager");
 		root.SetActive(false);
+		// The bottom bar shows the battle coins while a shop has slid it in.
+		GameObject bottomBar = Child(root, "bottomBar");
+		bottomBar.SetActive(false);
+		BottomBar coins = bottomBar.AddComponent<BottomBar>();
+		Button(bottomBar, "CoinsButton", null).onClick.AddListener(coins.CoinsPressed);
 		Child(root, "loader", typeof(Loader)).SetActive(false);
 		Child(root, "shopLoader", typeof(Loader)).SetActive(false);
 		GameObject startBattleLoader = Child(root, "startBattleLoader");

@@ -3,7 +3,8 @@
 // the engine fills by itself (a child named after it) is made here only where the code needs more of it:
 // a component beside the field's own (the start menu's avatar image and online count text, LoginEmail's
 // InputFieldActiveFix, the register fields' RegisterInputField), one of two fields of a kind that must not
-// share an object (the two popups, the two loaders), or a button wired to a method.
+// share an object (the two toasts), or a button wired to a method. InterfaceManager is the one every scene
+// holds (LevelScenes.cs).
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -11,9 +12,8 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	/// <summary>
-	/// Under the canvas, drawn in this order: the moving background, MainMenu with its menus,
-	/// InterfaceManager with its own, and the friends' toasts. They wake together once all are there,
-	/// as a scene's objects do.
+	/// Under the canvas, drawn in this order: the moving background, MainMenu with its menus, and the
+	/// friends' toasts. They wake together once all are there, as a scene's objects do.
 	/// </summary>
 	static void MainMenuObjects()
 	{
@@ -31,8 +31,9 @@ public static partial class Scenes
 		background.AddComponent<MainMenuAnimation>();
 
 		MainMenuMenus(Part(canvas, "MainMenu"));
-		InterfaceObjects(Part(canvas, "InterfaceManager"));
 		Toasts(Part(canvas, "MessageNotifications"));
+		// InterfaceManager, as every scene holds it, wakes first: MainMenu finds it as it wakes.
+		Interface();
 		canvas.SetActive(true);
 	}
 
@@ -109,27 +110,6 @@ public static partial class Scenes
 		{
 			menu.gameObject.SetActive(false);
 		}
-	}
-
-	/// <summary>
-	/// InterfaceManager: a popup and a loader each for the two fields of either kind, the bottom bar
-	/// (hidden until a shop slides it in) with its coins button; its menus it makes itself.
-	/// </summary>
-	static void InterfaceObjects(GameObject root)
-	{
-		foreach (string name in new[] { "notificationMenu", "closeGameMenu" })
-		{
-			NotificationMenu popup = Part(root, name, typeof(NotificationMenu)).GetComponent<NotificationMenu>();
-			Wire(popup.leftButton, popup.RedButtonClicked);
-			Wire(popup.rightButton, popup.BlueButtonClicked);
-			popup.gameObject.SetActive(false);
-		}
-		Part(root, "loader", typeof(Loader)).SetActive(false);
-		Part(root, "shopLoader", typeof(Loader)).SetActive(false);
-		BottomBar bottomBar = Part(root, "bottomBar", typeof(BottomBar)).GetComponent<BottomBar>();
-		Wire(Part(bottomBar.gameObject, "CoinsButton"), bottomBar.CoinsPressed);
-		bottomBar.gameObject.SetActive(false);
-		root.AddComponent<InterfaceManager>();
 	}
 
 	/// <summary>A child named after the field it stands for (the engine fills that field with it), with the components given.</summary>

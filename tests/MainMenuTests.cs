@@ -23,7 +23,7 @@ using Xunit;
 [Collection("Engine")]
 public class MainMenuTests : IDisposable
 {
-	const string Menus = "Canvas/InterfaceManager/menuHolder/";
+	const string Menus = "InterfaceManager/menuHolder/";
 	const string StartMenu = "Canvas/MainMenu/startMenu/";
 	readonly GameServer _server;
 
@@ -190,7 +190,7 @@ public class MainMenuTests : IDisposable
 		Play("call " + categories + "2/ShopMenuItem.Pressed", "wait 0.5", "call " + Menus + "AvatarShopMenu(Clone)/scrollContent/ShopMenuItem(Clone)#1/ShopMenuItem.Pressed");
 		Until(() => Shown(Menus + "PurchaseSuccesMenu(Clone)"), "the purchase's success");
 		Assert.Equal("You bought this avatar!", TextAt(Menus + "PurchaseSuccesMenu(Clone)/itemDescriptionText"));
-		Until(() => TextAt("Canvas/InterfaceManager/bottomBar/coinAmount") == "400", "the balance");
+		Until(() => TextAt("InterfaceManager/bottomBar/coinAmount") == "400", "the balance");
 	}
 
 	[Fact]
@@ -231,10 +231,10 @@ public class MainMenuTests : IDisposable
 	public void QuittingThroughTheCloseGamePopupEndsTheProgram()
 	{
 		Play("call InterfaceManager.ShowCloseGameMenu");
-		Assert.Equal("Quit game", TextAt("Canvas/InterfaceManager/closeGameMenu/popupTitle"));
+		Assert.Equal("Quit game", TextAt("InterfaceManager/closeGameMenu/popupTitle"));
 		Assert.False(Engine.QuitRequested);
 
-		Play("press Canvas/InterfaceManager/closeGameMenu/leftButton");
+		Play("press InterfaceManager/closeGameMenu/leftButton");
 		Assert.True(Engine.QuitRequested);
 	}
 }
