@@ -59,8 +59,7 @@ public class Services : Singleton<Services>
 		Debug.Log("Services; Send; " + method);
 		Request request = Request.Make(method, data, postRequest);
 		_requests.Add(request);
-		// TODO(issue 9): report the send once ConnectionHandler is in the build:
-		// Singleton<ConnectionHandler>.Instance.CallSend(method);
+		Singleton<ConnectionHandler>.Instance.CallSend(method);
 		request.OnComplete += delegate(Request r) { Received(r); Answered(method, r.www.text, onResult); };
 		request.OnError += delegate(Request r)
 		{
@@ -73,8 +72,7 @@ public class Services : Singleton<Services>
 	private void Received(Request request)
 	{
 		_requests.Remove(request);
-		// TODO(issue 9): report the answer once ConnectionHandler is in the build:
-		// Singleton<ConnectionHandler>.Instance.CallReceived(request.method);
+		Singleton<ConnectionHandler>.Instance.CallReceived(request.method);
 	}
 
 	private void Answered(string method, string text, Action<JSONObject, JSONObject> onResult)

@@ -1,323 +1,463 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
-using System.Xml.Linq;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using Sfs2X.Util;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The web API jobs through Services (and Request) against the server stand-in, started in this process
-/// on a free loopback port; the game is pointed at it by GAMESERVER_URL.
+/// Issue 8's jobs (accounts, profile, shop, saved setups, rankings) from the start's "MPMainMenu"
+/// scene, driven through the console screen as a player drives the running start, against the server
+/// stand-in started in this process on a free port. Services reaches it through Request and reports
+/// each call to ConnectionHandler as the scene joins them.
 /// </summary>
 [Collection("Engine")]
 public class ServicesTests : IDisposable
 {
+	const string Menus = "InterfaceManager/menuHolder/";
+	const string StartMenu = "Canvas/MainMenu/startMenu/";
+	const string Register = "Canvas/MainMenu/registerMenu/";
+	const string Login = "Canvas/MainMenu/loginMenu/";
+	const string Popup = "InterfaceManager/notificationMenu/";
 	readonly GameServer _server;
-	readonly Services _services;
-	readonly List<string> _errors = new List<string>();
+	SmartFox _bob;
 
 	public ServicesTests()
 	{
-		Engine.Reset();
-		new GameObject("GameModel").AddComponent<GameModel>();
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		_server = GameServer.Start(port);
 		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
-		_services = new GameObject("Services").AddComponent<Services>();
-		_services.OnException += (code, message) => _errors.Add(code + " " + message);
+		Scenes.Register();
 	}
 
-	public void Dispose() { _server.Stop(); }
-
-	/// <summary>Runs frames until done holds or an exception is raised (10 s at most).</summary>
-	void Wait(Func<bool> done)
+	public void Dispose()
 	{
-		int errors = _errors.Count;
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && _errors.Count == errors && DateTime.UtcNow < end)
+		if (_bob != null) _bob.Disconnect();
+		Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", null);
+		Environment.SetEnvironmentVariable("SIGNIN_TEST_NAME", null);
+		Environment.SetEnvironmentVariable("MIN_BUILD_VERSION", null);
+		Engine.Reset();
+		_server.Stop();
+	}
+
+	#region Helpers
+
+	/// <summary>
+	/// The game starts as a new process, on a phone whose PlayerPrefs are empty, or hold the saved
+	/// credentials of the player with that e-mail. Statics that a new process would have fresh are
+	/// made so: LanguageManager's and SaveAndLoad's first-instance flags and the sign-in plug-in's
+	/// listeners and state.
+	/// </summary>
+	void StartGame(string savedEmail = null, bool accepted = true)
+	{
+		Engine.Reset();
+		foreach (Type type in new[] { typeof(LanguageManager), typeof(SaveAndLoad) })
 		{
-			Engine.Step(1f / 30f);
-			Thread.Sleep(2);
+			type.GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		}
+		foreach (FieldInfo field in typeof(SPFacebook).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+		{
+			field.SetValue(SPFacebook.instance, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+		}
+		if (savedEmail != null)
+		{
+			PlayerPrefs.SetString("SavedEmail", savedEmail);
+			PlayerPrefs.SetString("SavedPassword", "secret1");
+			PlayerPrefs.SetInt("SavedAuthTypeId", AuthTypeId.STRATEGO);
+		}
+		Engine.LoadSceneNow(GameModel.MAIN_MENU_LEVEL);
+		Engine.Step(1f / 30f);
+		if (savedEmail != null && accepted) Until(() => Shown(StartMenu + "battleButton"), "the start menu");
+	}
+
+	/// <summary>The game starts on a new phone: its PlayerPrefs empty, or holding only saved credentials (which the server may refuse).</summary>
+	void NewPhone(string savedEmail = null, bool accepted = true)
+	{
+		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+		StartGame(savedEmail, accepted);
+	}
+
+	/// <summary>A player of the server, registered through its web API with the password secret1; answers the player's token.</summary>
+	string NewPlayer(string name)
+	{
+		using (HttpClient http = new HttpClient())
+		{
+			http.GetStringAsync("http://127.0.0.1:" + _server.Port + "/RegisterPlayer?authTypeId=1&password=secret1&displayName=" + name + "&email=" + name.ToLower() + "@example.org").Wait();
+		}
+		lock (_server.Lock) return _server.ByName(name).Token;
+	}
+
+	/// <summary>Console commands, each followed by the frames of the pause it asks for.</summary>
+	void Play(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			for (float end = Time.time + ConsoleScreen.Execute(line); Time.time < end; ) Frame();
 		}
 	}
 
-	string LastError { get { return _errors.Count > 0 ? _errors[_errors.Count - 1] : null; } }
-
-	JSONObject Register(string name, string email, string password = "secret1", int authTypeId = 1)
+	void Frame()
 	{
-		JSONObject result = null;
-		_services.OnRegisterCompleted = r => result = r;
-		_services.Register(name, email, password, authTypeId);
-		Wait(() => result != null);
-		return result;
+		Engine.Step(1f / 30f);
+		if (_bob != null) _bob.ProcessEvents();
+		Thread.Sleep(5);
 	}
 
-	JSONObject Login(string email, string password, int authTypeId = 1)
+	/// <summary>Runs frames until done holds (10 s at most).</summary>
+	void Until(Func<bool> done, string what)
 	{
-		JSONObject result = null;
-		_services.OnLoginCompleted = r => result = r;
-		_services.Login(email, password, authTypeId, 0);
-		Wait(() => result != null);
-		return result;
+		DateTime end = DateTime.UtcNow.AddSeconds(10);
+		while (!done() && DateTime.UtcNow < end) Frame();
+		Assert.True(done(), "timed out waiting for " + what);
 	}
 
-	bool? Available(bool email, string value)
+	T Kept<T>(Func<GameServer, T> read)
 	{
-		bool? available = null;
-		_services.OnEmailAvailable = a => available = a;
-		_services.OnDisplayNameAvailable = a => available = a;
-		if (email) _services.IsEmailAvailable(value); else _services.IsDisplayNameAvailable(value);
-		Wait(() => available != null);
-		return available;
+		lock (_server.Lock) return read(_server);
 	}
 
-	JSONObject Buy(int itemTypeId, int itemId, string token)
+	static bool Shown(string path) { return GameObject.Find(path) != null; }
+
+	static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+	static string Text(string key) { return LanguageManager.Instance.GetText(key); }
+
+	/// <summary>The popup's title, once it shows one.</summary>
+	string PopupTitle()
 	{
-		JSONObject result = null;
-		_services.OnItemBought = r => result = r;
-		_services.BuyUserItems(itemTypeId, itemId, 0, false, token);
-		Wait(() => result != null);
-		return result;
+		Until(() => Shown(Popup + "popupTitle"), "a popup");
+		return TextAt(Popup + "popupTitle");
 	}
 
-	JSONObject Details(string token)
+	void LogInFromTheLoginMenu(string email, string password)
 	{
-		JSONObject result = null;
-		_services.OnPlayerDetails = r => result = r;
-		_services.GetPlayerDetails(token);
-		Wait(() => result != null);
-		return result;
+		Play("press Canvas/MainMenu/loginStartMenu/loginStratego", "type " + Login + "LoginEmail " + email, "type " + Login + "LoginPass " + password,
+			"press " + Login + "SignInButton");
+	}
+
+	#endregion
+
+	#region The jobs
+
+	[Fact]
+	public void ANewAccountIsRegisteredFromTheRegisterMenuOnceItsChecksPass()
+	{
+		NewPlayer("Bob");
+		NewPhone();
+		Play("press Canvas/MainMenu/loginStartMenu/RegisterButton",
+			"type " + Register + "RegisterEmail BOB@example.org", "type " + Register + "RegisterUser bob", "type " + Register + "RegisterPass short");
+		Until(() => Shown(Register + "RegisterUser/_invalidText"), "the name's check");
+		Until(() => Shown(Register + "RegisterEmail/_invalidText"), "the e-mail's check");
+		Assert.Equal(Text("EMAIL_EXISTS"), TextAt(Register + "RegisterEmail/_invalidText"));
+		Assert.Equal(Text("USERNAME_EXISTS"), TextAt(Register + "RegisterUser/_invalidText"));
+		Assert.Equal(Text("PASSWORDS_INVALID"), TextAt(Register + "RegisterPass/_invalidText"));
+		Assert.False(GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable);
+
+		// The server's answers mark the e-mail and the name free; the password typed last turns the button on.
+		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterUser Ann");
+		Until(() => Shown(Register + "RegisterEmail/_checkImage") && Shown(Register + "RegisterUser/_checkImage"), "the checks");
+		Play("type " + Register + "RegisterPass secret1", "press " + Register + "RegisterButton");
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
+		Assert.Equal("ann@example.org", Kept(s => s.ByName("Ann").Email));
+	}
+
+	/// <summary>The server lets in game version 1.0 where its lowest is 1.0.0 (two- and three-part versions compare on one scale).</summary>
+	[Fact]
+	public void ALoginFromTheLoginMenuIsSavedForTheNextStartAndAWrongPasswordShowsTheError()
+	{
+		NewPlayer("Ann");
+		NewPhone();
+		LogInFromTheLoginMenu("ann@example.org", "wrong1");
+		Assert.Equal("Ooops", PopupTitle());
+		Assert.EndsWith("Wrong e-mail address or password", TextAt(Popup + "popupText"));
+
+		Play("press " + Popup + "rightButton", "type " + Login + "LoginPass secret1", "press " + Login + "SignInButton");
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
+		StartGame();
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu after a restart");
+		Assert.False(Shown("Canvas/MainMenu/loginStartMenu"));
 	}
 
 	[Fact]
-	public void RegisterANewAccountAndATakenEmailOrNameIsRefused()
+	public void ForgotPasswordMailsAKnownAddressAndRefusesAnUnknownOrInvalidOne()
 	{
-		Assert.True(Available(true, "ann@example.org"));
-		Assert.True(Available(false, "Ann"));
-		JSONObject user = Register("Ann", "ann@example.org")["User"];
-		Assert.Equal("Ann", user["DisplayName"].str);
-		Assert.True(user["BattleCoins"].n > 0);
+		NewPlayer("Ann");
+		NewPhone();
+		string field = Menus + "ForgotPasswordMenu(Clone)/emailInputField";
+		Play("press Canvas/MainMenu/loginStartMenu/loginStratego", "press " + Login + "ForgotPasswordButton",
+			"type " + field + " ann@example.org", "call ForgotPasswordMenu.SubmitEmailPressed");
+		Assert.Equal(Text("EMAIL_SENT"), PopupTitle());
 
-		Assert.False(Available(true, "ANN@example.org"));
-		Assert.False(Available(false, "ann"));
-		Assert.Null(Register("Bob", "ann@example.org"));
-		Assert.StartsWith("2002 RegisterPlayerResult", LastError);
-		Assert.Null(Register("ann", "bob@example.org"));
-		Assert.StartsWith("2002 RegisterPlayerResult", LastError);
+		Play("press " + Popup + "rightButton", "press " + Login + "ForgotPasswordButton", "type " + field + " nobody@example.org", "call ForgotPasswordMenu.SubmitEmailPressed");
+		Assert.Equal(Text("UNKNOWN_EMAIL"), PopupTitle());
+
+		Play("press " + Popup + "rightButton", "press " + Login + "ForgotPasswordButton", "type " + field + " nobody@", "call ForgotPasswordMenu.SubmitEmailPressed");
+		Assert.Equal(Text("EMAIL_INVALID_TITLE"), PopupTitle());
+		Assert.True(Shown(field));
+	}
+
+	/// <summary>
+	/// A sign-in identity with no player asks for a name and registers it; Ann links another identity
+	/// to her account, and Bob, trying to link that one too, is told it is already linked.
+	/// </summary>
+	[Fact]
+	public void ASocialSignInWithNoPlayerAsksForANameAndAnIdentityLinksToOneAccountOnly()
+	{
+		Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", "fb-1");
+		Environment.SetEnvironmentVariable("SIGNIN_TEST_NAME", "Finn");
+		NewPhone();
+		Play("press Canvas/MainMenu/loginStartMenu/Loginfacebook");
+		Until(() => Shown(Menus + "UsernameMenu(Clone)/inputField"), "the name asked for");
+		Assert.Equal("Finn", GameObject.Find(Menus + "UsernameMenu(Clone)/inputField").GetComponent<InputField>().text);
+		Play("call UsernameMenu.OnUsePressed");
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
+		Assert.Equal("fb-1", Kept(s => s.ByName("Finn").SocialIds[AuthTypeId.FACEBOOK]));
+
+		Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", "fb-2");
+		foreach (string name in new[] { "Ann", "Bob" })
+		{
+			NewPlayer(name);
+			NewPhone(name.ToLower() + "@example.org");
+			Play("press " + StartMenu + "profileButton", "call UserProfileMenu.FacebookConnectPressed");
+			Assert.Equal(name == "Ann" ? Text("FACEBOOK_CONNECTED_TITLE") : "Ooops", PopupTitle());
+		}
+		Assert.Equal("Facebook account is already linked with another account", TextAt(Popup + "popupText"));
+		Assert.Equal("fb-2", Kept(s => s.ByName("Ann").SocialIds[AuthTypeId.FACEBOOK]));
+		Assert.Empty(Kept(s => s.ByName("Bob").SocialIds));
 	}
 
 	[Fact]
-	public void LogInWithEmailAndPasswordAfterTheAssetsAndConfig()
+	public void LoggingOutFromTheProfileGoesBackToTheLoginStartAndForgetsTheCredentials()
 	{
-		JSONObject assets = null;
-		_services.OnAssetsLoaded = r => assets = r;
-		_services.GetAssets();
-		string ip = null;
-		int realtimePort = 0;
-		_services.OnSmartfoxConfigLoaded = (serverIp, serverPort, zone) => { ip = serverIp; realtimePort = serverPort; };
-		_services.LoadSmartfoxConfig();
-		Wait(() => assets != null && ip != null);
-		Assert.NotEmpty(assets["UserItemList"].list);
-		Assert.NotEmpty(assets["CountryList"].list);
-		Assert.Equal("127.0.0.1", ip);
-		Assert.Equal(_server.RealtimePort, realtimePort);
-
-		string token = Register("Ann", "ann@example.org")["User"]["UserToken"].str;
-		JSONObject result = Login("ann@example.org", "secret1");
-		Assert.Equal(token, result["User"]["UserToken"].str);
-		foreach (string key in new[] { "UserList", "RankList", "BoardSetupsList", "PlayerUserItemObjectList", "MinBuildVersion" }) Assert.True(result.HasField(key), key);
-
-		Assert.Null(Login("ann@example.org", "wrong1"));
-		Assert.StartsWith("2002 LoginResult", LastError);
+		NewPlayer("Ann");
+		NewPhone("ann@example.org");
+		Play("press " + StartMenu + "profileButton", "call UserProfileMenu.LogoutPressed");
+		Assert.Equal(Text("LOGOUT").ToUpper(), PopupTitle());
+		Play("press " + Popup + "leftButton");
+		Until(() => Shown("Canvas/MainMenu/loginStartMenu/loginStratego"), "the login start screen");
+		Assert.False(Shown(StartMenu + "battleButton"));
+		Assert.False(PlayerPrefs.HasKey("SavedEmail"));
 	}
 
+	/// <summary>
+	/// A setup slot bought with battle coins lowers the balance and adds a slot; the remove-ads item
+	/// costs more than is left and shows the not-enough-coins popup, whose yes opens the battle coin
+	/// shop; a pack bought there ends unpaid and credits nothing, and one the store pays is credited.
+	/// </summary>
 	[Fact]
-	public void ForgotPasswordMailsAKnownAddressOnly()
+	public void BuyingWithBattleCoinsOwnsTheItemAndTooFewCoinsOfferTheCoinShop()
 	{
-		Register("Ann", "ann@example.org");
-		bool sent = false;
-		_services.OnResetPasswordEmailSend = () => sent = true;
-		_services.SendResetPasswordEmail("ann@example.org");
-		Wait(() => sent);
-		Assert.True(sent);
+		NewPlayer("Ann");
+		NewPhone("ann@example.org");
+		string shops = Menus + "MainShopMenu(Clone)/scrollContent/BigShopMenuItem(Clone)#";
+		Play("press " + StartMenu + "ShopButton", "wait 0.5", "call " + shops + "3/ShopMenuItem.Pressed", "wait 0.5",
+			"call " + Menus + "SetupSlotShopMenu(Clone)/scrollContent/ShopMenuItem(Clone)#1/ShopMenuItem.Pressed");
+		Until(() => Shown(Menus + "PurchaseSuccesMenu(Clone)"), "the purchase's success");
+		Assert.Equal(350, Kept(s => s.ByName("Ann").BattleCoins));
+		Assert.Equal(3, BoardSetupHandler.Instance.BoardSetupList.Count);
 
-		sent = false;
-		_services.SendResetPasswordEmail("nobody@example.org");
-		Wait(() => sent);
-		Assert.False(sent);
-		Assert.StartsWith("2002 SendResetPasswordEmailResult", LastError);
-	}
+		Play("call PurchaseSuccesMenu.ClosePressed", "press " + StartMenu + "ShopButton", "wait 0.5", "call " + shops + "6/ShopMenuItem.Pressed", "wait 0.5",
+			"call " + Menus + "RemoveAdsShopMenu(Clone)/scrollContent/ShopMenuItem(Clone)/ShopMenuItem.Pressed");
+		Assert.Equal(Text("NOT_ENOUGH_COINS_TITLE"), PopupTitle());
+		Play("press " + Popup + "rightButton", "wait 0.5");
+		string pack = "call " + Menus + "BattlecoinsShopMenu(Clone)/scrollContent/ShopMenuItem(Clone)#1/ShopMenuItem.Pressed";
+		Play(pack, "wait 0.5");
+		Assert.Equal(350, ItemHandler.Instance.BattleCoins);
 
-	[Fact]
-	public void ASocialSignInWithNoPlayerRegistersAndLinksOnce()
-	{
-		Assert.Null(Login("fb-1", "test-token-fb-1", 2));
-		Assert.Contains("No player found in database. Client should do RegisterPlayer", LastError);
-		Register("Finn", "fb-1", "test-token-fb-1", 2);
-		Assert.Equal("fb-1", Login("fb-1", "test-token-fb-1", 2)["User"]["FacebookId"].str);
-
-		string ann = Register("Ann", "ann@example.org")["User"]["UserToken"].str;
-		string bob = Register("Bob", "bob@example.org")["User"]["UserToken"].str;
-		int linked = 0, alreadyLinked = 0;
-		_services.OnLinkAuthenticationCompleted = r => linked++;
-		_services.OnFacebookAccountAlreadyLinked = () => alreadyLinked++;
-		_services.LinkAuthentication("fb-2", "test-token-fb-2", ann);
-		Wait(() => linked == 1);
-		_services.LinkAuthentication("fb-2", "test-token-fb-2", bob);
-		Wait(() => alreadyLinked == 1);
-		Assert.Equal(1, linked);
-		Assert.Equal(1, alreadyLinked);
-		Assert.Equal("Ann", Login("fb-2", "test-token-fb-2", 2)["User"]["DisplayName"].str);
-	}
-
-	[Fact]
-	public void BuyingWithBattleCoinsLowersTheBalanceAndOwnsTheItem()
-	{
-		JSONObject user = Register("Ann", "ann@example.org")["User"];
-		string token = user["UserToken"].str;
-		int coins = (int)user["BattleCoins"].n, slots = (int)user["SetupSlots"].n;
-
-		JSONObject bought = Buy(ItemConstants.AVATAR_TYPEID, 232, token);
-		Assert.Equal(coins - 100, (int)bought["User"]["BattleCoins"].n);
-		Assert.Equal(232, (int)bought["UserItemList"].list[0]["UserItemId"].n);
-		Assert.Contains(Login("ann@example.org", "secret1")["PlayerUserItemObjectList"].list, i => (int)i["UserItemId"].n == 232);
-
-		bool updated = false;
-		_services.OnProfileUpdated = () => updated = true;
-		_services.UpdateProfile(new Dictionary<string, string> { { "AvatarUserItemId", "232" } }, 1, token);
-		Wait(() => updated);
-		Assert.Equal(232, (int)Details(token)["AvatarUserItemId"].n);
-
-		Assert.Equal(slots + 1, (int)Buy(ItemConstants.BOARD_SLOTS_TYPEID, 240, token)["User"]["SetupSlots"].n);
-		Assert.Null(Buy(ItemConstants.UNIT_TYPEID, 228, token));
-		Assert.StartsWith("2002 BuyUserItemsResult", LastError);
-		Assert.Equal(coins - 250, (int)Details(token)["BattleCoins"].n);
-	}
-
-	[Fact]
-	public void SaveRenameLoadAndClearABoardSetup()
-	{
-		string token = Register("Ann", "ann@example.org")["User"]["UserToken"].str;
-		List<UnitInfoObject> units = new List<UnitInfoObject> { new UnitInfoObject(1, 11, 0, 0, 1), new UnitInfoObject(2, 0, 3, 2, 1) };
-		JSONObject saved = null;
-		_services.OnSetupSaved = r => saved = r;
-		_services.SaveBoardSetup(-1, BoardXMLConverter.ConvertToXML(units), "First", token);
-		Wait(() => saved != null);
-		int id = (int)saved["SaveBoardSetupResult"]["BoardSetups"]["BoardSetupID"].n;
-
-		saved = null;
-		_services.SaveBoardSetup(id, BoardXMLConverter.ConvertToXML(units), "Renamed", token);
-		Wait(() => saved != null);
-		Assert.Equal(id, (int)saved["SaveBoardSetupResult"]["BoardSetups"]["BoardSetupID"].n);
-
-		JSONObject loaded = null;
-		_services.OnSetupLoaded = r => loaded = r;
-		_services.GetBoardSetup(id, token);
-		Wait(() => loaded != null);
-		Assert.Equal("Renamed", loaded["BoardSetups"]["Name"].str);
-		List<UnitInfoObject> back = BoardXMLConverter.ConvertToList(XElement.Parse(loaded["BoardSetups"]["BoardContent"].str));
-		Assert.Equal(new[] { 11, 0 }, back.Select(u => u.rank));
-		Assert.Equal(new[] { 3, 2 }, new[] { back[1].x, back[1].y });
-
-		bool deleted = false;
-		_services.OnSetupDeleted = () => deleted = true;
-		_services.DeleteBoardSetups(id, token);
-		Wait(() => deleted);
-		Assert.Empty(Login("ann@example.org", "secret1")["BoardSetupsList"].list);
-	}
-
-	[Fact]
-	public void LeaguePagesAndDisplayNamesFromTheirFirstLetters()
-	{
-		foreach (string name in new[] { "Anna", "Annie", "Bob" }) Register(name, name + "@example.org");
-		List<JSONObject> page = null;
-		_services.OnLeagueLoaded = users => page = users;
-		_services.GetPlayersRankingOrder(1, 0, 100);
-		Wait(() => page != null);
-		Assert.Equal(3, page.Count);
-		page = null;
-		_services.GetPlayersRankingOrder(2, 0, 100);
-		Wait(() => page != null);
-		Assert.Empty(page);
-
-		JSONObject names = null;
-		_services.OnDisplayNamesReceived = r => names = r;
-		_services.GetDisplayNames("ann");
-		Wait(() => names != null);
-		Assert.Equal(new[] { "Anna", "Annie" }, names.list.Select(n => n.str));
-	}
-
-	/// <summary>The store stand-in answers unpaid; only a receipt it paid is credited, and only once.</summary>
-	[Fact]
-	public void OnlyAPaidStoreReceiptCreditsBattleCoins()
-	{
-		string token = Register("Ann", "ann@example.org")["User"]["UserToken"].str;
-		int coins = (int)Details(token)["BattleCoins"].n;
-		bool? paid = null;
-		string receipt = null;
-		AppStore.Buy("battlecoins_1000", (ok, product, r, signature) => { paid = ok; receipt = r; });
-		Wait(() => paid != null);
-		Assert.False(paid);
-
-		JSONObject credited = null;
-		_services.OnPaymentCompleted = r => credited = r;
-		_services.GooglePlayPaymentRequest(token, "battlecoins_1000", "order-1", "{\"orderId\":\"order-1\",\"productId\":\"battlecoins_5000\"}", string.Empty);
-		Wait(() => credited != null);
-		Assert.StartsWith("2002 GooglePlayPaymentResult", LastError);
-
-		paid = null;
 		AppStore.PayNextPurchase();
-		AppStore.Buy("battlecoins_1000", (ok, product, r, signature) => { paid = ok; receipt = r; });
-		Wait(() => paid != null);
-		string orderId = JSONObject.Create(receipt)["orderId"].str;
-		_services.GooglePlayPaymentRequest(token, "battlecoins_1000", orderId, receipt, string.Empty);
-		Wait(() => credited != null);
-		Assert.Equal(coins + 1000, (int)credited["User"]["BattleCoins"].n);
-
-		credited = null;
-		_services.GooglePlayPaymentRequest(token, "battlecoins_1000", orderId, receipt, string.Empty);
-		Wait(() => credited != null);
-		Assert.Null(credited);
-		Assert.Equal(coins + 1000, (int)Details(token)["BattleCoins"].n);
+		Play(pack);
+		Until(() => ItemHandler.Instance.BattleCoins == 1350, "the paid pack");
+		Assert.Equal(1350, Kept(s => s.ByName("Ann").BattleCoins));
 	}
 
-	[Fact]
-	public void AFailedRequestRaises2000WithItsMethodAndAKilledOneNothing()
+	/// <summary>A finger's tap on the piece's square.</summary>
+	void Tap(Component piece)
 	{
-		string token = Register("Ann", "ann@example.org")["User"]["UserToken"].str;
-		bool verified = false;
-		_services.OnVerifyUserTokenCompleted = () => verified = true;
-		_services.VerifyUserToken(token);
-		_services.KillAllRequests();
-		Engine.Run(1f);
-		Thread.Sleep(300);
-		Engine.Run(1f);
-		Assert.False(verified);
-		Assert.Empty(_errors);
+		Vector3 point = Camera.main.WorldToScreenPoint(piece.transform.position);
+		Play("tap " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
+	}
 
+	static string Formation()
+	{
+		return string.Join(" ", UnityEngine.Object.FindObjectsOfType<UnitScript>().Where(u => u.infoObject != null && u.infoObject.playerId == 1)
+			.OrderBy(u => u.infoObject.y * 10 + u.infoObject.x).Select(u => u.infoObject.rank));
+	}
+
+	/// <summary>
+	/// In the battle level's setup mode, paired with Bob (a client of his own): the setup is saved into
+	/// a slot, the board changed and the setup loaded back, renamed, and its slot cleared.
+	/// </summary>
+	[Fact]
+	public void ABoardSetupIsSavedIntoASlotLoadedBackRenamedAndCleared()
+	{
+		NewPlayer("Ann");
+		string token = NewPlayer("Bob");
+		_bob = new SmartFox();
+		_bob.AddEventListener(SFSEvent.CONNECTION, e => _bob.Send(new LoginRequest(token, "", GameServer.Zone)));
+		_bob.Connect(new ConfigData { Host = "127.0.0.1", Port = _server.RealtimePort, Zone = GameServer.Zone });
+		NewPhone("ann@example.org");
+		Play("press " + StartMenu + "battleButton");
+		Until(() => Kept(s => s.ByName("Ann").Searching) == GameVariationId.BATTLE, "Ann's search");
+		ISFSObject find = new SFSObject();
+		find.PutInt("gameId", 1);
+		find.PutInt("gameVariationId", GameVariationId.BATTLE);
+		_bob.Send(new ExtensionRequest("findOpponent", find));
+		Until(() => Shown(Menus + "BattleFormationMenu(Clone)/SaveBtn"), "the setup mode");
+		Frame();
+
+		string menu = Menus + "Load-Save-SetupMenu(Clone)/ActiveContainer/";
+		string saved = Formation();
+		Play("call BattleFormationMenu.SavePressed", "call " + menu + "#1/LoadSaveSetupMenuItem.onButtonPressed", "type " + menu + "#1/input Wall",
+			"call LoadSaveSetupMenu.OnSubmit");
+		Until(() => Kept(s => s.ByName("Ann").Setups.Count) == 1, "the setup saved");
+
+		List<UnitScript> pieces = UnityEngine.Object.FindObjectsOfType<UnitScript>().Where(u => u.infoObject != null && u.infoObject.playerId == 1).ToList();
+		Tap(pieces.First(u => u.infoObject.y == 3));
+		Tap(pieces.First(u => u.infoObject.y == 0 && u.infoObject.rank != pieces.First(p => p.infoObject.y == 3).infoObject.rank));
+		Assert.NotEqual(saved, Formation());
+		Play("call BattleFormationMenu.LoadPressed", "call " + menu + "Wall/LoadSaveSetupMenuItem.onButtonPressed", "call LoadSaveSetupMenu.OnSubmit");
+		Until(() => Formation() == saved, "the saved setup on the board");
+
+		Play("call BattleFormationMenu.SavePressed", "call " + menu + "Wall/LoadSaveSetupMenuItem.onButtonPressed", "type " + menu + "Wall/input Fort",
+			"call LoadSaveSetupMenu.OnSubmit");
+		Until(() => Kept(s => s.ByName("Ann").Setups[0].Name) == "Fort", "the setup renamed");
+		Play("call BattleFormationMenu.LoadPressed");
+		Until(() => Shown(menu + "Fort"), "the renamed slot");
+		Play("call " + menu + "Fort/LoadSaveSetupMenuItem.OnClearPressed");
+		Until(() => Kept(s => s.ByName("Ann").Setups.Count) == 0, "the slot cleared");
+		Until(() => BoardSetupHandler.Instance.BoardSetupList.All(b => b.isNew), "two empty slots");
+	}
+
+	/// <summary>
+	/// The leaderboard opens on the friends page, Ann (above every league's range: the top league's)
+	/// and her friend Bob by rating; each league's page lists its own players, and Ann's row is added
+	/// to her own league's page only. The search lists display names from three typed letters.
+	/// </summary>
+	[Fact]
+	public void TheLeaderboardShowsEachLeagueAndTheFriendsAndTheSearchListsNames()
+	{
+		NewPlayer("Ann");
+		NewPlayer("Bob");
+		NewPlayer("Bobby");
+		lock (_server.Lock)
+		{
+			var ann = _server.ByName("Ann");
+			var bob = _server.ByName("Bob");
+			ann.Rating = 2500;
+			bob.Rating = 1300;
+			ann.Buddies.Add(bob);
+			bob.Buddies.Add(ann);
+		}
+		NewPhone("ann@example.org");
+		Func<string> rows = () => string.Join(" ", GameObject.Find(Menus + "LeaderBoard(Clone)/ActiveContainer").GetComponentsInChildren<LeaderBoardItem>().Select(i => i.name));
+		Play("press " + StartMenu + "leaderboardButton");
+		Until(() => rows() == "Ann Bob", "the friends page");
+		foreach (string page in new[] { "1 Bobby", "2 Bob", "4 Ann" })
+		{
+			Play("call LeaderBoard.OpenLeaderboardList " + page.Split(' ')[0]);
+			Until(() => rows() == page.Split(' ')[1], "league " + page);
+		}
+
+		string search = Menus + "SearchMenu(Clone)/";
+		Play("call LeaderBoard.ClosePressed", "press " + StartMenu + "friendsButton", "call BuddyListMenu.SearchPressed", "type " + search + "inputfieldFix bo");
+		Assert.False(Shown(search + "ActiveContainer/Bob"));
+		Play("type " + search + "inputfieldFix bob");
+		Until(() => Shown(search + "ActiveContainer/Bobby"), "the names found");
+		Assert.Equal(new[] { "Bob", "Bobby" }, GameObject.Find(search + "ActiveContainer").GetComponentsInChildren<SearchMenuItem>().Select(i => i.name));
+	}
+
+	#endregion
+
+	#region The rules the jobs rest on
+
+	/// <summary>
+	/// A game older than the server's lowest version is sent to update; credentials saved on the phone
+	/// that the server refuses are forgotten, and the start shows the login start screen.
+	/// </summary>
+	[Fact]
+	public void AnOlderGameIsSentToUpdateAndRefusedSavedCredentialsAreForgotten()
+	{
+		NewPlayer("Ann");
+		Environment.SetEnvironmentVariable("MIN_BUILD_VERSION", "1.0.1");
+		NewPhone();
+		LogInFromTheLoginMenu("ann@example.org", "secret1");
+		Assert.Equal(Text("EXCEPTION_TITLE_UPDATE_NEEDED"), PopupTitle());
+		Assert.False(Shown(StartMenu + "battleButton"));
+
+		Environment.SetEnvironmentVariable("MIN_BUILD_VERSION", null);
+		lock (_server.Lock) _server.ByName("Ann").Password = "changed";
+		NewPhone("ann@example.org", false);
+		Assert.Equal("Ooops", PopupTitle());
+		Assert.False(PlayerPrefs.HasKey("SavedEmail"));
+		Assert.False(Shown(StartMenu + "battleButton"));
+	}
+
+	/// <summary>
+	/// Setups of quick battles are deleted at login, one request after the other through
+	/// BoardSetupHandler's queue, each deleted slot left empty.
+	/// </summary>
+	[Fact]
+	public void QuickBattleSetupsAreDeletedAtLoginOneAfterTheOther()
+	{
+		NewPlayer("Ann");
+		lock (_server.Lock)
+		{
+			var ann = _server.ByName("Ann");
+			ann.SetupSlots = 3;
+			ann.Setups.Add(new BoardSetup { Id = 101, Name = "Quick", Content = "<Units/>", GameVariationId = GameVariationId.QUICK_BATTLE });
+			ann.Setups.Add(new BoardSetup { Id = 102, Name = "Wall", Content = "<Units/>" });
+			ann.Setups.Add(new BoardSetup { Id = 103, Name = "Quick", Content = "<Units/>", GameVariationId = GameVariationId.QUICK_BATTLE });
+		}
+		NewPhone("ann@example.org");
+		Until(() => Kept(s => s.ByName("Ann").Setups.Count) == 1, "the quick battle setups deleted");
+		Assert.Equal("Wall", Kept(s => s.ByName("Ann").Setups[0].Name));
+		Until(() => BoardSetupHandler.Instance.BoardSetupList.Count(b => b.isNew) == 2, "the empty slots");
+		Assert.Equal(new[] { "Wall", null, null }, BoardSetupHandler.Instance.BoardSetupList.Select(b => b.name));
+	}
+
+	/// <summary>
+	/// A web API that refuses the connection shows the connection's error; one that takes the call and
+	/// never answers is given up after the login's time-out (ConnectionHandler counts each call
+	/// Services sends and receives), its calls dropped.
+	/// </summary>
+	[Fact]
+	public void AnUnreachableWebApiShowsTheErrorAndASilentOneTimesOut()
+	{
+		NewPlayer("Ann");
 		_server.Stop();
-		_services.VerifyUserToken(token);
-		Wait(() => verified);
-		Assert.False(verified);
-		Assert.Equal("2000 VerifyUsertoken", LastError);
+		NewPhone();
+		LogInFromTheLoginMenu("ann@example.org", "secret1");
+		Assert.Equal("Ooops", PopupTitle());
+
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		try
+		{
+			Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
+			Assert.True(Shown(Login + "SignInButton"));
+			Play("press " + Login + "SignInButton", "wait 7");
+			Assert.Equal("Ooops", TextAt(Popup + "popupTitle"));
+			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Request>().Length);
+			Play("wait 2");
+			Assert.Equal(Text("EXCEPTION_TITLE_RECONNECTION_TIME_OUT"), PopupTitle());
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<Request>());
+		}
+		finally { silent.Stop(); }
 	}
 
-	[Fact]
-	public void AProfileCanOnlyShowAnOwnedItem()
-	{
-		string token = Register("Ann", "ann@example.org")["User"]["UserToken"].str;
-		bool updated = false;
-		_services.OnProfileUpdated = () => updated = true;
-		_services.UpdateProfile(new Dictionary<string, string> { { "UnitImageSetId", "228" } }, 1, token);
-		Wait(() => updated);
-		Assert.False(updated);
-		Assert.StartsWith("2002 UpdateProfileResult", LastError);
-		Assert.Equal(229, (int)Details(token)["UnitImageSetId"].n);
-	}
+	#endregion
 }
