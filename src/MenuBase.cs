@@ -52,6 +52,7 @@ public class MenuBase : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		content.SetActive(true);
+		HideUnshown();
 		transform.SetAsLastSibling();
 
 		iTween.Stop(menu);
@@ -92,6 +93,14 @@ public class MenuBase : MonoBehaviour
 	#endregion Public Methods
 
 	#region Protected Methods
+	/// <summary>
+	/// Hides what the menu holds out of sight while it shows (a list's template and parked items).
+	/// Open calls it, as many menus skip the Awake that would.
+	/// </summary>
+	protected virtual void HideUnshown()
+	{
+	}
+
 	/// <summary>
 	/// Called by iTween by name when the opening tween ends. Buttons set up for the animation pop in
 	/// now, one after the other.

@@ -32,6 +32,11 @@ public class ScrollAbleMenuBase : MenuBase
 	protected override void Awake()
 	{
 		base.Awake();
+		HideUnshown();
+	}
+
+	protected override void HideUnshown()
+	{
 		ItemParent.SetActive(false);
 		InactiveContainer.gameObject.SetActive(false);
 	}

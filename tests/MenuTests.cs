@@ -3,7 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using Sfs2X.Util;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -62,9 +71,36 @@ public class MenuTests
 		GameServer server = GameServer.Start(port);
 		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
 		Scenes.Register();
+		// As a new process: LanguageManager and SaveAndLoad keep their first instance by a flag Engine.Reset leaves.
+		foreach (Type type in new[] { typeof(LanguageManager), typeof(SaveAndLoad) })
+		{
+			type.GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		}
 		Engine.LoadSceneNow("MPMainMenu");
 		return server;
 	}
+
+	/// <summary>Console commands, each followed by the frames of the pause it asks for.</summary>
+	static void Play(params string[] lines)
+	{
+		foreach (string line in lines) Engine.Run(ConsoleScreen.Execute(line));
+	}
+
+	/// <summary>Runs frames until done holds (10 s at most).</summary>
+	static void Until(Func<bool> done, string what)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(10);
+		while (!done() && DateTime.UtcNow < end)
+		{
+			Engine.Step(1f / 30f);
+			Thread.Sleep(5);
+		}
+		Assert.True(done(), "timed out waiting for " + what);
+	}
+
+	static bool Shown(string path) { return GameObject.Find(path) != null; }
+
+	static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	[Fact]
 	public void OpenShowsTheMenuOnTopWithItsPanelRestoredAndCloseHidesItTellingOnce()
@@ -221,5 +257,135 @@ public class MenuTests
 			Assert.False(menu.transform.Find("ItemParent").gameObject.activeSelf);
 		}
 		finally { server.Stop(); }
+	}
+
+	/// <summary>
+	/// Issue 7's job on the start's main menu scene, in Dutch: each menu InterfaceManager or MainMenu opens
+	/// comes up through its own Show path with the texts its code sets in the selected language, and its
+	/// close button's method hides it. Bob, a second player, holds the name a sign-in asks for and becomes
+	/// a friend. The battle's own menus (chat's lines, the opponent's profile, the setups) are the levels'.
+	/// </summary>
+	[Fact]
+	public void EachMenuOpensThroughItsShowPathWithTheSelectedLanguagesTextsAndClosesThroughItsButton()
+	{
+		const string Main = "Canvas/MainMenu/", Menus = "InterfaceManager/menuHolder/", Popup = "InterfaceManager/notificationMenu/";
+		string signInId = Environment.GetEnvironmentVariable("SIGNIN_TEST_ID"), signInName = Environment.GetEnvironmentVariable("SIGNIN_TEST_NAME");
+		GameServer server = StartMainMenuScene();
+		SmartFox bob = new SmartFox();
+		ILanguage nl = new NL();
+		try
+		{
+			LanguageManager.Instance.SetLanguage(LanguageTypes.Dutch);
+			string reply = new HttpClient().GetStringAsync("http://127.0.0.1:" + server.Port + "/RegisterPlayer?authTypeId=1&password=secret1&displayName=Bob&email=bob@example.org").Result;
+			string token = (string)JsonNode.Parse(reply)["RegisterPlayerResult"]["User"]["UserToken"];
+
+			// A new sign-in asks for a name; the one it suggests is Bob's.
+			Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", "fb-ann");
+			Environment.SetEnvironmentVariable("SIGNIN_TEST_NAME", "Bob");
+			Engine.Run(0.1f);
+			Play("press " + Main + "loginStartMenu/Loginfacebook");
+			string taken = Menus + "UsernameMenu(Clone)/inputField/_invalidText";
+			Until(() => Shown(taken) && TextAt(taken) == nl.getText("USERNAME_EXISTS"), "the username menu telling the name is taken");
+			// Its close goes back to the main menu, which the scene loads anew.
+			Play("call UsernameMenu.ClosePressed");
+			Assert.False(Shown(Menus + "UsernameMenu(Clone)"));
+			Until(() => Shown(Main + "loginStartMenu/loginStratego"), "the login start again");
+
+			Play("press " + Main + "loginStartMenu/loginStratego", "press " + Main + "loginMenu/ForgotPasswordButton",
+				"type " + Menus + "ForgotPasswordMenu(Clone)/emailInputField nobody", "call ForgotPasswordMenu.SubmitEmailPressed");
+			Assert.Equal(nl.getText("EMAIL_INVALID_TITLE"), TextAt(Popup + "popupTitle"));
+			Play("press " + Popup + "rightButton", "call ForgotPasswordMenu.ClosePressed", "press " + Main + "loginMenu/CloseButton");
+			Assert.False(Shown("InterfaceManager/notificationMenu") || Shown(Menus + "ForgotPasswordMenu(Clone)") || Shown(Main + "loginMenu"));
+
+			Play("press " + Main + "loginStartMenu/RegisterButton", "type " + Main + "registerMenu/RegisterEmail ann");
+			Assert.Equal(nl.getText("EMAIL_INVALID"), TextAt(Main + "registerMenu/RegisterEmail/_invalidText"));
+			Play("press " + Main + "registerMenu/CloseButton");
+			Assert.False(Shown(Main + "registerMenu"));
+			Play("press " + Main + "loginStartMenu/RegisterButton", "type " + Main + "registerMenu/RegisterEmail ann@example.org",
+				"type " + Main + "registerMenu/RegisterUser Ann");
+			Until(() => Shown(Main + "registerMenu/RegisterEmail/_checkImage") && Shown(Main + "registerMenu/RegisterUser/_checkImage"), "the checks");
+			Play("type " + Main + "registerMenu/RegisterPass secret1", "press " + Main + "registerMenu/RegisterButton");
+			Until(() => Shown(Main + "startMenu/playersOnlineText") && TextAt(Main + "startMenu/playersOnlineText") != "", "the start menu");
+			Assert.Equal(nl.getText("PLAYERS_ONLINE").Replace("[PlayersOnline]", "0"), TextAt(Main + "startMenu/playersOnlineText"));
+
+			// The shop: its categories, the remove-ads shop, and a purchase's success over the avatar shop,
+			// which parks the bought avatar out of sight (its Awake skips the list menu's).
+			string categories = Menus + "MainShopMenu(Clone)/scrollContent/BigShopMenuItem(Clone)#";
+			Play("press " + Main + "startMenu/ShopButton", "wait 0.5");
+			Assert.Equal(nl.getText("BATTLECOINS").ToUpper(), TextAt(Menus + "MainShopMenu(Clone)/scrollContent/BigShopMenuItem(Clone)/_description"));
+			Play("call " + categories + "6/ShopMenuItem.Pressed", "wait 0.5");
+			Assert.Equal(nl.getText("REMOVE_ADS_FOR_DAYS").Replace("[x]", "30"), TextAt(Menus + "RemoveAdsShopMenu(Clone)/scrollContent/ShopMenuItem(Clone)/_description"));
+			Play("call RemoveAdsShopMenu.BackPressed", "wait 0.5", "call " + categories + "2/ShopMenuItem.Pressed", "wait 0.5",
+				"call " + Menus + "AvatarShopMenu(Clone)/scrollContent/ShopMenuItem(Clone)#1/ShopMenuItem.Pressed");
+			Until(() => Shown(Menus + "PurchaseSuccesMenu(Clone)"), "the purchase's success");
+			Assert.Equal(nl.getText("PURCHASE_SUCCESSFULL_TEXT").Replace("[amount]", nl.getText("THIS")).Replace("[itemType]", nl.getText("AVATAR")),
+				TextAt(Menus + "PurchaseSuccesMenu(Clone)/itemDescriptionText"));
+			Play("call PurchaseSuccesMenu.ClosePressed");
+			Assert.False(Shown(Menus + "AvatarShopMenu(Clone)/InactiveContainer"));
+			Play("call AvatarShopMenu.ClosePressed");
+			Assert.False(Shown(Menus + "PurchaseSuccesMenu(Clone)") || Shown(Menus + "AvatarShopMenu(Clone)"));
+
+			// Bob's friend request in the messages; accepted, he is a friend, whose profile leads to a challenge.
+			bob.AddEventListener(SFSEvent.CONNECTION, e => bob.Send(new LoginRequest(token, "", GameServer.Zone)));
+			bob.AddEventListener(SFSEvent.LOGIN, e =>
+			{
+				ISFSObject request = new SFSObject();
+				request.PutUtfString("username", "Ann");
+				bob.Send(new ExtensionRequest("addFriend", request));
+			});
+			bob.Connect(new ConfigData { Host = "127.0.0.1", Port = server.RealtimePort, Zone = GameServer.Zone });
+			Until(() => { bob.ProcessEvents(); return Shown(Main + "startMenu/messagesButton/_messageCount"); }, "Bob's friend request");
+			Play("press " + Main + "startMenu/messagesButton");
+			Assert.Equal(nl.getText("INVITE_FRIEND_MESSAGE").Replace("[user]", "Bob"), TextAt(Menus + "MessageMenu(Clone)/ActiveContainer/Bob/Message"));
+			Play("call " + Menus + "MessageMenu(Clone)/ActiveContainer/Bob/MessageMenuItem.OnAcceptMessage", "call MessagesMenu.ClosePressed");
+			Assert.False(Shown(Menus + "MessageMenu(Clone)"));
+			Play("press " + Main + "startMenu/friendsButton");
+			FriendListItem friend = null;
+			Until(() => (friend = UnityEngine.Object.FindObjectsOfType<FriendListItem>().FirstOrDefault(i => i.name == "Bob")) != null, "Bob in the friends' list");
+			friend.ButtonPressedFunc();
+			Until(() => Shown(Menus + "BuddyProfileMenu(Clone)/friendName") && TextAt(Menus + "BuddyProfileMenu(Clone)/friendName") == "Bob", "Bob's profile");
+			Play("call BuddyProfileMenu.ChallengePressed");
+			Assert.False(Shown(Menus + "BuddyProfileMenu(Clone)"));
+
+			// The rest have no text of the code's own: each opens through its path and its close method hides it.
+			string[][] walks =
+			{
+				new[] { "ChallengeMenu", "call ChallengeMenu.ClosePressed" },
+				new[] { "SearchMenu", "call BuddyListMenu.SearchPressed", "call SearchMenu.ClosePressed" },
+				new[] { "RecentlyMetMenu", "call BuddyListMenu.OnRecentlyMet", "call RecentlyMetMenu.ClosePressed" },
+				new[] { "EmailMenu", "call BuddyListMenu.EmailPressed", "call EmailMenu.ClosePressed" },
+				new[] { "BuddyListMenu", "call BuddyListMenu.ClosePressed" },
+				new[] { "LeaderBoard", "press " + Main + "startMenu/leaderboardButton", "call LeaderBoard.ClosePressed" },
+				new[] { "OptionsMenu", "press " + Main + "startMenu/settingsButton", "call OptionsMenuScript.ClosePressed" },
+				new[] { "AvatarMenu", "press " + Main + "startMenu/profileButton", "call UserProfileMenu.AvatarPressed", "call AvatarMenu.ClosePressed" },
+				new[] { "UnitSelectMenu", "press " + Main + "startMenu/profileButton", "call UserProfileMenu.UnitStylePressed", "call UnitSelectMenu.ClosePressed" },
+				new[] { "BoardSelectMenu", "press " + Main + "startMenu/profileButton", "call UserProfileMenu.BoardStylePressed", "call BoardSelectMenu.ClosePressed" },
+				new[] { "ChatMenu", "call InterfaceManager.ChatButtonClicked", "call ChatMenu.ClosePressed" },
+				new[] { "UserProfileMenu", "press " + Main + "startMenu/profileButton", "call UserProfileMenu.ClosePressed" },
+			};
+			foreach (string[] walk in walks)
+			{
+				Play(walk.Skip(1).Take(walk.Length - 2).ToArray());
+				Assert.True(Shown(Menus + walk[0] + "(Clone)"), walk[0] + " opens");
+				Play(walk[walk.Length - 1]);
+				Assert.False(Shown(Menus + walk[0] + "(Clone)"), walk[0] + " closes");
+			}
+
+			// The profile's log out asks first, in Dutch; no keeps the player in.
+			Play("press " + Main + "startMenu/profileButton", "call UserProfileMenu.LogoutPressed");
+			Assert.Equal(nl.getText("LOGOUT").ToUpper(), TextAt(Popup + "popupTitle"));
+			Assert.Equal(nl.getText("NO"), TextAt(Popup + "buttonBlueText"));
+			Play("press " + Popup + "rightButton");
+			Assert.False(Shown("InterfaceManager/notificationMenu"));
+			Assert.True(Shown(Main + "startMenu/battleButton"));
+		}
+		finally
+		{
+			LanguageManager.Instance.SetLanguage(LanguageTypes.English);
+			Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", signInId);
+			Environment.SetEnvironmentVariable("SIGNIN_TEST_NAME", signInName);
+			bob.Disconnect();
+			server.Stop();
+		}
 	}
 }
