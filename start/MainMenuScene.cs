@@ -4,9 +4,8 @@
 // a component beside the field's own (the start menu's avatar image and online count text, LoginEmail's
 // InputFieldActiveFix, the register fields' RegisterInputField), one of two fields of a kind that must not
 // share an object (the two toasts), or a button wired to a method. InterfaceManager is the one every scene
-// holds (LevelScenes.cs).
+// holds; Interface, Child and Button are in LevelScenes.cs.
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -21,17 +20,17 @@ public static partial class Scenes
 		canvas.SetActive(false);
 		((RectTransform)canvas.transform).sizeDelta = new Vector2(1080f, 1920f);
 
-		GameObject background = Part(canvas, "MainMenuAnimation");
+		GameObject background = Child(canvas, "MainMenuAnimation");
 		((RectTransform)background.transform).sizeDelta = new Vector2(1080f, 1920f);
 		foreach (string landscape in new[] { "GrassBg", "CityBg", "DesertBg" })
 		{
 			// The three landscapes' art, of one 16:9 size.
-			((RectTransform)Part(background, landscape, typeof(Image)).transform).sizeDelta = new Vector2(3413f, 1920f);
+			((RectTransform)Child(background, landscape, typeof(Image)).transform).sizeDelta = new Vector2(3413f, 1920f);
 		}
 		background.AddComponent<MainMenuAnimation>();
 
-		MainMenuMenus(Part(canvas, "MainMenu"));
-		Toasts(Part(canvas, "MessageNotifications"));
+		MainMenuMenus(Child(canvas, "MainMenu"));
+		Toasts(Child(canvas, "MessageNotifications"));
 		// InterfaceManager, as every scene holds it, wakes first: MainMenu finds it as it wakes.
 		Interface();
 		canvas.SetActive(true);
@@ -42,9 +41,9 @@ public static partial class Scenes
 	{
 		foreach (string name in new[] { "_friendOnlineNotification", "_friendRequestNotification" })
 		{
-			GameObject toast = Part(root, name);
+			GameObject toast = Child(root, name);
 			((RectTransform)toast.transform).sizeDelta = new Vector2(400f, 100f);
-			Part(toast, "_avatar", typeof(Image), typeof(AvatarScript));
+			Child(toast, "_avatar", typeof(Image), typeof(AvatarScript));
 			toast.AddComponent<Notification>();
 		}
 		root.AddComponent<MessageNotifications>();
@@ -53,35 +52,35 @@ public static partial class Scenes
 	/// <summary>MainMenu with its menus (hidden until it shows one), the reset progress menu and the top-right buttons.</summary>
 	static void MainMenuMenus(GameObject root)
 	{
-		GameObject start = Part(root, "startMenu");
-		Part(start, "avatar", typeof(Image), typeof(AvatarScript));
-		Part(start, "playersOnlineText", typeof(Text), typeof(MultiLanguageComponent));
+		GameObject start = Child(root, "startMenu");
+		Child(start, "avatar", typeof(Image), typeof(AvatarScript));
+		Child(start, "playersOnlineText", typeof(Text), typeof(MultiLanguageComponent));
 		StartMenu startMenu = start.AddComponent<StartMenu>();
-		Wire(startMenu.battleButton.gameObject, startMenu.BattleClicked);
-		Wire(startMenu.quickBattleButton.gameObject, startMenu.QuickBattleClicked);
-		Wire(startMenu.friendsButton.gameObject, startMenu.BuddiesPressed);
-		Wire(startMenu.leaderboardButton.gameObject, startMenu.LeaderboardPressed);
+		Button(startMenu.battleButton.gameObject, null, null).onClick.AddListener(startMenu.BattleClicked);
+		Button(startMenu.quickBattleButton.gameObject, null, null).onClick.AddListener(startMenu.QuickBattleClicked);
+		Button(startMenu.friendsButton.gameObject, null, null).onClick.AddListener(startMenu.BuddiesPressed);
+		Button(startMenu.leaderboardButton.gameObject, null, null).onClick.AddListener(startMenu.LeaderboardPressed);
 
-		LoginStartMenu loginStartMenu = Part(root, "loginStartMenu", typeof(LoginStartMenu)).GetComponent<LoginStartMenu>();
-		Wire(Find(loginStartMenu, "loginStratego"), loginStartMenu.onLoginStratego);
-		Wire(Find(loginStartMenu, "Loginfacebook"), loginStartMenu.LoginWithFacebook);
-		Wire(Find(loginStartMenu, "LoginMobileService"), loginStartMenu.OnLoginMobileService);
-		Wire(Part(loginStartMenu.gameObject, "RegisterButton"), loginStartMenu.onRegisterStratego);
+		LoginStartMenu loginStartMenu = Child(root, "loginStartMenu", typeof(LoginStartMenu)).GetComponent<LoginStartMenu>();
+		Button(loginStartMenu.gameObject, "loginStratego", null).onClick.AddListener(loginStartMenu.onLoginStratego);
+		Button(loginStartMenu.gameObject, "Loginfacebook", null).onClick.AddListener(loginStartMenu.LoginWithFacebook);
+		Button(loginStartMenu.gameObject, "LoginMobileService", null).onClick.AddListener(loginStartMenu.OnLoginMobileService);
+		Button(loginStartMenu.gameObject, "RegisterButton", null).onClick.AddListener(loginStartMenu.onRegisterStratego);
 
-		GameObject login = Part(root, "loginMenu");
-		InputFieldActiveFix loginEmail = Part(login, "LoginEmail", typeof(InputFieldActiveFix)).GetComponent<InputFieldActiveFix>();
+		GameObject login = Child(root, "loginMenu");
+		InputFieldActiveFix loginEmail = Child(login, "LoginEmail", typeof(InputFieldActiveFix)).GetComponent<InputFieldActiveFix>();
 		LoginMenu loginMenu = login.AddComponent<LoginMenu>();
 		loginEmail.onEndEdit.AddListener(text => loginMenu.onSubmitInput());
-		Wire(Find(loginMenu, "SignInButton"), loginMenu.Login);
-		Wire(Find(loginMenu, "ClearButton"), loginEmail.ClearField);
-		Wire(Part(login, "RegisterButton"), loginMenu.Register);
-		Wire(Part(login, "ForgotPasswordButton"), loginMenu.OnForgotPasswordPressed);
-		Wire(Part(login, "CloseButton"), loginMenu.ClosePressed);
+		Button(loginMenu.gameObject, "SignInButton", null).onClick.AddListener(loginMenu.Login);
+		Button(loginMenu.gameObject, "ClearButton", null).onClick.AddListener(loginEmail.ClearField);
+		Button(login, "RegisterButton", null).onClick.AddListener(loginMenu.Register);
+		Button(login, "ForgotPasswordButton", null).onClick.AddListener(loginMenu.OnForgotPasswordPressed);
+		Button(login, "CloseButton", null).onClick.AddListener(loginMenu.ClosePressed);
 
-		GameObject register = Part(root, "registerMenu");
-		InputField email = Part(register, "RegisterEmail", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
-		InputField user = Part(register, "RegisterUser", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
-		InputField password = Part(register, "RegisterPass", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
+		GameObject register = Child(root, "registerMenu");
+		InputField email = Child(register, "RegisterEmail", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
+		InputField user = Child(register, "RegisterUser", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
+		InputField password = Child(register, "RegisterPass", typeof(InputField), typeof(RegisterInputField)).GetComponent<InputField>();
 		RegisterMenu registerMenu = register.AddComponent<RegisterMenu>();
 		email.onValueChanged.AddListener(text => registerMenu.OnValueChangedEmail());
 		email.onEndEdit.AddListener(text => registerMenu.CheckEmail());
@@ -89,46 +88,26 @@ public static partial class Scenes
 		user.onEndEdit.AddListener(text => registerMenu.CheckUsername());
 		password.onValueChanged.AddListener(text => registerMenu.OnValueChangedPassword1());
 		password.onEndEdit.AddListener(text => registerMenu.CheckPassword1());
-		Wire(Find(registerMenu, "RegisterButton"), registerMenu.RegisterPressed);
-		Wire(Part(register, "CloseButton"), registerMenu.ClosePressed);
+		Button(registerMenu.gameObject, "RegisterButton", null).onClick.AddListener(registerMenu.RegisterPressed);
+		Button(register, "CloseButton", null).onClick.AddListener(registerMenu.ClosePressed);
 
 		// Nothing in the code opens the reset progress menu: a button of the scene does.
-		ResetProgressMenu resetProgressMenu = Part(root, "resetProgressMenu", typeof(ResetProgressMenu)).GetComponent<ResetProgressMenu>();
-		Wire(Part(resetProgressMenu.gameObject, "ResetButton"), resetProgressMenu.OnResetPressed);
-		Wire(Part(resetProgressMenu.gameObject, "ExitButton"), resetProgressMenu.OnExitPressed);
+		ResetProgressMenu resetProgressMenu = Child(root, "resetProgressMenu", typeof(ResetProgressMenu)).GetComponent<ResetProgressMenu>();
+		Button(resetProgressMenu.gameObject, "ResetButton", null).onClick.AddListener(resetProgressMenu.OnResetPressed);
+		Button(resetProgressMenu.gameObject, "ExitButton", null).onClick.AddListener(resetProgressMenu.OnExitPressed);
 
-		MainMenuTopRightButtonScript topRightButtons = Part(root, "topRightButtons", typeof(MainMenuTopRightButtonScript)).GetComponent<MainMenuTopRightButtonScript>();
-		Wire(Part(topRightButtons.gameObject, "ResetProgressButton"), resetProgressMenu.Show);
+		MainMenuTopRightButtonScript topRightButtons = Child(root, "topRightButtons", typeof(MainMenuTopRightButtonScript)).GetComponent<MainMenuTopRightButtonScript>();
+		Button(topRightButtons.gameObject, "ResetProgressButton", null).onClick.AddListener(resetProgressMenu.Show);
 		MainMenu mainMenu = root.AddComponent<MainMenu>();
-		Wire(topRightButtons.tutorialButton, mainMenu.LoadTutorial);
-		Wire(startMenu.profileButton.gameObject, mainMenu.ProfileClicked);
-		Wire(startMenu.messagesButton.gameObject, mainMenu.MessagesClicked);
+		Button(topRightButtons.tutorialButton, null, null).onClick.AddListener(mainMenu.LoadTutorial);
+		Button(startMenu.profileButton.gameObject, null, null).onClick.AddListener(mainMenu.ProfileClicked);
+		Button(startMenu.messagesButton.gameObject, null, null).onClick.AddListener(mainMenu.MessagesClicked);
 		startMenu.messagesButton.gameObject.AddComponent<MessageButtonIndicator>();
-		Wire(startMenu.settingsButton.gameObject, mainMenu.SettingsClicked);
-		Wire(Part(startMenu.gameObject, "ShopButton"), mainMenu.ShopClicked);
+		Button(startMenu.settingsButton.gameObject, null, null).onClick.AddListener(mainMenu.SettingsClicked);
+		Button(startMenu.gameObject, "ShopButton", null).onClick.AddListener(mainMenu.ShopClicked);
 		foreach (MenuBase menu in new MenuBase[] { loginStartMenu, loginMenu, registerMenu, resetProgressMenu })
 		{
 			menu.gameObject.SetActive(false);
 		}
-	}
-
-	/// <summary>A child named after the field it stands for (the engine fills that field with it), with the components given.</summary>
-	static GameObject Part(GameObject parent, string name, params System.Type[] components)
-	{
-		GameObject part = new GameObject(name);
-		part.transform.SetParent(parent.transform, false);
-		foreach (System.Type component in components) part.AddComponent(component);
-		return part;
-	}
-
-	static GameObject Find(Component owner, string name)
-	{
-		return owner.transform.Find(name).gameObject;
-	}
-
-	/// <summary>A button on the object that calls the method, as the scene wires it.</summary>
-	static void Wire(GameObject button, UnityAction method)
-	{
-		(button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick.AddListener(method);
 	}
 }
