@@ -58,7 +58,11 @@ public class GameRoom
 
 	void ToBoth(string cmd, JsonObject p)
 	{
-		for (int seat = 1; seat <= 2; seat++) GameServer.Send(_seats[seat], GameServer.Ext(cmd, (JsonObject)p.DeepClone()));
+		for (int seat = 1; seat <= 2; seat++)
+		{
+			// A player who has gone on to another game hears no more of this one (its end after both were away too long).
+			if (_seats[seat].Room == null || _seats[seat].Room == this) GameServer.Send(_seats[seat], GameServer.Ext(cmd, (JsonObject)p.DeepClone()));
+		}
 	}
 
 	JsonObject Clock(JsonObject p)
