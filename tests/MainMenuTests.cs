@@ -214,7 +214,7 @@ public class MainMenuTests : IDisposable
 			request.PutUtfString("username", "Ann");
 			bob.Send(new ExtensionRequest("addFriend", request));
 
-			Until(() => Shown(StartMenu + "messagesButton/_messageCount"), "the message badge");
+			Until(() => Shown(StartMenu + "messagesButton/_messageCount") && TextAt(StartMenu + "messagesButton/_messageCount") != "", "the message badge");
 			Assert.Equal("1", TextAt(StartMenu + "messagesButton/_messageCount"));
 			Play("press " + StartMenu + "messagesButton");
 			Assert.Equal("Bob wants to be your friend.", TextAt(Menus + "MessageMenu(Clone)/ActiveContainer/Bob/Message"));
