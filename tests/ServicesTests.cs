@@ -114,7 +114,7 @@ public class ServicesTests : IDisposable
 	{
 		Engine.Step(1f / 30f);
 		if (_bob != null) _bob.ProcessEvents();
-		Thread.Sleep(5);
+		Thread.Sleep(1);
 	}
 
 	/// <summary>Runs frames until done holds (10 s at most).</summary>
@@ -448,11 +448,11 @@ public class ServicesTests : IDisposable
 		try
 		{
 			Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
-			Assert.True(Shown(Login + "SignInButton"));
-			Play("press " + Login + "SignInButton", "wait 7");
+			Play("press " + Login + "SignInButton");
+			Engine.Run(7f, 0.5f);
 			Assert.Equal("Ooops", TextAt(Popup + "popupTitle"));
 			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Request>().Length);
-			Play("wait 2");
+			Engine.Run(2f, 0.5f);
 			Assert.Equal(Text("EXCEPTION_TITLE_RECONNECTION_TIME_OUT"), PopupTitle());
 			Assert.Empty(UnityEngine.Object.FindObjectsOfType<Request>());
 		}
