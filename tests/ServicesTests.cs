@@ -114,7 +114,7 @@ public class ServicesTests : IDisposable
 	{
 		Engine.Step(1f / 30f);
 		if (_bob != null) _bob.ProcessEvents();
-		Thread.Sleep(1);
+		Thread.Sleep(10);
 	}
 
 	/// <summary>Runs frames until done holds (10 s at most).</summary>
