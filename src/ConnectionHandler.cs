@@ -391,8 +391,9 @@ public class ConnectionHandler : Singleton<ConnectionHandler>
     
     public void OnInternetAvailable()
     {
-        // This also stops the keep-alive loop started in SingletonAwake.
+        // This also stops the keep-alive loop started in SingletonAwake, so it starts again.
         StopAllCoroutines();
+        StartCoroutine(KeepAliveInterval());
         _checkingInternet = false;
         _pingpongTimeout1Active = false;
         _pingpongTime = 0f;

@@ -3,7 +3,7 @@ using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
-/// Plays a unit's animations through its SkeletonAnimation (on it or a child): idle, highlighted while
+/// Plays a unit's animations through its SkeletonAnimation (on it or a child, a pooled unit's too): idle, highlighted while
 /// selected, a glow pulse, its appearance, and in the attack animation its part of the battle.
 /// </summary>
 public class UnitAnimationScript : MonoBehaviour
@@ -12,7 +12,7 @@ public class UnitAnimationScript : MonoBehaviour
 	{
 		get
 		{
-			return GetComponentInChildren<SkeletonAnimation>().state;
+			return GetComponentInChildren<SkeletonAnimation>(true).state;
 		}
 	}
 

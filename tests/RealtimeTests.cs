@@ -499,6 +499,10 @@ public class RealtimeTests : IDisposable
 
 	#region Job 5: reconnect
 
+	/// <summary>
+	/// Ann's app goes to the background (no frames run, nothing sent) past the server's idle limit, while
+	/// Bob keeps sending: the server drops her connection, and on her return the game reconnects and rejoins.
+	/// </summary>
 	[Fact]
 	public void ADroppedConnectionReconnectsRejoinsTheRoomAndPlayGoesOn()
 	{
@@ -509,7 +513,11 @@ public class RealtimeTests : IDisposable
 		MultiplayerManager.Battle.OnSetupBoard = (start, you, setup, owners) => boardAgain = you == 1 && setup.Count(v => v > 0) == AnnsArmy.Count;
 		MultiplayerManager.Battle.OnGameStarted = () => resumed = true;
 
-		Kept(k => k.ByName("Ann").Session).Close();
+		lock (_server.Lock) _server.IdleSeconds = 1;
+		Engine.Broadcast("OnApplicationPause", true);
+		for (int i = 0; i < 8; i++) { bob.Send("keepAlive"); Thread.Sleep(250); }
+		lock (_server.Lock) _server.IdleSeconds = 90;
+		Engine.Broadcast("OnApplicationPause", false);
 		Until(() => loader == "LOADER_RECONNECT", "the reconnect loader");
 		Until(() => bob.Got("playerDisappeared") != null, "Bob told");
 		Until(() => resumed && bob.Got("gameResumed") != null, "the rejoin");
@@ -519,6 +527,12 @@ public class RealtimeTests : IDisposable
 		MultiplayerManager.Battle.MakeMove(At(5, 2), At(5, 3));
 		Until(() => bob.Got("moveResult") != null, "the move after the rejoin");
 		Assert.Equal(34, bob.Got("moveResult").GetInt("to"));
+
+		// The keep-alive loop runs on after the reconnect: 61 s pass, the server speaking often enough for the silence watch.
+		lock (_server.Lock) _server.KeepAliveSeconds = 0.1;
+		double heard = Kept(k => k.ByName("Ann").Session.LastHeard);
+		for (int i = 0; i < 122; i++) { Engine.Step(0.5f); Thread.Sleep(30); }
+		Until(() => Kept(k => k.ByName("Ann").Session.LastHeard) > heard, "Ann's keep-alive");
 	}
 
 	/// <summary>The opponent's drop shows the loader and its return hides it; our draw offer's timer keeps running.</summary>

@@ -189,8 +189,7 @@ public class GameRoom
 			GameServer.Send(player, GameServer.Ext("error", new JsonObject { { "message", "Move refused: " + refused } }));
 			return;
 		}
-		_buffer[seat] = Math.Max(0, _buffer[seat] - Math.Max(0, _turnUsed - _timePerMove));
-		_turnUsed = 0;
+		NewTurn();
 		_turn = Other(seat);
 		if (_owners[to] == 0)
 		{
@@ -237,6 +236,13 @@ public class GameRoom
 			if (_owners[square] != 0 || Lakes.Contains(square)) return "the way is blocked";
 		}
 		return null;
+	}
+
+	/// <summary>The turn ends: the time it ran over its time per move is taken from the buffer of the seat on turn.</summary>
+	void NewTurn()
+	{
+		_buffer[_turn] = Math.Max(0, _buffer[_turn] - Math.Max(0, _turnUsed - _timePerMove));
+		_turnUsed = 0;
 	}
 
 	void Place(int from, int to)
@@ -335,11 +341,13 @@ public class GameRoom
 		GameServer.Send(_seats[Other(seat)], GameServer.Ext("playerDisappeared", new JsonObject()));
 	}
 
-	/// <summary>The room, the game's state and the board to the player who is back; the game resumes for both.</summary>
+	/// <summary>The room, the game's state and the board to the player who is back; the game resumes for both, with the
+	/// turn begun anew as both clients count it (its time so far charged as a move's).</summary>
 	public void Rejoin(Player player)
 	{
 		int seat = Seat(player);
 		_awaySince[seat] = null;
+		if (_started) NewTurn();
 		SendRoom(seat);
 		GameServer.Send(player, GameServer.Ext("reconnected", Clock(new JsonObject { { "opponentName", _seats[Other(seat)].DisplayName }, { "seat", seat } })));
 		if (_boardSent) SendView(seat);

@@ -1,8 +1,8 @@
 // Stand-in for the game's server: the realtime side that the Sfs2X client stand-in (stubs/Sfs2X) talks to,
 // on 127.0.0.1:RealtimePort, one line of JSON each way per message. Login by the web API's token, the
-// online count, keep-alive, buddies and friend requests, challenges as invitations, matchmaking into
-// game rooms (GameRoom.cs), chat in the room, and rejoining the room after a reconnect. Every handler
-// runs with Lock held, on the same players as the web API.
+// online count, keep-alive (a silent user is dropped), buddies and friend requests, challenges as invitations,
+// matchmaking into game rooms (GameRoom.cs), chat in the room, and rejoining the room after a reconnect. Every
+// handler runs with Lock held, on the same players as the web API.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -32,6 +32,8 @@ public class Session
 	readonly TcpClient _tcp;
 	readonly StreamWriter _writer;
 	public Player Player;
+	/// <summary>When the client last sent anything (the server's Now).</summary>
+	public double LastHeard;
 
 	public Session(TcpClient tcp)
 	{
@@ -57,6 +59,9 @@ public partial class GameServer
 	/// <summary>The server speaks at least this often (seconds), so the client's 10 s silence watch stays quiet; it
 	/// tells the online count with it, which a start menu shown after the login's own count hears so.</summary>
 	public double KeepAliveSeconds = 2;
+	/// <summary>A connection the client leaves silent this long (seconds) is dropped, as a realtime server drops an idle
+	/// user: above the game's own keep-alive period (60 s), so only an app that stopped running (in the background) loses it.</summary>
+	public double IdleSeconds = 90;
 	public const int AnswerSeconds = 30;
 
 	class FriendRequest { public int Id; public Player From; public Player To; }
@@ -111,7 +116,7 @@ public partial class GameServer
 			TcpClient tcp;
 			try { tcp = _listener.AcceptTcpClient(); }
 			catch (Exception) { return; }
-			Session session = new Session(tcp);
+			Session session = new Session(tcp) { LastHeard = Now };
 			lock (Lock) _sessions.Add(session);
 			new Thread(() => Read(tcp, session)) { IsBackground = true, Name = "Realtime session" }.Start();
 		}
@@ -128,6 +133,7 @@ public partial class GameServer
 				JsonNode message = JsonNode.Parse(line);
 				lock (Lock)
 				{
+					session.LastHeard = Now;
 					try { Handle(session, message); }
 					catch (Exception e) { Console.Error.WriteLine("Server; realtime; " + e); }
 				}
@@ -159,6 +165,7 @@ public partial class GameServer
 					foreach (Session s in _sessions.Where(s => s.Player != null)) s.Send(Ext("keepAlive", new JsonObject()));
 					UserCount();
 				}
+				foreach (Session s in _sessions.Where(s => now - s.LastHeard > IdleSeconds)) s.Close();
 				foreach (GameRoom room in _rooms.ToList()) room.Tick(now - last);
 				_rooms.RemoveAll(r => r.Over);
 				_challenges.RemoveAll(c => now > c.Expires);
