@@ -134,6 +134,25 @@ public class EN : ILanguage
 		{ "TIP_SPY_BEAT_MARSHEL_TEXT", "The Spy is the only unit that beats the Marshal, but only when the Spy attacks." },
 		{ "CAMPAIGN_STORY_TITLE_QUARTERMASTER", "Quartermaster" },
 
+		// Tutorial: the story panels' texts, TUTORIAL_TEXT_<story>_<index>
+		{ "TUTORIAL_TEXT_0_0", "Welcome to the battlefield, commander! I'll show you how to lead an army. You win by capturing the enemy's Flag." },
+		{ "TUTORIAL_TEXT_1_0", "This is your army, the red pieces at the bottom. Each piece shows its rank: the higher the rank, the stronger the piece." },
+		{ "TUTORIAL_TEXT_2_0", "Tap your Major to select it, then tap the lit square to move it there. A piece moves one square at a time: forward, back or sideways, never diagonally." },
+		{ "TUTORIAL_TEXT_3_0", "This is your Flag, next to your General. The Flag can't move, and if the enemy captures it you lose, so keep it well guarded." },
+		{ "TUTORIAL_TEXT_4_0", "Here is the enemy's army. You can't see the ranks of its pieces: a piece shows its rank only when it fights." },
+		{ "TUTORIAL_TEXT_5_0", "You and the enemy take turns, one move each. Move your Lieutenant towards the enemy and attack the piece in its way by moving onto its square." },
+		{ "TUTORIAL_TEXT_6_0", "Your Lieutenant attacked a Captain and lost. In a fight the higher rank wins, and the loser leaves the board." },
+		{ "TUTORIAL_TEXT_7_0", "Now you know where the enemy Captain stands. Move your Major up and attack it: a Major outranks a Captain." },
+		{ "TUTORIAL_TEXT_8_0", "Well done, your Major beat the Captain and took its square! Now move your Miner up and attack. Miners are the only pieces that can defuse Bombs." },
+		{ "TUTORIAL_TEXT_9_0", "Your Miner met an enemy Miner. When two pieces of the same rank fight, both leave the board." },
+		{ "TUTORIAL_TEXT_10_0", "Meet three more of your pieces: the Scout, the Colonel and the Marshal, your strongest piece." },
+		{ "TUTORIAL_TEXT_11_0", "A Scout can move any number of empty squares in a straight line. Move your Scout forward, then far along the row, and attack the enemy piece there." },
+		{ "TUTORIAL_TEXT_12_0", "Your Scout lost, but it revealed an enemy Lieutenant. Send your Colonel to attack it." },
+		{ "TUTORIAL_TEXT_13_0", "Your Colonel beat the Lieutenant, but then the enemy General attacked it. A General outranks a Colonel, so your Colonel is gone." },
+		{ "TUTORIAL_TEXT_14_0", "Only your Marshal outranks the enemy General. Move your Marshal up and attack it. Beware of the enemy Spy: it beats a Marshal when the Spy attacks." },
+		{ "TUTORIAL_TEXT_15_0", "Your Marshal beat the General! Now march your Marshal into the enemy's back row and capture their Flag." },
+		{ "TUTORIAL_TEXT_16_0", "You captured the enemy Flag and won the battle! You're ready to take on real opponents now." },
+
 		// Pause, draw and surrender
 		{ "PAUSE_REQUEST_TITLE", "Pause" },
 		{ "PAUSE_REQUEST_TEXT", "Ask your opponent to pause the battle?" },

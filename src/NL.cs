@@ -134,6 +134,25 @@ public class NL : ILanguage
 		{ "TIP_SPY_BEAT_MARSHEL_TEXT", "De Spion is het enige stuk dat de Maarschalk verslaat, maar alleen als de Spion aanvalt." },
 		{ "CAMPAIGN_STORY_TITLE_QUARTERMASTER", "Kwartiermeester" },
 
+		// Tutorial: the story panels' texts, TUTORIAL_TEXT_<story>_<index>
+		{ "TUTORIAL_TEXT_0_0", "Welkom op het slagveld, commandant! Ik laat je zien hoe je een leger aanvoert. Je wint door de Vlag van de vijand te veroveren." },
+		{ "TUTORIAL_TEXT_1_0", "Dit is jouw leger, de rode stukken onderaan. Elk stuk toont zijn rang: hoe hoger de rang, hoe sterker het stuk." },
+		{ "TUTORIAL_TEXT_2_0", "Tik op je Majoor om hem te kiezen en tik dan op het verlichte vak om hem daarheen te zetten. Een stuk gaat één vak tegelijk: vooruit, achteruit of opzij, nooit schuin." },
+		{ "TUTORIAL_TEXT_3_0", "Dit is je Vlag, naast je Generaal. De Vlag kan niet bewegen, en als de vijand hem verovert verlies je, dus bewaak hem goed." },
+		{ "TUTORIAL_TEXT_4_0", "Hier is het leger van de vijand. Je ziet de rangen van zijn stukken niet: een stuk toont zijn rang pas als het vecht." },
+		{ "TUTORIAL_TEXT_5_0", "Jij en de vijand zijn om de beurt aan zet, één zet per keer. Zet je Luitenant richting de vijand en val het stuk op zijn weg aan door op zijn vak te gaan staan." },
+		{ "TUTORIAL_TEXT_6_0", "Je Luitenant viel een Kapitein aan en verloor. In een gevecht wint de hoogste rang, en de verliezer gaat van het bord." },
+		{ "TUTORIAL_TEXT_7_0", "Nu weet je waar de Kapitein van de vijand staat. Zet je Majoor erheen en val hem aan: een Majoor is hoger dan een Kapitein." },
+		{ "TUTORIAL_TEXT_8_0", "Goed gedaan, je Majoor versloeg de Kapitein en nam zijn vak in! Zet nu je Mineur naar voren en val aan. Alleen Mineurs kunnen Bommen onschadelijk maken." },
+		{ "TUTORIAL_TEXT_9_0", "Je Mineur trof een Mineur van de vijand. Als twee stukken van dezelfde rang vechten, gaan ze allebei van het bord." },
+		{ "TUTORIAL_TEXT_10_0", "Maak kennis met nog drie van je stukken: de Verkenner, de Kolonel en de Maarschalk, je sterkste stuk." },
+		{ "TUTORIAL_TEXT_11_0", "Een Verkenner mag over elk aantal lege vakken in een rechte lijn gaan. Zet je Verkenner naar voren, dan ver langs de rij, en val daar het stuk van de vijand aan." },
+		{ "TUTORIAL_TEXT_12_0", "Je Verkenner verloor, maar liet een Luitenant van de vijand zien. Stuur je Kolonel erop af." },
+		{ "TUTORIAL_TEXT_13_0", "Je Kolonel versloeg de Luitenant, maar toen viel de Generaal van de vijand hem aan. Een Generaal is hoger dan een Kolonel, dus je Kolonel is verloren." },
+		{ "TUTORIAL_TEXT_14_0", "Alleen je Maarschalk is hoger dan de Generaal van de vijand. Zet je Maarschalk naar voren en val hem aan. Pas op voor de Spion van de vijand: die verslaat een Maarschalk als de Spion aanvalt." },
+		{ "TUTORIAL_TEXT_15_0", "Je Maarschalk versloeg de Generaal! Trek nu met je Maarschalk naar de achterste rij van de vijand en verover zijn Vlag." },
+		{ "TUTORIAL_TEXT_16_0", "Je hebt de Vlag van de vijand veroverd en de strijd gewonnen! Nu ben je klaar voor echte tegenstanders." },
+
 		// Pause, draw and surrender
 		{ "PAUSE_REQUEST_TITLE", "Pauze" },
 		{ "PAUSE_REQUEST_TEXT", "Je tegenstander vragen het gevecht te pauzeren?" },

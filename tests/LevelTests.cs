@@ -45,9 +45,11 @@ public class TutorialTests
 			Application.LoadLevel(GameModel.TUTORIAL_LEVEL);
 			Engine.Run(1f);
 			int moves = 0, moved = 0;
+			HashSet<string> texts = new HashSet<string>();
 			UnityEngine.Object.FindObjectOfType<BoardManager>().OnUnitMoved += () => moved++;
 			for (int i = 0; i < 200 && Application.loadedLevelName == GameModel.TUTORIAL_LEVEL; i++)
 			{
+				foreach (StoryMenu story in UnityEngine.Object.FindObjectsOfType<StoryMenu>()) texts.Add(story.transform.Find("Menu/Content/Text").GetComponent<Text>().text);
 				Button next = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == "NextButton");
 				if (next != null)
 				{
@@ -74,6 +76,8 @@ public class TutorialTests
 			// The player's 19 moves and the computer's 17 scripted ones.
 			Assert.Equal(19, moves);
 			Assert.Equal(36, moved);
+			// Each of the 17 panels shows its own English text, not its key.
+			Assert.Equal(17, texts.Count(t => t.Length > 0 && !t.StartsWith("TUTORIAL_TEXT_")));
 			Assert.Contains("AttackAnimation(Clone)", opened);
 			Assert.True(GameModel.Instance.PlayedTutorial);
 		}
