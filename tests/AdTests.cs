@@ -1,10 +1,7 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The ad before a battle level (issue 6), from the main menu's battle button through the start's ad
@@ -20,13 +17,8 @@ public class AdTests : IDisposable
 	public AdTests()
 	{
 		Engine.Reset();
-		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		_server = GameServer.Start(port);
-		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
+		NewPhone();
+		_server = StartServer();
 		Scenes.Register();
 		_battle = GameModel.BATTLE_LEVEL;
 		// Only the level requested is looked at: a plain scene where the start has no builder for it yet.
@@ -48,16 +40,6 @@ public class AdTests : IDisposable
 		Engine.Step(1f / 30f);
 	}
 
-	static void Until(Func<bool> done, string what)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1f / 30f);
-			Thread.Sleep(5);
-		}
-		Assert.True(done(), "timed out waiting for " + what);
-	}
 
 	/// <summary>The main menu's battle button; answers whether the ad scene came between it and the battle level.</summary>
 	bool BattleShowsAnAd()

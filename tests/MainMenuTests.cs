@@ -1,12 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using System.Threading;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
@@ -15,6 +10,7 @@ using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// Issue 11's jobs from the start's "MPMainMenu" scene, driven through the console screen as a player
@@ -29,13 +25,8 @@ public class MainMenuTests : IDisposable
 
 	public MainMenuTests()
 	{
-		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		_server = GameServer.Start(port);
-		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
+		NewPhone();
+		_server = StartServer();
 		Scenes.Register();
 		StartGame();
 	}
@@ -54,35 +45,10 @@ public class MainMenuTests : IDisposable
 	static void StartGame()
 	{
 		Engine.Reset();
-		foreach (Type type in new[] { typeof(LanguageManager), typeof(SaveAndLoad) })
-		{
-			type.GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		}
+		FreshStatics();
 		Engine.LoadSceneNow(GameModel.MAIN_MENU_LEVEL);
 		Engine.Step(1f / 30f);
 	}
-
-	/// <summary>Console commands, each followed by the frames of the pause it asks for.</summary>
-	static void Play(params string[] lines)
-	{
-		foreach (string line in lines) Engine.Run(ConsoleScreen.Execute(line));
-	}
-
-	/// <summary>Runs frames until done holds (10 s at most).</summary>
-	static void Until(Func<bool> done, string what)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1f / 30f);
-			Thread.Sleep(5);
-		}
-		Assert.True(done(), "timed out waiting for " + what);
-	}
-
-	static bool Shown(string path) { return GameObject.Find(path) != null; }
-
-	static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	/// <summary>Ann registers from the register menu, which logs her in and saves her credentials.</summary>
 	static void Register()

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using System.Threading;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
@@ -18,6 +13,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The menu framework's rules that every menu's job rests on, through the game's own menus made as
@@ -63,44 +59,13 @@ public class MenuTests
 	static GameServer StartMainMenuScene()
 	{
 		Engine.Reset();
-		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		GameServer server = GameServer.Start(port);
-		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
+		NewPhone();
+		GameServer server = StartServer();
 		Scenes.Register();
-		// As a new process: LanguageManager and SaveAndLoad keep their first instance by a flag Engine.Reset leaves.
-		foreach (Type type in new[] { typeof(LanguageManager), typeof(SaveAndLoad) })
-		{
-			type.GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		}
+		FreshStatics();
 		Engine.LoadSceneNow("MPMainMenu");
 		return server;
 	}
-
-	/// <summary>Console commands, each followed by the frames of the pause it asks for.</summary>
-	static void Play(params string[] lines)
-	{
-		foreach (string line in lines) Engine.Run(ConsoleScreen.Execute(line));
-	}
-
-	/// <summary>Runs frames until done holds (10 s at most).</summary>
-	static void Until(Func<bool> done, string what)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1f / 30f);
-			Thread.Sleep(5);
-		}
-		Assert.True(done(), "timed out waiting for " + what);
-	}
-
-	static bool Shown(string path) { return GameObject.Find(path) != null; }
-
-	static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	[Fact]
 	public void OpenShowsTheMenuOnTopWithItsPanelRestoredAndCloseHidesItTellingOnce()

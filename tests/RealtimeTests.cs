@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Sfs2X;
@@ -32,13 +29,8 @@ public class RealtimeTests : IDisposable
 	public RealtimeTests()
 	{
 		Engine.Reset();
-		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		_server = GameServer.Start(port);
-		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
+		Harness.NewPhone();
+		_server = Harness.StartServer();
 		Scenes.Register();
 		Engine.LoadSceneNow("MPMainMenu");
 		MultiplayerManager.Exceptions.OnErrorNotification += settings => _popups.Add(settings.messageText);
@@ -89,9 +81,7 @@ public class RealtimeTests : IDisposable
 	/// <summary>Runs frames until done holds (10 s at most); a frame is 1/30 s of game time.</summary>
 	void Until(Func<bool> done, string what)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end) Frame();
-		Assert.True(done(), "timed out waiting for " + what);
+		Harness.Until(done, what, Frame);
 	}
 
 	void Frame()

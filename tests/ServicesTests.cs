@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -15,6 +14,7 @@ using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// Issue 8's jobs (accounts, profile, shop, saved setups, rankings) from the start's "MPMainMenu"
@@ -35,12 +35,7 @@ public class ServicesTests : IDisposable
 
 	public ServicesTests()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		_server = GameServer.Start(port);
-		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:" + port + "/");
+		_server = StartServer();
 		Scenes.Register();
 	}
 
@@ -65,10 +60,7 @@ public class ServicesTests : IDisposable
 	void StartGame(string savedEmail = null, bool accepted = true)
 	{
 		Engine.Reset();
-		foreach (Type type in new[] { typeof(LanguageManager), typeof(SaveAndLoad) })
-		{
-			type.GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		}
+		FreshStatics();
 		foreach (FieldInfo field in typeof(SPFacebook).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 		{
 			field.SetValue(SPFacebook.instance, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
@@ -87,7 +79,7 @@ public class ServicesTests : IDisposable
 	/// <summary>The game starts on a new phone: its PlayerPrefs empty, or holding only saved credentials (which the server may refuse).</summary>
 	void NewPhone(string savedEmail = null, bool accepted = true)
 	{
-		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+		Harness.NewPhone();
 		StartGame(savedEmail, accepted);
 	}
 
@@ -120,19 +112,13 @@ public class ServicesTests : IDisposable
 	/// <summary>Runs frames until done holds (10 s at most).</summary>
 	void Until(Func<bool> done, string what)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end) Frame();
-		Assert.True(done(), "timed out waiting for " + what);
+		Harness.Until(done, what, Frame);
 	}
 
 	T Kept<T>(Func<GameServer, T> read)
 	{
 		lock (_server.Lock) return read(_server);
 	}
-
-	static bool Shown(string path) { return GameObject.Find(path) != null; }
-
-	static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	static string Text(string key) { return LanguageManager.Instance.GetText(key); }
 
