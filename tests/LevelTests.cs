@@ -157,6 +157,17 @@ public class BattleLevelTests : IDisposable
 		Until(() => _bobEvents.Any(e => e.Type == SFSEvent.LOGIN), "Bob's login");
 	}
 
+	/// <summary>Ann, logged in, searches in the battle level and, paired with Bob, is in setup mode.</summary>
+	void PairedInSetupMode()
+	{
+		LogIn();
+		Application.LoadLevel(GameModel.BATTLE_LEVEL);
+		Until(() => Kept(k => k.ByName("Ann").Searching) == GameVariationId.BATTLE, "Ann's search");
+		BobSends("findOpponent", "gameId", 1, "gameVariationId", GameVariationId.BATTLE);
+		Until(() => Shown<BattleFormationMenu>() != null, "the setup menu");
+		Frame();
+	}
+
 	void BobSends(string cmd, params object[] keysAndValues)
 	{
 		ISFSObject p = new SFSObject();
@@ -352,12 +363,7 @@ public class BattleLevelTests : IDisposable
 	[Fact]
 	public void ARegularBattleIsArrangedInSetupModeThenPlayed()
 	{
-		LogIn();
-		Application.LoadLevel(GameModel.BATTLE_LEVEL);
-		Until(() => Kept(k => k.ByName("Ann").Searching) == GameVariationId.BATTLE, "Ann's search");
-		BobSends("findOpponent", "gameId", 1, "gameVariationId", GameVariationId.BATTLE);
-		Until(() => Shown<BattleFormationMenu>() != null, "the setup menu");
-		Frame();
+		PairedInSetupMode();
 		Assert.Equal(40, Units(1).Count);
 		Assert.Matches("06:\\d\\d", Shown<BattleFormationMenu>().setupTimer.GetComponent<Text>().text);
 
@@ -522,12 +528,7 @@ public class BattleLevelTests : IDisposable
 	[Fact]
 	public void TheSetupTimerStartsTheBattleWhenReadyIsNotPressed()
 	{
-		LogIn();
-		Application.LoadLevel(GameModel.BATTLE_LEVEL);
-		Until(() => Kept(k => k.ByName("Ann").Searching) == GameVariationId.BATTLE, "Ann's search");
-		BobSends("findOpponent", "gameId", 1, "gameVariationId", GameVariationId.BATTLE);
-		Until(() => Shown<BattleFormationMenu>() != null, "the setup menu");
-		Frame();
+		PairedInSetupMode();
 		string arranged = Formation(Units(1).Select(u => u.infoObject));
 		int[] bobsSetup = new int[40];
 		new[] { 1, 12, 3 }.CopyTo(bobsSetup, 0);
