@@ -210,6 +210,7 @@ public class MenuTests
 			menu.Show();
 			Engine.Run(0.5f);
 			Assert.Equal(new[] { "Ann", "Bob", "Cid" }, shown.Cast<Transform>().Select(t => t.name));
+			Assert.Equal(3, menu.GetComponentsInChildren<RecentlyMetMenuItem>().Length);
 
 			met.RemoveRange(0, 2);
 			menu.Close();

@@ -197,7 +197,8 @@ public class ServicesTests : IDisposable
 	}
 
 	/// <summary>
-	/// A sign-in identity with no player asks for a name and registers it; Ann links another identity
+	/// A sign-in identity with no player asks for a name and registers it, and signs in again after a log
+	/// out; Ann links another identity
 	/// to her account, and Bob, trying to link that one too, is told it is already linked.
 	/// </summary>
 	[Fact]
@@ -212,6 +213,11 @@ public class ServicesTests : IDisposable
 		Play("call UsernameMenu.OnUsePressed");
 		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
 		Assert.Equal("fb-1", Kept(s => s.ByName("Finn").SocialIds[AuthTypeId.FACEBOOK]));
+		Play("press " + StartMenu + "profileButton", "call UserProfileMenu.LogoutPressed", "press " + Popup + "leftButton");
+		Until(() => Shown("Canvas/MainMenu/loginStartMenu/Loginfacebook"), "the login start screen");
+		Play("press Canvas/MainMenu/loginStartMenu/Loginfacebook");
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu after signing in again");
+		Assert.Equal("Finn", MultiplayerManager.Profiles.UserProfileData.displayName);
 
 		Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", "fb-2");
 		foreach (string name in new[] { "Ann", "Bob" })

@@ -72,11 +72,11 @@ public class SPFacebook
 		Engine.Post(() => { if (OnUserDataRequestCompleteAction != null) OnUserDataRequestCompleteAction(result); });
 	}
 
+	/// <summary>Signs out; the user data LoadUserData fetched stays loaded, as the game's login relies on.</summary>
 	public void Logout()
 	{
 		IsLoggedIn = false;
 		UserId = null;
 		AccessToken = null;
-		userInfo = null;
 	}
 }

@@ -31,14 +31,15 @@ namespace UnityEngine
 			return prefab.GetComponent(type);
 		}
 
-		/// <summary>The prefab at a listed path, built once as an asset: its objects first, then their components, root first.</summary>
+		/// <summary>The prefab at a listed path, built once as an asset: its objects, then their components, then
+		/// their fields, root first (a field finds the listed component it names anywhere in the prefab).</summary>
 		static GameObject Prefab(string path)
 		{
 			GameObject prefab;
 			if (_prefabs.TryGetValue(path, out prefab) && prefab != null) return prefab;
 			List<string> lines;
 			if (!List().TryGetValue(path, out lines)) return null;
-			bool asset = Engine.BuildingAsset;
+			bool asset = Engine.BuildingAsset, suspended = Engine.Suspended;
 			Engine.BuildingAsset = true;
 			try
 			{
@@ -51,6 +52,7 @@ namespace UnityEngine
 					string[] types = colon < 0 ? new string[0] : line.Substring(colon + 1).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 					parts.Add(new KeyValuePair<GameObject, string[]>(name == path ? prefab : Child(prefab.transform, name), types));
 				}
+				Engine.Suspended = true;
 				foreach (KeyValuePair<GameObject, string[]> part in parts)
 				{
 					foreach (string typeName in part.Value)
@@ -60,8 +62,10 @@ namespace UnityEngine
 						else if (part.Key.GetComponent(t) == null) part.Key.AddComponent(t);
 					}
 				}
+				Engine.Suspended = suspended;
+				if (!suspended) foreach (Component c in parts.Select(p => p.Key).Distinct().SelectMany(g => g.components.ToList())) Serialization.Fill(c);
 			}
-			finally { Engine.BuildingAsset = asset; }
+			finally { Engine.BuildingAsset = asset; Engine.Suspended = suspended; }
 			_prefabs[path] = prefab;
 			return prefab;
 		}

@@ -1,6 +1,6 @@
 // Stand-in for the game engine (UnityEngine): what the engine's serializer does for a script that a scene
 // or prefab holds. Serialized fields get their values (references the scene would have filled: a child
-// named after the field, else the scene's object of that type, else a new child; empty strings and lists;
+// named after the field, else the scene's (or prefab's) object of that type, else a new child; empty strings and lists;
 // arrays held by a child named after the field, else empty), and Instantiate copies a hierarchy with
 // references inside it remapped.
 using System;
@@ -75,9 +75,10 @@ namespace UnityEngine
 					Component found = t.gameObject.GetComponent(type);
 					if (found != null && found != owner) return found;
 				}
-				if (!owner.gameObject.isAsset && type.Assembly != typeof(Object).Assembly)
+				if (type.Assembly != typeof(Object).Assembly)
 				{
-					Component held = Engine.SceneObjects().Select(g => g.GetComponent(type)).FirstOrDefault(k => k != null && k != owner);
+					IEnumerable<GameObject> holders = owner.gameObject.isAsset ? owner.transform.root.gameObject.Descendants(true) : Engine.SceneObjects();
+					Component held = holders.Select(g => g.GetComponent(type)).FirstOrDefault(k => k != null && k != owner);
 					if (held != null) return held;
 				}
 			}
