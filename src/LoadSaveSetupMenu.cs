@@ -378,9 +378,9 @@ public class LoadSaveSetupMenu : ScrollAbleMenuBase {
             }
         }
 
-        // Instance ids are compared so that a rebuilt list with the same row object still counts
-        // as the same selection.
-        if (context && (!Selected || context.GetInstanceID() != Selected.GetInstanceID()))
+        // Instance ids are compared so that a click on the selected row unselects it; a rebuilt
+        // list (forceUpdate) selects its row even when it reuses the selected row object.
+        if (context && (forceUpdate || !Selected || context.GetInstanceID() != Selected.GetInstanceID()))
         {
             if (CurrentMode == Mode.Save)
             {

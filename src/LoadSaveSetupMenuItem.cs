@@ -54,8 +54,9 @@ public class LoadSaveSetupMenuItem : ScrollableMenuItemBase {
     }
 
     /// <summary>
-    /// Turning editing off puts the original name back and clears the field. Turning it on for a
-    /// new slot focuses the field at once so the player can type.
+    /// Turning editing off puts the original name back, on the label and in the setup data, and
+    /// clears the field. Turning it on for a new slot focuses the field at once so the player can
+    /// type.
     /// </summary>
     public bool editAble
     {
@@ -72,6 +73,7 @@ public class LoadSaveSetupMenuItem : ScrollableMenuItemBase {
             if (!value) // value is false meaning it should not be editable
             {
                 Update_Name(orignalName);
+                boardSetupItem.name = orignalName;
                 input.text = string.Empty;
             }
 

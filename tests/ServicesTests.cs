@@ -324,8 +324,14 @@ public class ServicesTests : IDisposable
 		Play("call BattleFormationMenu.LoadPressed", "call " + menu + "Wall/LoadSaveSetupMenuItem.onButtonPressed", "call LoadSaveSetupMenu.OnSubmit");
 		Until(() => Formation() == saved, "the saved setup on the board");
 
-		Play("call BattleFormationMenu.SavePressed", "call " + menu + "Wall/LoadSaveSetupMenuItem.onButtonPressed", "type " + menu + "Wall/input Fort",
-			"call LoadSaveSetupMenu.OnSubmit");
+		// The setup in use comes up selected; a name typed into the empty slot and left there is
+		// dropped once the setup is selected again, so the setup may take it.
+		Play("call BattleFormationMenu.SavePressed");
+		Assert.True(Shown(menu + "Wall/input"));
+		Play("call " + menu + "/LoadSaveSetupMenuItem.onButtonPressed", "type " + menu + "/input Fort",
+			"call " + menu + "Wall/LoadSaveSetupMenuItem.onButtonPressed", "type " + menu + "Wall/input Fort");
+		Assert.True(GameObject.Find(Menus + "Load-Save-SetupMenu(Clone)/InviteButton").GetComponent<Button>().interactable);
+		Play("call LoadSaveSetupMenu.OnSubmit");
 		Until(() => Kept(s => s.ByName("Ann").Setups[0].Name) == "Fort", "the setup renamed");
 		Play("call BattleFormationMenu.LoadPressed");
 		Until(() => Shown(menu + "Fort"), "the renamed slot");
