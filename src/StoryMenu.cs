@@ -40,7 +40,8 @@ public class StoryMenu : MenuBase
     #region external interface
 
     /// <summary>
-    /// Resets paging on each show and hides the character until the open animation finishes.
+    /// Resets paging and closing on each show and hides the character until the open animation
+    /// finishes.
     /// </summary>
     public void Show(int storyNumber)
     {
@@ -50,6 +51,7 @@ public class StoryMenu : MenuBase
         _storyNumber = storyNumber;
 
         _currentIndex = 0;
+        isClosing = false;
    
         _title = transform.Find("Menu/Content/Title").GetComponent<MultiLanguageComponent>();
         _text = transform.Find("Menu/Content/Text").GetComponent<MultiLanguageComponent>();
@@ -87,8 +89,8 @@ public class StoryMenu : MenuBase
         if (_currentIndex < textAmount) {
             ShowNextText();
         } else {
-            // isClosing blocks repeated clicks from starting more close coroutines; it is never
-            // reset.
+            // isClosing blocks repeated clicks from starting more close coroutines until the
+            // menu is shown again.
             if (!isClosing) {
                 StartCoroutine(AnimateClose());
             }

@@ -139,10 +139,11 @@ public class MenuTests
 	}
 
 	/// <summary>
-	/// A story panel as the tutorial scene holds it: its title, its text and its character.
+	/// A story panel as the tutorial scene holds it: its title, its text and its character. Past its
+	/// last text it closes, each time it is shown.
 	/// </summary>
 	[Fact]
-	public void OpenCompletedComesOnceTheOpeningTweenHasEnded()
+	public void OpenCompletedComesOnceTheOpeningTweenHasEndedAndEachShowClosesPastTheLastText()
 	{
 		Engine.Reset();
 		new GameObject("LanguageManager").AddComponent<LanguageManager>();
@@ -161,6 +162,14 @@ public class MenuTests
 		Engine.Run(0.5f);
 		Assert.True(character.gameObject.activeSelf);
 		Assert.NotNull(character.state.GetCurrent(0));
+
+		story.NextClicked();
+		Engine.Run(1f);
+		Assert.False(panel.activeSelf);
+		story.Show(0);
+		story.NextClicked();
+		Engine.Run(1f);
+		Assert.False(panel.activeSelf);
 	}
 
 	/// <summary>
