@@ -47,8 +47,8 @@ public class LanguageManager : MonoBehaviour
 	
 	protected void Awake()
 	{		
-		// The first instance wins through a static flag; later ones are destroyed.
-		if (!created)
+		// The first instance wins through a static flag, until it is destroyed; later ones are destroyed.
+		if (!created || m_Singleton == null)
 		{			
 			m_Singleton = this;
 			created = true;

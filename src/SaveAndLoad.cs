@@ -20,9 +20,9 @@ public class SaveAndLoad : MonoBehaviour
 
     protected void Awake()
     {
-        // The static flag keeps only the first instance; later copies, for example after a scene
-        // reload, are destroyed.
-        if (!created) {
+        // The static flag keeps only the first instance while it lives; later copies, for example
+        // after a scene reload, are destroyed.
+        if (!created || m_Singleton == null) {
             m_Singleton = this;
             created = true;
 

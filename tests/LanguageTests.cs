@@ -13,10 +13,15 @@ public class LanguageTests
 	public void EveryTextComesFromTheSelectedLanguage()
 	{
 		Engine.Reset();
-		new GameObject("LanguageManager").AddComponent<LanguageManager>();
+		// A scene that holds the manager, loaded again: the manager made first goes with the scene,
+		// and the new one takes over.
+		Engine.RegisterScene("Languages", () => new GameObject("LanguageManager").AddComponent<LanguageManager>());
+		Engine.LoadSceneNow("Languages");
+		Engine.LoadSceneNow("Languages");
 		LanguageManager manager = LanguageManager.Instance;
 		try
 		{
+			Assert.True(manager != null && manager == UnityEngine.Object.FindObjectOfType<LanguageManager>());
 			Assert.Equal(new EN().getText("VICTORY"), manager.GetText("VICTORY"));
 			manager.SetLanguage(LanguageTypes.Dutch);
 			Assert.Equal(new NL().getText("VICTORY"), manager.GetText("VICTORY"));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,14 +20,13 @@ public class ManagerTests
 
 	/// <summary>
 	/// The app starts (again, after quitting: every object is destroyed, as on quitting) with the
-	/// managers that keep the settings, in the order the main menu's builder makes them. A new
-	/// process has fresh statics; SaveAndLoad keeps its first instance by a static flag that
-	/// Engine.Reset does not clear, so the flag is cleared here as the new process would have it.
+	/// managers that keep the settings, in the order the main menu's builder makes them. SaveAndLoad
+	/// keeps its first instance by a static flag that Engine.Reset leaves set, as a scene loaded again
+	/// would; the new one takes over from the destroyed one all the same.
 	/// </summary>
 	static void StartApp()
 	{
 		Engine.Reset();
-		typeof(SaveAndLoad).GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		new GameObject("SoundEngine").AddComponent<SoundEngine>();
 		new GameObject("GameModel").AddComponent<GameModel>();
 		new GameObject("UnitSetupGenerator").AddComponent<UnitSetupGenerator>();
