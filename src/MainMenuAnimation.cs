@@ -41,6 +41,16 @@ public class MainMenuAnimation : MonoBehaviour
 		Resize();
 	}
 	
+	// Start runs once; enabled again, the object takes back the resize listener and the background
+	// cycle that OnDisable stopped.
+	void OnEnable()
+	{
+		if (localRt != null)
+		{
+			Start();
+		}
+	}
+	
 	void OnDisable()
 	{
 		ResizeManager.OnResize -= Resize;

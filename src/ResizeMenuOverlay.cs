@@ -18,6 +18,16 @@ public class ResizeMenuOverlay : MonoBehaviour
 		Resize();
 	}
 	
+	// Start runs once; enabled again, the object takes back the resize listener that OnDisable
+	// removed, and fits the overlay again.
+	void OnEnable()
+	{
+		if (localRt != null)
+		{
+			Start();
+		}
+	}
+	
 	void OnDisable()
 	{
 		ResizeManager.OnResize -= Resize;

@@ -193,6 +193,17 @@ public class MainMenuTests : IDisposable
 		finally { bob.Disconnect(); }
 	}
 
+	/// <summary>The landscapes' cycle hands over to the desert 12.75 s after it starts, also after the menu was hidden.</summary>
+	[Fact]
+	public void TheBackgroundsTakeTurnsAgainOnceTheMenuIsHiddenAndShown()
+	{
+		GameObject background = GameObject.Find("Canvas/MainMenuAnimation");
+		background.SetActive(false);
+		background.SetActive(true);
+		Engine.Run(13f);
+		Assert.Equal(1f, background.transform.Find("DesertBg").GetComponent<Image>().color.a);
+	}
+
 	[Fact]
 	public void QuittingThroughTheCloseGamePopupEndsTheProgram()
 	{
