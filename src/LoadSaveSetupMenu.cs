@@ -196,14 +196,16 @@ public class LoadSaveSetupMenu : ScrollAbleMenuBase {
     }
 
     /// <summary>
-    /// Reuses the first parked row when there is one; only a new instance is added to the pool,
-    /// since a reused row is already in it.
+    /// Reuses the first parked row of the pool when there is one (a row dropped from the pool waits
+    /// there for its delayed destroy); only a new instance is added to the pool, since a reused row
+    /// is already in it.
     /// </summary>
     protected void AddNewObject(BoardSetupItem d)
     {
         GameObject NewObject;
         LoadSaveSetupMenuItem lObject;
-        if (InactiveContainer.childCount == 0)
+        Transform parked = InactiveContainer.Cast<Transform>().FirstOrDefault(t => ObjectsPool.Contains(t.GetComponent<LoadSaveSetupMenuItem>()));
+        if (parked == null)
         {
             NewObject = Instantiate(ItemParent);
             NewObject.transform.SetParent(ActiveContainer, false);
@@ -215,7 +217,7 @@ public class LoadSaveSetupMenu : ScrollAbleMenuBase {
         }
         else
         {
-            NewObject = InactiveContainer.GetChild(0).gameObject;
+            NewObject = parked.gameObject;
             NewObject.transform.SetParent(ActiveContainer, false);
             lObject = NewObject.GetComponent<LoadSaveSetupMenuItem>();
             lObject.UpdateItems(d, d.name, d.isNew, d.itemId);
@@ -329,7 +331,7 @@ public class LoadSaveSetupMenu : ScrollAbleMenuBase {
         // Three entries per row at 336 units each, e.g. 7 items give ceil(7/3)=3 rows, so 1008
         // units of height.
         int rows = Mathf.CeilToInt(((float)itemCount / 3)) * 336;
-        contentRT.sizeDelta = new Vector2(contentRT.rect.x, rows);
+        contentRT.sizeDelta = new Vector2(contentRT.sizeDelta.x, rows);
         fakeScrollBar.MinItmemsNeedToEnableScrollBar = 3; // as this is rows = 3 units
         SetViewLocation(1f);
     }

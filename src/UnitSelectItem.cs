@@ -30,8 +30,6 @@ public class UnitSelectItem : ShopMenuItem {
 		this._battleCoinsButton.gameObject.SetActive(false);
 		this._moreButton.gameObject.SetActive(false);
 		this.checkBox.gameObject.SetActive(true);
-        // UnitId is set only here, so rows built by the shop overload keep whatever id they had
-        // before.
         _unitId = item.itemId;
 		Sprite sprite = Singleton<ItemLibrary>.Instance.GetSprite(item.itemId.ToString(), item.itemType);
 		this._icon.sprite = sprite;
@@ -42,9 +40,10 @@ public class UnitSelectItem : ShopMenuItem {
 
 	/// <summary>
 	/// A shop-style row hides the tick elements first, so a reused selectable row stops looking
-	/// selectable.
+	/// selectable, and takes its own unit id, so a reused row is not ticked for its old one.
 	/// </summary>
 	public override void Init(Item item, string itemImageId, string amount = "", string description = "", string buttonText = "", string bottomtext = "", bool clickable = true) {
+		_unitId = item.itemId;
 		this.checkBox.gameObject.SetActive(false);
 		this.check.gameObject.SetActive(false);
 		this.overlay.gameObject.SetActive(false);
