@@ -184,12 +184,12 @@ public class AIPiece : StrategoPiece {
     }
 
     public void multProb(int rank, double factor) {
-        // A rank already at zero stays excluded, since the 0.1 floor below would otherwise bring
-        // it back.
-        if (isKnown() || probs[rank] == 0.0) {
+        if (isKnown()) {
             return;
         }
-        if (rank >= 0 && rank < probs.Length) {
+        // A rank already at zero stays excluded, since the 0.1 floor below would otherwise bring
+        // it back.
+        if (rank >= 0 && rank < probs.Length && probs[rank] != 0.0) {
             // Low probabilities are raised to 0.1 before scaling and the result is capped at 1;
             // for example 0.05 times 3 gives 0.3.
             probs[rank] = System.Math.Min(System.Math.Max(0.1, probs[rank]) * factor, 1.0);

@@ -133,7 +133,8 @@ public class AIStrategoBoard : BoardUpdatesListener {
 				}
 			}
 		}
-		if(hisRepeats >= myRepeats) {
+		// With no repeat of his there is no loop to catch him in.
+		if(hisRepeats > 0 && hisRepeats >= myRepeats) {
 			return true;
 		}
 		return false;

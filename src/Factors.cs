@@ -188,9 +188,9 @@ public sealed class Factors {
 	/// <c>StrategoBoard</c> </param>
 	/// <returns> the Factors class to USE THIS INSTANCE, NOT ASSIGN IT TO A VARIABLE. </returns>
 	public static Factors getFactorsForPiecesLeftOnBoard(Graveyard graveyard) {
-		// Totals both colors; 30 or more picks CLASSIC_40, 15 to 29 picks CLASSIC_20, fewer picks
-		// CLASSIC_10.
-		int pieces = graveyard.GetPiecesLeftOnBoard(StrategoPiece.BLUE) + graveyard.GetPiecesLeftOnBoard(StrategoPiece.RED);
+		// Averages both colors, as the thresholds are per player; 30 or more picks CLASSIC_40, 15 to
+		// 29 picks CLASSIC_20, fewer picks CLASSIC_10.
+		int pieces = (graveyard.GetPiecesLeftOnBoard(StrategoPiece.BLUE) + graveyard.GetPiecesLeftOnBoard(StrategoPiece.RED)) / 2;
 		if(pieces >= 30) {
 			return CLASSIC_40;
 		}

@@ -44,11 +44,10 @@ public class PieceValues {
 	}
 
 	/// <summary>
-	/// Looks up by absolute colour: RED reads row 0, any other colour reads row 1, whichever side
-	/// this instance plays.
+	/// Looks up by absolute colour: this instance's colour reads row 0, the other colour row 1.
 	/// </summary>
 	public virtual double getValue(int rank, int color) {
-		if (color == StrategoColor.RED)
+		if (color == this.color)
 			return values[0][rank];
 		else
 			return values[1][rank];
@@ -198,7 +197,7 @@ public class PieceValues {
 				unsuccessfulRanks = new List<int>(){3, 4, 5, 6, 7, 8, 9, 10};
 				break;
 			case 3:
-				unsuccessfulRanks = new List<int>(){3, 4, 5, 6, 7, 8, 9, 10};
+				unsuccessfulRanks = new List<int>(){4, 5, 6, 7, 8, 9, 10};
 				break;
 			case 4:
 				unsuccessfulRanks = new List<int>(){5, 6, 7, 8, 9, 10};

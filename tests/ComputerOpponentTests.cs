@@ -111,6 +111,46 @@ public class ComputerOpponentTests
         MyStrategoAI blue = NewGame(board, RED_10, BLUE_10)[1];
         Assert.Equal(BLUE, blue.Board.getPieceValuesForColor(BLUE).color);
         Assert.Equal(RED, blue.Board.getPieceValuesForColor(RED).color);
+
+        // Red's scout runs onto blue's bomb: red's last scout is worth more, to blue too.
+        Boards.Step(board, 0, 3, 0, 5);
+        Boards.Step(board, 5, 6, 5, 5);
+        Boards.Step(board, 0, 5, 0, 6);
+        PieceValues values = blue.Board.MyPieceValues;
+        Assert.True(values.getValue(StrategoPiece.SCOUT, false) > values.getValue(StrategoPiece.SCOUT, true));
+        Assert.Equal(values.getValue(StrategoPiece.SCOUT, false), values.getValue(StrategoPiece.SCOUT, RED));
+    }
+
+    [Theory]
+    [InlineData("10")]
+    [InlineData("20")]
+    public void AGameStartsWithTheTuningOfItsArmySize(string army)
+    {
+        StrategoBoard board = Boards.New(army);
+        NewGame(board);
+        Assert.Same(Factors.getFactorsForType(board.GameType), Factors.getFactorsForPiecesLeftOnBoard(board.Graveyard));
+    }
+
+    [Fact]
+    public void AnUnknownRankLeavesAPiecesOddsAsTheyAre()
+    {
+        StrategoBoard board = Boards.New("10");
+        AIPiece piece = NewGame(board, RED_10, BLUE_10)[0].Board.getPiece(4, 6);
+        double[] odds = (double[])piece.Probs.Clone();
+        piece.multProb(StrategoPiece.UNKNOWN, 2);
+        Assert.Equal(odds, piece.Probs);
+    }
+
+    [Fact]
+    public void ATwoSquareWinNeedsTheOpponentsLoopInTheHistory()
+    {
+        StrategoBoard board = Boards.New("10");
+        AIStrategoBoard seen = NewGame(board, RED_10, BLUE_10)[0].Board;
+        Boards.Step(board, 5, 3, 5, 4);
+        Boards.Step(board, 4, 6, 4, 5);
+        Move back = Boards.MoveOf(board, 5, 4, 5, 3);
+        Assert.True(seen.canWin2SquareRule(back, Boards.MoveOf(board, 4, 5, 4, 6)));
+        Assert.False(seen.canWin2SquareRule(back, Boards.MoveOf(board, 4, 5, 4, 4)));
     }
 
     [Fact]
