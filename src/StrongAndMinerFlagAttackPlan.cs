@@ -86,8 +86,7 @@ public class StrongAndMinerFlagAttackPlan : Plan
         }
         goodMoves = new Dictionary<int, int>();
         FindPossibleFlag();
-        // FindPossibleFlag adds x and y as a pair, so indexes 0 and 1 are the first candidate
-        // found.
+        // FindPossibleFlag keeps x and y of the likeliest candidate as a pair at indexes 0 and 1.
         if (possibleFlagCoordinates.Count > 0)
         {
             pathFound = false;
@@ -122,6 +121,7 @@ public class StrongAndMinerFlagAttackPlan : Plan
             if (GetPieceLeft(3))
             {
                 maxRankThatCanBeBeaten = 3;
+                minRankNeeded = 3;
                 minerPath = string.Empty;
                 // Must run before the search, because IsSafeSquare compares enemy ranks against
                 // maxRankThatCanBeBeaten.
@@ -143,9 +143,13 @@ public class StrongAndMinerFlagAttackPlan : Plan
                     else
                     {
                         goodMoves.Clear();
-                        // Searches from the helper square for a rank 9 piece; an empty p would
-                        // throw in the parse above.
+                        // Searches from the helper square for a rank 9 piece, which steps onto the
+                        // first square of its path; an empty p would throw in the parse above.
                         FindMostSuitablePath(9, p);
+                        if (pathFound)
+                        {
+                            goodMoves.Add(pathFoundForPieceId, int.Parse(nonMinerPath.Substring(0, 1)) + 10 * int.Parse(nonMinerPath.Substring(1, 1)));
+                        }
                     }
                 }
             }
@@ -223,6 +227,7 @@ public class StrongAndMinerFlagAttackPlan : Plan
     {
         squareVisited = new Dictionary<int, bool>();
         friendCountFindOnPath = 0;
+        pathFound = false;
         List<string> possiblePaths = new List<string>();
         possiblePaths.Add(startPos);
         // A square is visited once per search, so the first path to reach it wins and later routes
@@ -261,18 +266,18 @@ public class StrongAndMinerFlagAttackPlan : Plan
 
     private void HandleNextSquare(int rankToFind, List<string> possiblePaths, string path, int x, int y)
     {
+        // Off board squares stay unmarked: their key would name a square of the next or previous
+        // row.
+        if (x >= 10 || x < 0 || y >= 10 || y < 0)
+        {
+            return;
+        }
         int square = x + 10 * y;
         if (squareVisited.ContainsKey(square))
         {
             return;
         }
-        // Marks the square before the range check, so off board keys such as -1 or 100 are also
-        // stored.
         squareVisited.Add(square, true);
-        if (x >= 10 || x < 0 || y >= 10 || y < 0)
-        {
-            return;
-        }
          if (!StrategoBoard.isAccessibleField(x, y))
          {
              return;
@@ -327,6 +332,11 @@ public class StrongAndMinerFlagAttackPlan : Plan
                                 goodMoves.Add(piece.getPieceId(), startx2 + 10 * starty2);
                     }
                     FindFriendThatShouldMoveAside(rankToFind, path);
+                }
+                else if (pathFound)
+                {
+                    // A later find is farther; the first, shortest path stays.
+                    return;
                 }
                 else
                 {
@@ -398,9 +408,7 @@ public class StrongAndMinerFlagAttackPlan : Plan
     }
 
     /// <summary>
-    /// Scans rows in order; within a row it keeps the first candidate that beats the best so far,
-    /// then jumps to the next row. Each hit appends a pair, so index 0 and 1 is the first hit, not
-    /// the best one.
+    /// Scans every square and keeps the likeliest candidate as the pair at index 0 and 1.
     /// </summary>
     public void FindPossibleFlag()
     {
@@ -417,9 +425,9 @@ public class StrongAndMinerFlagAttackPlan : Plan
                     && piece.Color == opponentColor)
                 {
                     maxProb = piece.getProb(StrategoBoard.FLAG);
+                    possibleFlagCoordinates.Clear();
                     possibleFlagCoordinates.Add(x);
                     possibleFlagCoordinates.Add(y);
-                    break;
                 }
             }
         }

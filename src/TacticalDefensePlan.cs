@@ -671,6 +671,8 @@ public class TacticalDefensePlan : Plan
             // afterwards.
             xPos = m.toX();
             yPos = m.toY();
+            fromField = board.getPiece(m.fromX(), m.fromY());
+            toField = board.getPiece(m.toX(), m.toY());
             piece_winchance = winchance(fromField, toField);
             thispiecemoved = true;
         }

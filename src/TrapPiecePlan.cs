@@ -94,7 +94,8 @@ public class TrapPiecePlan : Plan
             {
                 return positions[x][y];
             }
-            else if(enemyAccessibleField(x, y, e))
+            // The walk always leaves its start square, where a piece stands.
+            else if((x == xPos && y == yPos) || enemyAccessibleField(x, y, e))
             {
                 List<int[]> neigh = t.getNeighbours(x, y, true);
                 foreach(int[] n in neigh)
@@ -137,7 +138,8 @@ public class TrapPiecePlan : Plan
                 List<int[]> neigh = t.getNeighbours(x, y, true);
                 foreach(int[] n in neigh)
                 {
-                    if(enemyAccessibleField(x, y, e))
+                    // The walk always leaves its start square, where a piece stands.
+                    if((x == e.X && y == e.Y) || enemyAccessibleField(x, y, e))
                     {
                         enemyDistance[n[0]][n[1]][h] = enemyDistance[x][y][h] + 1;
                         t.addToPositionQueue(n[0], n[1]);
@@ -166,7 +168,8 @@ public class TrapPiecePlan : Plan
                 List<int[]> neigh = t.getNeighbours(x, y, true);
                 foreach(int[] n in neigh)
                 {
-                    if(board.accessibleFieldForColor(x, y, piece.Color, move))
+                    // The walk always leaves its start square, where a piece stands.
+                    if((x == xPos && y == yPos) || board.accessibleFieldForColor(x, y, piece.Color, move))
                     {
                         positions[n[0]][n[1]] = positions[x][y] + 1;
                         t.addToPositionQueue(n[0], n[1]);

@@ -297,4 +297,103 @@ public class ComputerOpponentTests
         Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 5, 3, 5, 4)));
         Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 9, 3, 8, 3)));
     }
+
+    [Fact]
+    public void AnAttackerFearsTheEnemiesBesideItsTargetAsFarAsItMayWin()
+    {
+        StrategoBoard board = Boards.New("10");
+        AIStrategoBoard seen = NewGame(board, RED_10, BLUE_10)[0].Board;
+        Boards.Step(board, 4, 3, 4, 4);
+        Boards.Step(board, 0, 8, 1, 8);
+        Boards.Step(board, 4, 4, 4, 5);
+        Boards.Step(board, 1, 8, 0, 8);
+        // Red takes blue's general on (4,6) for a bomb.
+        seen.getPiece(4, 6).setKnown(StrategoPiece.BOMB);
+        seen.getPiece(5, 6).setKnown(StrategoPiece.MARSHAL);
+        TacticalDefensePlan plan = new TacticalDefensePlan(seen, seen.getPiece(4, 5));
+
+        // Beside the marshal the general is in danger, but not when it falls on the bomb anyway.
+        Assert.True(Value(plan, seen, Boards.MoveOf(board, 4, 5, 5, 5)) < 0);
+        Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 4, 5, 4, 6)));
+    }
+
+    /// <summary>
+    /// Red's view of a board, as a computer player playing red first sees it.
+    /// </summary>
+    static AIStrategoBoard RedView(StrategoBoard board)
+    {
+        AIStrategoBoard seen = new AIStrategoBoard(board, RED);
+        seen.newSetup(board);
+        return seen;
+    }
+
+    [Fact]
+    public void TheNearestStrongPieceHeadsForTheFlagFromAcrossTheBoard()
+    {
+        StrategoBoard board = Boards.New("40");
+        Boards.Put(board, StrategoPiece.FLAG, BLUE, 0, 9);
+        Boards.Put(board, StrategoPiece.GENERAL, RED, 9, 8);
+        Boards.Put(board, StrategoPiece.GENERAL, RED, 9, 0);
+        AIStrategoBoard seen = RedView(board);
+        seen.getPiece(0, 9).setKnown(StrategoPiece.FLAG);
+        StrongAndMinerFlagAttackPlan plan = new StrongAndMinerFlagAttackPlan(seen);
+        plan.Prepare();
+
+        // The general on (9,8), across the board from the flag but nearer, takes a step of its path;
+        // the one on (9,0) none.
+        Assert.Equal(12, Value(plan, seen, Boards.MoveOf(board, 9, 8, 8, 8)) + Value(plan, seen, Boards.MoveOf(board, 9, 8, 9, 9)));
+        Assert.Equal(0, Value(plan, seen, Boards.MoveOf(board, 9, 0, 8, 0)) + Value(plan, seen, Boards.MoveOf(board, 9, 0, 9, 1)));
+    }
+
+    [Fact]
+    public void AStrongPieceHeadsForTheLikeliestFlag()
+    {
+        StrategoBoard board = Boards.New("40");
+        Boards.Put(board, StrategoPiece.BOMB, BLUE, 0, 9);
+        Boards.Put(board, StrategoPiece.FLAG, BLUE, 9, 9);
+        Boards.Put(board, StrategoPiece.GENERAL, RED, 8, 9);
+        AIStrategoBoard seen = RedView(board);
+        // The bomb at the row's start may be the flag too, but less likely than the known one.
+        seen.getPiece(0, 9).multProb(StrategoPiece.FLAG, 3);
+        seen.getPiece(9, 9).setKnown(StrategoPiece.FLAG);
+        StrongAndMinerFlagAttackPlan plan = new StrongAndMinerFlagAttackPlan(seen);
+        plan.Prepare();
+
+        Assert.Equal(12, Value(plan, seen, Boards.MoveOf(board, 8, 9, 9, 9)));
+    }
+
+    [Fact]
+    public void AGeneralComesToHelpAMinerPastAThreat()
+    {
+        StrategoBoard board = Boards.New("40");
+        Boards.Put(board, StrategoPiece.FLAG, BLUE, 0, 9);
+        Boards.Put(board, StrategoPiece.SERGEANT, BLUE, 1, 8);
+        Boards.Put(board, StrategoPiece.MINER, RED, 0, 7);
+        Boards.Put(board, StrategoPiece.GENERAL, RED, 2, 8);
+        AIStrategoBoard seen = RedView(board);
+        seen.getPiece(0, 9).setKnown(StrategoPiece.FLAG);
+        seen.getPiece(1, 8).setKnown(StrategoPiece.SERGEANT);
+        StrongAndMinerFlagAttackPlan plan = new StrongAndMinerFlagAttackPlan(seen);
+        plan.Prepare();
+
+        // The sergeant beside the miner's way to the flag is the general's to take.
+        Assert.Equal(12, Value(plan, seen, Boards.MoveOf(board, 2, 8, 1, 8)));
+    }
+
+    [Fact]
+    public void ClosingInOnAnEnemyPieceShrinksTheAreaItReachesFirst()
+    {
+        StrategoBoard board = Boards.New("40");
+        Boards.Put(board, StrategoPiece.CAPTAIN, BLUE, 0, 0);
+        Boards.Put(board, StrategoPiece.MAJOR, RED, 0, 3);
+        Boards.Put(board, StrategoPiece.MAJOR, RED, 3, 0);
+        Boards.Put(board, StrategoPiece.MAJOR, RED, 9, 2);
+        AIStrategoBoard seen = RedView(board);
+        seen.getPiece(0, 0).setKnown(StrategoPiece.CAPTAIN);
+        TrapPiecePlan plan = new TrapPiecePlan(seen, seen.getPiece(0, 0));
+
+        // A major steps beside the captain's corner, or a far one comes nearer, rather than back off.
+        Assert.True(Value(plan, seen, Boards.MoveOf(board, 0, 3, 0, 2)) > Value(plan, seen, Boards.MoveOf(board, 0, 3, 0, 4)));
+        Assert.True(Value(plan, seen, Boards.MoveOf(board, 9, 2, 8, 2)) > Value(plan, seen, Boards.MoveOf(board, 9, 2, 9, 3)));
+    }
 }
