@@ -244,8 +244,8 @@ public class MyStrategoAI : StrategoAI {
 		//feed the guesser with the new information.
 		guesser.doMove(m);
 
-		// Counts only this player's moves; any battle resets the counter.
-		if (m.Color == myColor) {
+		// Counts only this player's moves; any battle, the opponent's too, resets the counter.
+		if (m.Color == myColor || m.Battle) {
 			if (!m.Battle) {
 				lastCaptureCounter++;
 			} else {

@@ -284,7 +284,7 @@ using UnityEngine;
 				Move m = possibleMoves[maxloc];
 				return m;
 			} else {
-				int nr = (int) (possibleMoves.Count*UnityEngine.Random.Range(0f, 1f));  // choose a random move
+				int nr = UnityEngine.Random.Range(0, possibleMoves.Count);  // choose a random move
 				Move m = possibleMoves[nr];
 				return m;
 			}

@@ -39,9 +39,8 @@ using UnityEngine;
 		public virtual string shuffle(string s) {
 			char[] newString = new char[s.Length];
 			for (int i = 0; i < s.Length; i ++) {
-				// Range's float end is inclusive, so randomNr can equal the number of free slots,
-				// and that character is then dropped.
-				int randomNr = (int) ((s.Length - i)*UnityEngine.Random.Range(0f, 1f));
+				// Range's int end is exclusive, so randomNr names one of the free slots left.
+				int randomNr = UnityEngine.Random.Range(0, s.Length - i);
 				for (int j = 0; j < s.Length; j ++) {
 					if (newString[j] == 0) {
 						if ((randomNr --) == 0) {
@@ -71,9 +70,8 @@ using UnityEngine;
 		public override Move Move {
 			get {
 				List<Move> moves = base.mainBoard.getPossibleMoves(color);
-				// Throws when there are no possible moves. A random value of exactly 1 indexes one
-				// past the end.
-				int nr = (int) (moves.Count*UnityEngine.Random.Range(0f, 1f));
+				// Throws when there are no possible moves.
+				int nr = UnityEngine.Random.Range(0, moves.Count);
 				Move move = moves[nr];
 				return move;
 			}

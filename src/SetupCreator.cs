@@ -324,17 +324,17 @@ public class SetupCreator10 : SetupCreator
         {
             return true;
         }
-        // A piece counts as covered when the cell at i + 10 is occupied. The later col <= 1 and
-        // col <= 0 checks test that same cell again, so they never change the result.
+        // A piece counts as covered when a cell ahead of it, at i + 10, i + 20 or i + 30, is
+        // occupied.
         if (col <= 2 && setup[i + 10] != -1)
         {
             return false;
         }
-        if (col <= 1 && setup[i + 10] != -1)
+        if (col <= 1 && setup[i + 20] != -1)
         {
             return false;
         }
-        if (col <= 0 && setup[i + 10] != -1)
+        if (col <= 0 && setup[i + 30] != -1)
         {
             return false;
         }
@@ -500,18 +500,17 @@ public class SetupCreator10 : SetupCreator
         bool flagAtBorder = row == 2 || row == 3 || row == 6 || row == 7;
         if (!flagAtBorder)
         {
-            // Uses > rather than >=, so flagIndex 10 does not check cell 0. Only the nearest weak
-            // cell found is penalised; at most -3 in total.
-            if (flagIndex > 10 && setup[flagIndex - 10] <= 2)
+            // Only the nearest weak cell found is penalised; at most -3 in total.
+            if (flagIndex >= 10 && setup[flagIndex - 10] <= 2)
             { // at least one weak
                 // piece behind
                 score -= 3;
             }
-            else if (flagIndex > 20 && setup[flagIndex - 20] <= 2)
+            else if (flagIndex >= 20 && setup[flagIndex - 20] <= 2)
             {
                 score -= 3;
             }
-            else if (flagIndex > 30 && setup[flagIndex - 30] <= 2)
+            else if (flagIndex >= 30 && setup[flagIndex - 30] <= 2)
             {
                 score -= 3;
             }
@@ -922,11 +921,11 @@ public class SetupCreator16 : SetupCreator
         {
             return false;
         }
-        if (col <= 1 && setup[i + 10] != -1)
+        if (col <= 1 && setup[i + 20] != -1)
         {
             return false;
         }
-        if (col <= 0 && setup[i + 10] != -1)
+        if (col <= 0 && setup[i + 30] != -1)
         {
             return false;
         }
@@ -1082,16 +1081,16 @@ public class SetupCreator16 : SetupCreator
         bool flagAtBorder = row == 2 || row == 3 || row == 6 || row == 7;
         if (!flagAtBorder)
         {
-            if (flagIndex > 10 && setup[flagIndex - 10] <= 2)
+            if (flagIndex >= 10 && setup[flagIndex - 10] <= 2)
             { // at least one weak
                 // piece behind
                 score -= 2;
             }
-            else if (flagIndex > 20 && setup[flagIndex - 20] <= 2)
+            else if (flagIndex >= 20 && setup[flagIndex - 20] <= 2)
             {
                 score -= 2;
             }
-            else if (flagIndex > 30 && setup[flagIndex - 30] <= 2)
+            else if (flagIndex >= 30 && setup[flagIndex - 30] <= 2)
             {
                 score -= 2;
             }
@@ -1178,10 +1177,9 @@ public class SetupCreator16 : SetupCreator
         int good_bombs = 0;
         int bad_bombs = 0;
         bool captain_walking_around = false;
-        // The second assignment replaces the first, so only rank 5 pieces within level 2 count as
-        // good.
+        // Rank 4 and rank 5 pieces within level 2 count as good.
         good_bombs = hasRankNearby(setup, index, 4, 2);
-        good_bombs = hasRankNearby(setup, index, 5, 2);
+        good_bombs += hasRankNearby(setup, index, 5, 2);
         // Each scout (2) or spy (1) orthogonally next to the bomb counts against it.
         bad_bombs += hasRankNearby(setup, index, 2, 1);
         bad_bombs += hasRankNearby(setup, index, 1, 1);

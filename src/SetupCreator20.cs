@@ -62,7 +62,7 @@ public class SetupCreator20 : SetupCreator
 
     /// <summary>
     /// Columns 2, 3, 6 and 7 always return false; other squares return true in row 3, or when the
-    /// square at i + 10 is -1.
+    /// squares ahead (i + 10, i + 20, i + 30) are -1.
     /// </summary>
     private bool hasDirectVisibility(int[] setup, int i)
     {
@@ -70,11 +70,10 @@ public class SetupCreator20 : SetupCreator
         int y = i / 10;
         if (x == 2 || x == 3 || x == 6 || x == 7) return false;
         if (y == 3) return true;
-        // The three checks are equal for y <= 0, so only the first one ever returns; row 3 has
-        // already returned, so i + 10 stays inside the array.
+        // Row 3 has already returned, so each square ahead stays inside the array.
         if (y <= 2 && setup[i + 10] != -1) return false;
-        if (y <= 1 && setup[i + 10] != -1) return false;
-        if (y <= 0 && setup[i + 10] != -1) return false;
+        if (y <= 1 && setup[i + 20] != -1) return false;
+        if (y <= 0 && setup[i + 30] != -1) return false;
         return true;
     }
 
@@ -183,14 +182,14 @@ public class SetupCreator20 : SetupCreator
         if (!middle) {
             // Only the first rank 2 or below found in the column counts; a match closer to the
             // flag stops the search there.
-            if (flagIndex > 10 && setup[flagIndex-10] <= 2) {
+            if (flagIndex >= 10 && setup[flagIndex-10] <= 2) {
                 points -= 2;
             }
             else
-            if (flagIndex > 20 && setup[flagIndex-20] <= 2) {
+            if (flagIndex >= 20 && setup[flagIndex-20] <= 2) {
                 points -= 2;
             }
-            else if (flagIndex > 30 && setup[flagIndex - 30] <= 2)
+            else if (flagIndex >= 30 && setup[flagIndex - 30] <= 2)
             {
                 points -= 2;
             }
