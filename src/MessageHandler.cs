@@ -64,9 +64,8 @@ public class MessageHandler : Singleton<MessageHandler> {
 		int playerId = sfsObject.GetInt ("PlayerId");
 		int inviteeId = sfsObject.GetInt ("InviteeId");
 
-		// Only objects whose PlayerId equals InviteeId become messages; any other pairing is
-		// ignored.
-		if (playerId != inviteeId) {
+		// PlayerId is the sender's: a request whose sender is its invitee is ignored.
+		if (playerId == inviteeId) {
 			return;
 		}
 

@@ -283,6 +283,7 @@ public class RealtimeTests : IDisposable
 		bob.Send("addFriend", "username", "Ann");
 		Until(() => Shows(toast, "Bob"), "Bob's request on the toast");
 		Assert.Equal("friendRequest", MultiplayerManager.Messages.MessageList[0].type);
+		Assert.Equal(bob.Id, MultiplayerManager.Messages.MessageList[0].sender.playerId);
 		toast.AcceptPressed();
 		Until(() => MultiplayerManager.Profiles.IsFriendByName("Bob"), "Bob as a friend");
 

@@ -438,7 +438,7 @@ public partial class GameServer
 		FriendMessage(request);
 	}
 
-	/// <summary>PlayerId is the receiver's, as MessageHandler keeps only a message whose PlayerId is the InviteeId; the rest is the sender's profile.</summary>
+	/// <summary>The sender's profile (PlayerId the sender's), the InviteeId and the request's id.</summary>
 	void FriendMessage(FriendRequest request)
 	{
 		JsonObject p = new JsonObject();
@@ -446,7 +446,6 @@ public partial class GameServer
 		{
 			p[v.Key] = v.Value is int ? JsonValue.Create((int)v.Value) : (JsonNode)JsonValue.Create((string)v.Value);
 		}
-		p["PlayerId"] = request.To.PlayerId;
 		p["InviteeId"] = request.To.PlayerId;
 		p["PlayerFriendRequestId"] = request.Id;
 		Send(request.To, Ext("addFriendMessage", p));
