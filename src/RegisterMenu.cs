@@ -18,6 +18,7 @@ public class RegisterMenu : MenuBase
 	[SerializeField] private Button RegisterButton;
 	[SerializeField] private PopupWindow MessageWindow;
 	[SerializeField] private PopupWindow ConfirmWindow;
+	private string _checkedEmail, _checkedUser;
 
 	private void Awake()
 	{
@@ -47,22 +48,28 @@ public class RegisterMenu : MenuBase
 
 	void OnEmailAvailable(bool isAvailable)
 	{
+		if(RegisterEmail.text != _checkedEmail)
+			return;
 		if(isAvailable)
 		{
 			ConfigureInputField(RegisterEmail, true);
 		} else {
 			ConfigureInputField(RegisterEmail, false, LanguageManager.Instance.GetText("EMAIL_EXISTS"));
 		}
+		ProcessRegisterButon();
 	}
 	
 	void OnDisplayNameAvailable(bool isAvailable)
 	{
+		if(RegisterUser.text != _checkedUser)
+			return;
 		if(isAvailable)
 		{
 			ConfigureInputField(RegisterUser, true);
 		} else {
 			ConfigureInputField(RegisterUser, false,  LanguageManager.Instance.GetText("USERNAME_EXISTS"));
 		}
+		ProcessRegisterButon();
 	}
 
 	private void ActivateRegisterButton(bool interactable)
@@ -177,6 +184,7 @@ public class RegisterMenu : MenuBase
 		}
 		else
 		{
+			_checkedEmail = RegisterEmail.text;
 			Singleton<Services>.Instance.IsEmailAvailable(RegisterEmail.text);
 		}
 		ProcessRegisterButon();
@@ -190,6 +198,7 @@ public class RegisterMenu : MenuBase
 		}
 		else
 		{
+			_checkedUser = RegisterUser.text;
 			Singleton<Services>.Instance.IsDisplayNameAvailable(RegisterUser.text);
 		}
 		ProcessRegisterButon();

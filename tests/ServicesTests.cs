@@ -153,10 +153,10 @@ public class ServicesTests : IDisposable
 		Assert.Equal(Text("PASSWORDS_INVALID"), TextAt(Register + "RegisterPass/_invalidText"));
 		Assert.False(GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable);
 
-		// The server's answers mark the e-mail and the name free; the password typed last turns the button on.
-		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterUser Ann");
-		Until(() => Shown(Register + "RegisterEmail/_checkImage") && Shown(Register + "RegisterUser/_checkImage"), "the checks");
-		Play("type " + Register + "RegisterPass secret1", "press " + Register + "RegisterButton");
+		// The server's answers mark the e-mail and the name free and turn the button on, the name typed last.
+		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterPass secret1", "type " + Register + "RegisterUser Ann");
+		Until(() => GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable, "the checks");
+		Play("press " + Register + "RegisterButton");
 		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
 		Assert.Equal("ann@example.org", Kept(s => s.ByName("Ann").Email));
 	}
