@@ -48,8 +48,7 @@ public class Request : MonoBehaviour
 		{
 			Dictionary<string, string> headers = new Dictionary<string, string>();
 			headers["Content-Type"] = "application/json";
-			// The body is ASCII-encoded, so any character outside ASCII in the JSON becomes '?'.
-			byte[] inputBytes = Encoding.ASCII.GetBytes(jsonObject.ToString());
+			byte[] inputBytes = Encoding.UTF8.GetBytes(jsonObject.ToString());
 			www = new WWW(url, inputBytes, headers);
 		}
 		else

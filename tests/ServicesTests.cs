@@ -153,12 +153,12 @@ public class ServicesTests : IDisposable
 		Assert.Equal(Text("PASSWORDS_INVALID"), TextAt(Register + "RegisterPass/_invalidText"));
 		Assert.False(GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable);
 
-		// The server's answers mark the e-mail and the name free and turn the button on, the name typed last.
-		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterPass secret1", "type " + Register + "RegisterUser Ann");
+		// The server's answers mark the e-mail and the name free and turn the button on, the name typed last; the name keeps its ï.
+		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterPass secret1", "type " + Register + "RegisterUser Anaïs");
 		Until(() => GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable, "the checks");
 		Play("press " + Register + "RegisterButton");
 		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
-		Assert.Equal("ann@example.org", Kept(s => s.ByName("Ann").Email));
+		Assert.Equal("ann@example.org", Kept(s => s.ByName("Anaïs").Email));
 	}
 
 	/// <summary>The server lets in game version 1.0 where its lowest is 1.0.0 (two- and three-part versions compare on one scale).</summary>
