@@ -327,7 +327,8 @@ public class LoginHandler : Singleton<LoginHandler> {
 			else
 			{
 				PlayerPrefs.SetString("SavedEmail", value.email);
-				PlayerPrefs.SetString("SavedPassword", value.password);
+				// A Facebook login signs in through Facebook again at the next start, so its access token is not kept.
+				PlayerPrefs.SetString("SavedPassword", value.authTypeId == AuthTypeId.FACEBOOK ? string.Empty : value.password);
 				PlayerPrefs.SetInt("SavedAuthTypeId", value.authTypeId);
 			}
 		}

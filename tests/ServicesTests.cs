@@ -218,6 +218,10 @@ public class ServicesTests : IDisposable
 		Play("press Canvas/MainMenu/loginStartMenu/Loginfacebook");
 		Until(() => Shown(StartMenu + "battleButton"), "the start menu after signing in again");
 		Assert.Equal("Finn", MultiplayerManager.Profiles.UserProfileData.displayName);
+		// The identity's access token is not saved: the next start signs in through the plug-in again.
+		Assert.Equal(string.Empty, PlayerPrefs.GetString("SavedPassword"));
+		StartGame();
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu after a restart");
 
 		Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", "fb-2");
 		foreach (string name in new[] { "Ann", "Bob" })
