@@ -104,8 +104,7 @@ public class MessageNotifications : MonoBehaviour
 		_activeMessage = _notificationQueue[0];
 		_notificationQueue.RemoveAt(0);
 
-		// Types other than these two are taken off the queue but never shown, so no OnClosed
-		// arrives and _activeMessage stays set, stalling the queue.
+		// Types other than these two have no alert: they are dropped and the next one is taken.
 		switch (_activeMessage.type)
 		{
 			case "friendRequest":
@@ -113,6 +112,10 @@ public class MessageNotifications : MonoBehaviour
 				break;
 			case "friendOnline":
 				_friendOnlineNotification.Show(_activeMessage);
+				break;
+			default:
+				_activeMessage = null;
+				HandleQueue();
 				break;
 		}
 	}
