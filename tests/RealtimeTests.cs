@@ -367,25 +367,38 @@ public class RealtimeTests : IDisposable
 		Assert.Equal(2, MultiplayerManager.Smartfox.GetRoomPlayedId());
 	}
 
-	/// <summary>Answering our own challenge (here: an unknown name) leaves a shown invitation's answer time running.</summary>
+	/// <summary>
+	/// Answering our own challenge (here: an unknown name) leaves a shown invitation's answer time running;
+	/// declining another inviter while our own challenge waits leaves its time running.
+	/// </summary>
 	[Fact]
-	public void AShownInvitationStillTimesOutAfterOurOwnChallengeIsAnswered()
+	public void AShownInvitationAndOurOwnChallengeEachTimeOutWhateverIsAnsweredMeanwhile()
 	{
 		Peer bob = NewPeer("Bob");
+		NewPeer("Cid");
 		LogIn();
 		bool timedOut = false;
 		MultiplayerManager.Challenge.OnChallengeSend += (name, timer) => { };
 		MultiplayerManager.Challenge.OnInvitationTimeout += () => timedOut = true;
 		Invitation received = null;
 		MultiplayerManager.Challenge.OnChallengeReceived += i => received = i;
+		// The time passes with the server speaking often enough for the silence watch.
+		_server.KeepAliveSeconds = 0.2;
+		void Pass(float seconds) { for (float end = Time.time + seconds; Time.time < end; Thread.Sleep(10)) Engine.Step(0.25f); }
 
 		bob.Send("challenge", "gameId", 1, "gameVariationId", GameVariationId.BATTLE, "username", "Ann");
 		Until(() => received != null, "the challenge");
 		MultiplayerManager.Challenge.SendChallenge("Nobody", GameVariationId.BATTLE);
 		Until(() => _popups.Count == 1, "the unknown name");
 
-		Engine.Step(received.SecondsForAnswer + 1f);
+		Pass(received.SecondsForAnswer + 1f);
 		Assert.True(timedOut);
+
+		MultiplayerManager.Challenge.SendChallenge("Cid", GameVariationId.BATTLE);
+		bob.Send("challenge", "gameId", 1, "gameVariationId", GameVariationId.BATTLE, "username", "Ann");
+		Until(() => bob.Got("challengeResult") != null, "Bob's challenge declined");
+		Pass(31f);
+		Assert.Equal(LanguageManager.Instance.GetText("EXCEPTION_MESSAGE_CHALLENGE_INVITATION_EXPIRED"), _popups[1]);
 	}
 
 	#endregion
