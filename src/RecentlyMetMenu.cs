@@ -41,19 +41,18 @@ public class RecentlyMetMenu : ScrollAbleMenuBase
 		List<ProfileData> recentlyMet = MultiplayerManager.Profiles.RecentlyMetList;
 		Debug.Log ("<color=magenta>### RecentlyMetMenu; OnDataUpdate; recentlyMet = " + recentlyMet + " #### </color>");
 
-		// With no entries the old rows are left as they were; only the empty-list message is
-		// shown.
+		// All pooled rows are parked first, then one is reused for each non-null entry, so stale
+		// rows never stay visible.
+		foreach(RecentlyMetMenuItem item in ObjectsPool){
+			item.transform.SetParent(InactiveContainer, false);
+		}
+
+		// With no entries only the empty-list message is shown.
 		if (recentlyMet == null || recentlyMet.Count == 0) {
 			noResults.gameObject.SetActive(true);
 			return;
 		} else {
 			noResults.gameObject.SetActive(false);
-		}
-
-		// All pooled rows are parked first, then one is reused for each non-null entry, so stale
-		// rows never stay visible.
-		foreach(RecentlyMetMenuItem item in ObjectsPool){
-			item.transform.SetParent(InactiveContainer, false);
 		}
 
 		for(int i=0; i<recentlyMet.Count; i++) {
@@ -96,8 +95,9 @@ public class RecentlyMetMenu : ScrollAbleMenuBase
 
 	void OnObjectSelected(RecentlyMetMenuItem context)
 	{
-		// Ignores selection events while hidden, since the event is shared by all instances.
-		if (!gameObject.activeInHierarchy)
+		// Ignores selection events while hidden, since the event is shared by all instances; a
+		// reset (null) always runs.
+		if (context && !gameObject.activeInHierarchy)
 			return;
 		//reset all other 
 		foreach(RecentlyMetMenuItem item in ObjectsPool){
