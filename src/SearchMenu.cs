@@ -80,6 +80,7 @@ public class SearchMenu : ScrollAbleMenuBase {
 		MultiplayerManager.Profiles.OnDisplayNamesReceived -= OnDisplayNamesReceived;
 		inputfieldFix.onValueChanged -= inputfieldFix_onValueChanged;
 		inputfieldFix.onEditEnd -= inputfieldFix_onEditEnd;
+		inputfieldFix.onClearField -= inputfieldFix_onClearField;
 	}
 
 	/// <summary>
@@ -105,7 +106,7 @@ public class SearchMenu : ScrollAbleMenuBase {
 			int max = displayNames.Count;
 			for(int i =0; i < max; i++) {
 				//Max results is 200
-				if (i > 200)
+				if (i >= 200)
 				{
 					break;
 				}
