@@ -51,8 +51,6 @@ public class ProfileData
 			75,
 			63
 		};
-		// The copy leaves unitStyleId and boardStyleId at their defaults instead of taking the
-		// source values.
 		userToken = profileData.userToken;
 		displayName = profileData.displayName;
 		playerId = profileData.playerId;
@@ -69,6 +67,8 @@ public class ProfileData
 		avatarId = profileData.avatarId;
 		unixLastOnlineDate = profileData.unixLastOnlineDate;
 		avatarImageId = profileData.avatarImageId;
+		unitStyleId = profileData.unitStyleId;
+		boardStyleId = profileData.boardStyleId;
 	}
 
 	public ProfileData(JSONObject playerInfo)
@@ -180,9 +180,9 @@ public class ProfileData
 		totalMatches = buddy.GetVariable ("$TotalMatches") != null ? buddy.GetVariable ("$TotalMatches").GetIntValue () : 0;
 		countryId = buddy.GetVariable ("$CountryId") != null ? buddy.GetVariable ("$CountryId").GetIntValue () : 0;
 		avatarId = buddy.GetVariable ("$AvatarUserItemId") != null ? buddy.GetVariable ("$AvatarUserItemId").GetIntValue () : 0;
-		// Missing buddy variables give 0 for unit and board style rather than the field defaults.
-		unitStyleId = buddy.GetVariable ("$UnitImageSetId") != null ? buddy.GetVariable ("$UnitImageSetId").GetIntValue () : 0;
-		boardStyleId = buddy.GetVariable ("$BoardId") != null ? buddy.GetVariable ("$BoardId").GetIntValue () : 0;
+		// Missing buddy variables, or a board id not allowed, keep the field defaults.
+		unitStyleId = buddy.GetVariable ("$UnitImageSetId") != null ? buddy.GetVariable ("$UnitImageSetId").GetIntValue () : unitStyleId;
+		boardStyleId = buddy.GetVariable ("$BoardId") != null && allowedBoardStyleIds.Contains(buddy.GetVariable ("$BoardId").GetIntValue ()) ? buddy.GetVariable ("$BoardId").GetIntValue () : boardStyleId;
 		isOnline = buddy.IsOnline;
 		avatarImageId =  GetAvatarImageId (avatarId, facebookId);
 	}
