@@ -65,7 +65,7 @@ public class ChatButtonIndicatorHandler : MonoBehaviour {
 		} 
 	}
 
-	private void Destory(){
+	private void OnDestroy(){
 		MultiplayerManager.Chat.OnReceivedMessage -= OnMessageGet;
 		MultiplayerManager.Chat.OnChatEnabled -= OnChatEnabled;
 	}

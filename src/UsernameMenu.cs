@@ -26,8 +26,8 @@ public class UsernameMenu : MenuBase {
 	public LoginData loginData = null;
 
 	public void Show() {
-		// Subscribed on every Show but removed only in OnDestroy, so each extra Show adds another
-		// handler.
+		// Removed first, so a menu shown again keeps one handler; OnDestroy removes it.
+		MultiplayerManager.Service.OnDisplayNameAvailable -= OnDisplayNameAvailable;
 		MultiplayerManager.Service.OnDisplayNameAvailable += OnDisplayNameAvailable;
 		// An empty field is reported as unavailable locally without asking the service.
 		if (inputField.text == string.Empty) {
