@@ -53,6 +53,12 @@ public class AvatarScript : MonoBehaviour
 
 		yield return url;
 
+		// A failed download keeps the current image.
+		if (!string.IsNullOrEmpty(url.error)) {
+			Debug.Log("AvatarScript; SetFacebookImage; download failed: " + url.error);
+			yield break;
+		}
+
 		// creates a temp image and then assigns it to the profile image
 		Rect spriteRect = GetComponent<Image>().sprite.rect;
 

@@ -27,9 +27,7 @@ public class CommunicatorSingleton<T> : MonoBehaviour where T: MonoBehaviour {
 		// its whole GameObject.
 		if (!CommunicatorSingleton<T>.instance) {
 			
-			// FindObjectOfType returns some active T in the scene, which need not be this
-			// component.
-			instance = (T)GameObject.FindObjectOfType(typeof(T));
+			instance = this as T;
 			DontDestroyOnLoad(gameObject);
 			SingletonAwake();
 		} else {

@@ -23,7 +23,7 @@ public class LoginData
     /// The password is masked, but an empty password shows as blank, so logs only reveal whether
     /// one was set.
     /// </summary>
-    public string ToString()
+    public override string ToString()
 	{
 		return "LoginData; email= "+email+", password= "+(string.IsNullOrEmpty(password) ? "" : "****")+", authTypeId= "+authTypeId;
     }
