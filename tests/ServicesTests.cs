@@ -153,12 +153,12 @@ public class ServicesTests : IDisposable
 		Assert.Equal(Text("PASSWORDS_INVALID"), TextAt(Register + "RegisterPass/_invalidText"));
 		Assert.False(GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable);
 
-		// The server's answers mark the e-mail and the name free; the password typed last turns the button on.
-		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterUser Ann");
-		Until(() => Shown(Register + "RegisterEmail/_checkImage") && Shown(Register + "RegisterUser/_checkImage"), "the checks");
-		Play("type " + Register + "RegisterPass secret1", "press " + Register + "RegisterButton");
+		// The server's answers mark the e-mail and the name free and turn the button on, the name typed last; the name keeps its ï.
+		Play("type " + Register + "RegisterEmail ann@example.org", "type " + Register + "RegisterPass secret1", "type " + Register + "RegisterUser Anaïs");
+		Until(() => GameObject.Find(Register + "RegisterButton").GetComponent<Button>().interactable, "the checks");
+		Play("press " + Register + "RegisterButton");
 		Until(() => Shown(StartMenu + "battleButton"), "the start menu");
-		Assert.Equal("ann@example.org", Kept(s => s.ByName("Ann").Email));
+		Assert.Equal("ann@example.org", Kept(s => s.ByName("Anaïs").Email));
 	}
 
 	/// <summary>The server lets in game version 1.0 where its lowest is 1.0.0 (two- and three-part versions compare on one scale).</summary>
@@ -218,6 +218,10 @@ public class ServicesTests : IDisposable
 		Play("press Canvas/MainMenu/loginStartMenu/Loginfacebook");
 		Until(() => Shown(StartMenu + "battleButton"), "the start menu after signing in again");
 		Assert.Equal("Finn", MultiplayerManager.Profiles.UserProfileData.displayName);
+		// The identity's access token is not saved: the next start signs in through the plug-in again.
+		Assert.Equal(string.Empty, PlayerPrefs.GetString("SavedPassword"));
+		StartGame();
+		Until(() => Shown(StartMenu + "battleButton"), "the start menu after a restart");
 
 		Environment.SetEnvironmentVariable("SIGNIN_TEST_ID", "fb-2");
 		foreach (string name in new[] { "Ann", "Bob" })
