@@ -11,9 +11,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		if(Instance == null)
 		{
-			// The instance comes from a scene search, not from this object, so it is only the same
-			// one if just one T exists.
-			_instance = FindObjectOfType(typeof(T)) as T; // find if it exists
+			_instance = this as T;
 			
 			DontDestroyOnLoad(gameObject);
 			
