@@ -58,9 +58,10 @@ public class PauseHandler : Singleton<PauseHandler> {
 	#region Init
 
 	public override void SingletonAwake() {
-		// Both fields get the same TimerComponent, so starting one timer restarts the other.
+		// The opponent's request has a TimerComponent of its own, so it leaves this player's
+		// request or pause timer running.
 		this._pauseTimer = base.GetComponent<TimerComponent> ();
-		this._requestTimer = base.GetComponent<TimerComponent> ();
+		this._requestTimer = base.gameObject.AddComponent<TimerComponent> ();
 
 		MultiplayerManager.Smartfox.OnPauseResult += SmartfoxPauseResult;
 		MultiplayerManager.Smartfox.OnPauseRequest += SmartfoxPauseRequest;
@@ -132,7 +133,12 @@ public class PauseHandler : Singleton<PauseHandler> {
 	private void OnRequestExpired()
 	{
 		this._requestExpired = true;
+		this._userRequestedPause = false;
 		Debug.Log ("iiiiiiiiiii PauseHandler; OnRequestExpired");
+
+		if (this.OnHideLoader != null) {
+			this.OnHideLoader();
+		}
 	}
 
 	#endregion
@@ -148,6 +154,7 @@ public class PauseHandler : Singleton<PauseHandler> {
 		this._opponentRequestedPause = false;
 		
 		this._pauseTimer.StopTimer();
+		this._requestTimer.StopTimer();
 
 		if (this.OnHideLoader != null) {
 			this.OnHideLoader();
@@ -186,6 +193,7 @@ public class PauseHandler : Singleton<PauseHandler> {
 	/// </summary>
 	private void ResumeGame()
 	{
+		this._pauseTimer.StopTimer();
 		this._gamePaused = false;
 		this._userRequestedResume = false;
 		this._opponentRequestedResume = false;
@@ -339,6 +347,8 @@ public class PauseHandler : Singleton<PauseHandler> {
 	{
 		Debug.Log ("PauseHander; DeclinePauseRequest; _gamePaused = " + _gamePaused);
 		MultiplayerManager.Smartfox.RequestPause (0);
+		_opponentRequestedPause = false;
+		_requestTimer.StopTimer ();
 	}
 
 	#endregion

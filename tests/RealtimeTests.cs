@@ -91,6 +91,17 @@ public class RealtimeTests : IDisposable
 		Thread.Sleep(10);
 	}
 
+	/// <summary>Game time passes in frames of a second, the server keeping the connection alive in each.</summary>
+	void Pass(float seconds)
+	{
+		lock (_server.Lock) _server.KeepAliveSeconds = 0.05;
+		for (float end = Time.time + seconds; Time.time < end; Thread.Sleep(60))
+		{
+			Engine.Step(1f);
+			foreach (Peer peer in _peers) peer.Sfs.ProcessEvents();
+		}
+	}
+
 	/// <summary>A player the web API knows, logged in to the realtime side.</summary>
 	Peer NewPeer(string name)
 	{
@@ -409,8 +420,9 @@ public class RealtimeTests : IDisposable
 		Assert.Equal("Bob", chat[1].senderName);
 
 		bool paused = false, resumed = false;
+		int resumes = 0;
 		MultiplayerManager.PauseHandler.OnShowBattlePausedMenu += timer => paused = true;
-		MultiplayerManager.PauseHandler.OnResumeGame += () => resumed = true;
+		MultiplayerManager.PauseHandler.OnResumeGame += () => { resumed = true; resumes++; };
 		MultiplayerManager.PauseHandler.SendPauseRequest();
 		Until(() => bob.Got("pauseRequest") != null, "the pause request");
 		Assert.Equal(Kept(k => k.ByName("Ann").PlayerId), bob.Got("pauseRequest").GetInt("requesterId"));
@@ -422,6 +434,34 @@ public class RealtimeTests : IDisposable
 		Assert.False(resumed);
 		bob.Send("requestPause", "seconds", 0);
 		Until(() => resumed, "the resume");
+		Assert.False(MultiplayerManager.PauseHandler.GamePaused);
+		// The pause's time running out after both resumed resumes nothing again.
+		Engine.Step(301f);
+		Assert.Equal(1, resumes);
+	}
+
+	/// <summary>A pause request this player declines, and one that gets no answer, leave the game running; the declined one does not expire later.</summary>
+	[Fact]
+	public void ADeclinedAndAnUnansweredPauseRequestLeaveTheGameRunning()
+	{
+		Peer bob = StartBattle();
+		bool bobAsked = false, bobsExpired = false, loaderHidden = false;
+		MultiplayerManager.PauseHandler.OnOpponentRequestPause += () => bobAsked = true;
+		MultiplayerManager.PauseHandler.OnOpponentRequestExpired += () => bobsExpired = true;
+		MultiplayerManager.PauseHandler.OnHideLoader += () => loaderHidden = true;
+
+		bob.Send("requestPause", "seconds", 300);
+		Until(() => bobAsked, "Bob's request");
+		MultiplayerManager.PauseHandler.DeclinePauseRequest();
+		Until(() => bob.Got("pauseResult") != null, "the decline");
+		Assert.False(MultiplayerManager.PauseHandler.GamePaused);
+		Pass(31f);
+		Assert.False(bobsExpired);
+
+		MultiplayerManager.PauseHandler.SendPauseRequest();
+		Until(() => bob.Events.Count(e => e.Type == SFSEvent.EXTENSION_RESPONSE && (string)e.Params["cmd"] == "pauseRequest") == 2, "Ann's request");
+		Pass(31f);
+		Assert.True(loaderHidden);
 		Assert.False(MultiplayerManager.PauseHandler.GamePaused);
 	}
 
