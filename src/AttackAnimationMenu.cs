@@ -213,7 +213,6 @@ public class AttackAnimationMenu : MenuBase
             // The initiator's rank is passed as the enemy rank here, the reverse of the call
             // above.
             StartCoroutine(DelayedAttackAnimation(unit, result[3], false, (int)recievingUnit.infoObject.rank, (int)initiatingUnit.infoObject.rank));
-            StartCoroutine(CloseAttackMenu());
         }
 
         StartCoroutine(ShowTextAnimation(initiatingUnit, result[3]));
@@ -379,7 +378,7 @@ public class AttackAnimationMenu : MenuBase
         item.Add("position", oriPos);
         item.Add("time", 0.23f);
         item.Add("islocal", true);
-        item.Add("ease", iTween.EaseType.linear);
+        item.Add("easetype", iTween.EaseType.linear);
         iTween.MoveTo(rightRankTxt.gameObject, item);
 
         // After 0.75s all four name and rank texts, on both sides, fade to transparent together

@@ -305,10 +305,13 @@ public class BattleLevelTests : IDisposable
 		BobSends("makeMove", "from", 60 + lane, "to", target.y * 10 + lane);
 		Until(() => Shown<AttackAnimationMenu>() != null, "the attack animation");
 		AttackAnimationMenu attack = Shown<AttackAnimationMenu>();
+		float shown = Time.time;
 		int result = Move.winner(2, targetRank);
 		Until(() => attack.resultTxt.gameObject.activeSelf && attack.resultTxt.GetComponent<Text>().text != "", "the battle's result");
 		Assert.Equal(LanguageManager.Instance.GetText("result_" + (result == Move.TIE ? 0 : result == Move.WIN ? 2 : 1)), attack.resultTxt.GetComponent<Text>().text);
 		Until(() => !attack.gameObject.activeSelf, "the animation's end");
+		// It closes 2.3 s after the winner's background (at 1.66 s), the result shown meanwhile.
+		Assert.True(Time.time - shown >= 1.66f + 2.3f, "closed after " + (Time.time - shown) + " s");
 		Frame();
 		UnitScript survivor = UnitAt(target.x, target.y);
 		if (result == Move.LOSS)
