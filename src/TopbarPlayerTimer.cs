@@ -43,8 +43,10 @@ public class TopbarPlayerTimer : MonoBehaviour {
 			timerDisplay = GetComponent<Text>();
 		}
 
-		// Stops any earlier countdown so two coroutines never decrement secondsLeft at once.
+		// Stops any earlier countdown so two coroutines never decrement secondsLeft at once, and
+		// clears its running flag so the new one counts.
 		StopAllCoroutines();
+		timerRunning = false;
 		
 		// An inactive object cannot start coroutines, so the countdown is skipped. secondsLeft is
 		// still set.
