@@ -48,7 +48,7 @@ public class VictoryDefeatMenu : MenuBase {
 			resultIds = "GENERAL";
 		}
 
-		Vector3 pos = BattleButtonText.gameObject.transform.position;
+		Vector3 pos = BattleButtonText.gameObject.transform.localPosition;
 
 		if(GameModel.Instance.IsBattle) {
 			textELORank.gameObject.SetActive(true);
