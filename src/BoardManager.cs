@@ -505,6 +505,7 @@ public class BoardManager : MonoBehaviour {
     public void OrganizeLevel ()
     {
         _tilesDict = new Dictionary<string, TileScript>();
+        _blockedTiles = new List<GridObject>();
         _setupMode = false;
         _lockBoard = false;
 
@@ -515,10 +516,10 @@ public class BoardManager : MonoBehaviour {
         }
 
         Vector2 bottomCorner = GetBottomCorner(_tilesHolder);
-        // The origin is floored only for this first pass. After the holder is centred, the exact
-        // corner is read again at the end of the method.
-        _contentZeroX = Mathf.Floor(bottomCorner.x);
-        _contentZeroY = Mathf.Floor(bottomCorner.y);
+        // The lowest tile is column and row 0. After the holder is centred, the corner is read
+        // again at the end of the method.
+        _contentZeroX = bottomCorner.x;
+        _contentZeroY = bottomCorner.y;
 
         int i;
         int numTiles = _tilesHolder.transform.childCount;
@@ -576,8 +577,8 @@ public class BoardManager : MonoBehaviour {
                     // a distinct grid position.
                     _tilesDict.Add(tileKey, tileScript);
 
-                    // Blocked tiles are hidden and recorded. _blockedTiles is never cleared here,
-                    // so each call to OrganizeLevel appends to it again.
+                    // Blocked tiles are hidden and recorded; each call to OrganizeLevel records them
+                    // anew.
                     if(tileScript.Blocked)
                     {
                         GridObject BlockedTile = new GridObject(gridScript.gridX, gridScript.gridY, true);
@@ -1459,8 +1460,7 @@ public class BoardManager : MonoBehaviour {
             }
             else 
             {
-                // this checks player 1 only
-                if (unit.infoObject.playerId == 1)
+                if (unit.infoObject.playerId == GameModel.Instance.HumanPlayerId)
                 {
                     unit.gameObject.SetActive(active);
                 }
