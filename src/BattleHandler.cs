@@ -408,6 +408,7 @@ public class BattleHandler : Singleton<BattleHandler> {
         }
 
         _opponentRequestedDraw = false;
+        _drawTimer.StopTimer();
     }
 
     private void OnOpponentDrawRequestTimeout() {

@@ -44,12 +44,15 @@ public class PlayerTopbar : MonoBehaviour {
 			}
 			else {
 				inactiveDuration -= timer.secondsLeft;
-				// If the buffer is also used up, nothing is restarted and the timer keeps its old
-				// value.
+				// If the buffer is also used up, the countdown ends without a buffer.
 				if(bufferTime > inactiveDuration) {
 					timer.StopTimer();
 					timer.StartTimer(bufferTime - inactiveDuration, bufferTimeColor);
 					usingBufferTime = true;
+				}
+				else {
+					usingBufferTime = true;
+					timer.secondsLeft = 0;
 				}
 			}
 		}
@@ -136,9 +139,9 @@ public class PlayerTopbar : MonoBehaviour {
 		if(this.playerType == PlayerTypes.HUMAN) {
 			UpdateAvatar(MultiplayerManager.Profiles.UserProfileData.avatarImageId);
 			if(!_infoAlreadySet) {
-				// Guards against a second subscription, but _infoAlreadySet is never set here, so
-				// repeated info adds more handlers.
+				// Guards against a second subscription when the info is set again.
 				MultiplayerManager.Profiles.OnAvatarUpdated += UpdateAvatar;
+				_infoAlreadySet = true;
 			}
 		}
 		else {

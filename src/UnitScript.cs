@@ -27,9 +27,8 @@ public class UnitScript : MonoBehaviour
 		// get the grid script from unit
 		_gridScript = this.GetComponentInChildren<GridScript>();
 
-		// The message reads infoObject, which throws when infoObject is still null at Awake.
 		if ( !_gridScript )
-			Debug.LogError("UnitScript; Start; couldn't find SkeletonAnimation on unit " + infoObject.unitId + ", " + infoObject.GetType());
+			Debug.LogError("UnitScript; Awake; couldn't find GridScript on unit " + name);
 		if(fieldUnitLabel == null)
 		{
 			// The label comes from the pool only when none is assigned in the inspector.
