@@ -389,7 +389,7 @@ public class BattleHandler : Singleton<BattleHandler> {
 
     /// <summary>
     /// The accepted or declined callbacks fire only for our own offer. When the response is to the
-    /// opponent's request, only the pending flag is cleared.
+    /// opponent's request, only the pending flag is cleared. Either way the draw timer stops.
     /// </summary>
     private void OnDrawResponse(int timeLeft1, int timeLeft2, int timePerMove, bool drawAccepted) {
         if (drawAccepted) {
