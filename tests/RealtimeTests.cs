@@ -393,9 +393,6 @@ public class RealtimeTests : IDisposable
 		MultiplayerManager.Challenge.OnInvitationTimeout += () => timedOut = true;
 		Invitation received = null;
 		MultiplayerManager.Challenge.OnChallengeReceived += i => received = i;
-		// The time passes with the server speaking often enough for the silence watch.
-		_server.KeepAliveSeconds = 0.2;
-		void Pass(float seconds) { for (float end = Time.time + seconds; Time.time < end; Thread.Sleep(10)) Engine.Step(0.25f); }
 
 		bob.Send("challenge", "gameId", 1, "gameVariationId", GameVariationId.BATTLE, "username", "Ann");
 		Until(() => received != null, "the challenge");
